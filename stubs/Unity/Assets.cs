@@ -1,0 +1,198 @@
+// Stand-in for the Unity engine (UnityEngine): assets (Sprite, Texture, TextAsset), Resources and the scene components.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+
+        public virtual int height { get; set; }
+    }
+
+    public sealed class Texture2D : Texture
+    {
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        internal byte[] Data { get; private set; }
+
+        public bool LoadImage(byte[] data)
+        {
+            Data = data;
+            return data != null && data.Length > 0;
+        }
+    }
+
+    public sealed class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+
+        public Rect rect { get; private set; }
+
+        public Vector2 pivot { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            Sprite sprite = new Sprite { texture = texture, rect = rect, pivot = pivot };
+            sprite.name = texture == null ? string.Empty : texture.name;
+            return sprite;
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        private readonly byte[] _bytes;
+
+        public TextAsset()
+            : this(string.Empty)
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            _bytes = Encoding.UTF8.GetBytes(text ?? string.Empty);
+        }
+
+        internal TextAsset(byte[] bytes)
+        {
+            _bytes = bytes;
+        }
+
+        public string text
+        {
+            get { return Encoding.UTF8.GetString(_bytes); }
+        }
+
+        public byte[] bytes
+        {
+            get { return _bytes; }
+        }
+
+        public override string ToString()
+        {
+            return text;
+        }
+    }
+
+    public sealed class Resources
+    {
+        private static readonly string[] TextExtensions = { ".txt", ".json", ".xml", ".csv", ".bytes", ".html", ".htm", ".yaml" };
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return (T)Load(path, typeof(T));
+        }
+
+        public static Object Load(string path)
+        {
+            return Load(path, typeof(Object));
+        }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return null;
+            }
+            if (systemTypeInstance == typeof(Sprite))
+            {
+                // The art is missing: a blank placeholder named after the path.
+                Texture2D texture = new Texture2D(1, 1) { name = path };
+                Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
+                sprite.name = path;
+                return sprite;
+            }
+            if (systemTypeInstance == typeof(Texture2D) || systemTypeInstance == typeof(Texture))
+            {
+                return new Texture2D(1, 1) { name = path };
+            }
+            if (systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object))
+            {
+                string file = FindFile(path);
+                if (file == null)
+                {
+                    return null;
+                }
+                return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+            }
+            return null;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            List<T> result = new List<T>();
+            string dir = Path.Combine(AppContext.BaseDirectory, "Resources", path ?? string.Empty);
+            if (typeof(T) == typeof(TextAsset) && Directory.Exists(dir))
+            {
+                foreach (string file in Directory.GetFiles(dir))
+                {
+                    if (Array.IndexOf(TextExtensions, Path.GetExtension(file).ToLowerInvariant()) >= 0)
+                    {
+                        result.Add((T)(Object)new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) });
+                    }
+                }
+            }
+            return result.ToArray();
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            AsyncOperation operation = new AsyncOperation();
+            operation.Complete();
+            return operation;
+        }
+
+        private static string FindFile(string path)
+        {
+            string basePath = Path.Combine(AppContext.BaseDirectory, "Resources", path);
+            foreach (string extension in TextExtensions)
+            {
+                if (File.Exists(basePath + extension))
+                {
+                    return basePath + extension;
+                }
+            }
+            return null;
+        }
+    }
+
+    public sealed class Camera : Behaviour
+    {
+        public static Camera main
+        {
+            get { return FindObjectOfType<Camera>(); }
+        }
+    }
+
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay = 0,
+        ScreenSpaceCamera = 1,
+        WorldSpace = 2,
+    }
+
+    public sealed class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; }
+
+        public int sortingOrder { get; set; }
+
+        public Camera worldCamera { get; set; }
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+
+        public bool interactable { get; set; } = true;
+
+        public bool blocksRaycasts { get; set; } = true;
+    }
+}

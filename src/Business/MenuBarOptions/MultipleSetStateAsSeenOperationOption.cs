@@ -3,7 +3,7 @@ using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Models.MenuBar;
-using Rvolution.Api.Common;
+using Valvatro.Api.Common;
 
 namespace Assets.Scripts.Business.MenuBarOptions
 {
@@ -33,12 +33,12 @@ namespace Assets.Scripts.Business.MenuBarOptions
         {
             return () =>
             {
-                if (RvolutionBusiness.Instance.Configuration.IsOffline)
+                if (ValvatroBusiness.Instance.Configuration.IsOffline)
                     return false;
 
-                RvolutionBehaviourModeEnum behaviourMode = RvolutionBusiness.Instance.CurrentBehaviour;
-                if (behaviourMode == RvolutionBehaviourModeEnum.ReadOnly ||
-                    behaviourMode == RvolutionBehaviourModeEnum.ReadOnlyWithImagesSetting)
+                ValvatroBehaviourModeEnum behaviourMode = ValvatroBusiness.Instance.CurrentBehaviour;
+                if (behaviourMode == ValvatroBehaviourModeEnum.ReadOnly ||
+                    behaviourMode == ValvatroBehaviourModeEnum.ReadOnlyWithImagesSetting)
                     return false;
 
                 // A null manager or last menu makes the whole expression null, which is not equal

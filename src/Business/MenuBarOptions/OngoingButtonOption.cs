@@ -30,10 +30,10 @@ namespace Assets.Scripts.Business.MenuBarOptions
         {
             return () =>
             {
-                if (RvolutionBusiness.Instance.Configuration.IsOffline)
+                if (ValvatroBusiness.Instance.Configuration.IsOffline)
                     return false;
-                RvolutionBehaviourModeEnum behaviourMode = RvolutionBusiness.Instance.CurrentBehaviour;
-                if (behaviourMode == RvolutionBehaviourModeEnum.ReadOnly)
+                ValvatroBehaviourModeEnum behaviourMode = ValvatroBusiness.Instance.CurrentBehaviour;
+                if (behaviourMode == ValvatroBehaviourModeEnum.ReadOnly)
                     return false;
                 // Search results and group buttons are not in this list, so the option is hidden
                 // there even though Play is shown for search results.

@@ -4,7 +4,7 @@ using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Models.MenuBar;
-using Rvolution.Api.Common;
+using Valvatro.Api.Common;
 
 namespace Assets.Scripts.Business.MenuBarOptions
 {

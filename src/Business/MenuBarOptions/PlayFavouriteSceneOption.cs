@@ -3,7 +3,7 @@ using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Models.MenuBar;
-using Rvolution.Api.Common;
+using Valvatro.Api.Common;
 
 namespace Assets.Scripts.Business.MenuBarOptions
 {
@@ -29,12 +29,12 @@ namespace Assets.Scripts.Business.MenuBarOptions
         {
             return () =>
             {
-                if (RvolutionBusiness.Instance.Configuration.IsOffline)
+                if (ValvatroBusiness.Instance.Configuration.IsOffline)
                     return false;
 
-                RvolutionBehaviourModeEnum behaviourMode = RvolutionBusiness.Instance.CurrentBehaviour;
-                if (behaviourMode == RvolutionBehaviourModeEnum.ReadOnly ||
-                    behaviourMode == RvolutionBehaviourModeEnum.ReadOnlyWithImagesSetting)
+                ValvatroBehaviourModeEnum behaviourMode = ValvatroBusiness.Instance.CurrentBehaviour;
+                if (behaviourMode == ValvatroBehaviourModeEnum.ReadOnly ||
+                    behaviourMode == ValvatroBehaviourModeEnum.ReadOnlyWithImagesSetting)
                     return false;
                 // The cheap context test runs before the firmware bridge is created.
                 if (context != MenuBarContextsEnum.FavouriteSceneButton)
@@ -43,7 +43,7 @@ namespace Assets.Scripts.Business.MenuBarOptions
                 // In the editor the firmware query is skipped, so the option can be tested without
                 // the player firmware. On the device, a missing feature hides it.
                 if (!ApplicationHelper.IsRunningInEditor &&
-                    !new RvolutionPluginFirmwareBridge().IsPlayerFavouriteScenesAvailable())
+                    !new ValvatroPluginFirmwareBridge().IsPlayerFavouriteScenesAvailable())
                     return false;
 
                 // The context must match and the menu bar source must actually be a

@@ -2,7 +2,7 @@ using System;
 using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Models.MenuBar;
-using Rvolution.Api.Common;
+using Valvatro.Api.Common;
 
 namespace Assets.Scripts.Business.MenuBarOptions
 {
@@ -28,19 +28,19 @@ namespace Assets.Scripts.Business.MenuBarOptions
         {
             return () =>
             {
-                if (RvolutionBusiness.Instance.Configuration.IsOffline)
+                if (ValvatroBusiness.Instance.Configuration.IsOffline)
                     return false;
 
-                RvolutionBehaviourModeEnum behaviourMode = RvolutionBusiness.Instance.CurrentBehaviour;
-                if (behaviourMode == RvolutionBehaviourModeEnum.ReadOnly ||
-                    behaviourMode == RvolutionBehaviourModeEnum.ReadOnlyWithImagesSetting)
+                ValvatroBehaviourModeEnum behaviourMode = ValvatroBusiness.Instance.CurrentBehaviour;
+                if (behaviourMode == ValvatroBehaviourModeEnum.ReadOnly ||
+                    behaviourMode == ValvatroBehaviourModeEnum.ReadOnlyWithImagesSetting)
                     return false;
                 if (context != MenuBarContextsEnum.FavouriteSceneButton)
                     return false;
 
                 // Unlike the play option, there is no editor bypass here, so this option needs the
                 // firmware feature even in the editor.
-                RvolutionPluginFirmwareBridge pluginFirmware = new RvolutionPluginFirmwareBridge();
+                ValvatroPluginFirmwareBridge pluginFirmware = new ValvatroPluginFirmwareBridge();
                 if (!pluginFirmware.IsPlayerFavouriteScenesAvailable())
                     return false;
 

@@ -26,12 +26,12 @@ namespace Assets.Scripts.Business.MenuBarOptions
         {
             return () =>
             {
-                if (RvolutionBusiness.Instance.Configuration.IsOffline)
+                if (ValvatroBusiness.Instance.Configuration.IsOffline)
                     return false;
                 // Only plain ReadOnly hides this option, so ReadOnlyWithImagesSetting still allows
                 // a rescrape.
-                RvolutionBehaviourModeEnum behaviourMode = RvolutionBusiness.Instance.CurrentBehaviour;
-                if (behaviourMode == RvolutionBehaviourModeEnum.ReadOnly)
+                ValvatroBehaviourModeEnum behaviourMode = ValvatroBusiness.Instance.CurrentBehaviour;
+                if (behaviourMode == ValvatroBehaviourModeEnum.ReadOnly)
                     return false;
                 // Favourite scenes, search results and groups are not listed, so the option is
                 // hidden for them.

@@ -26,13 +26,13 @@ namespace Assets.Scripts.Business.MenuBarOptions
         {
             return () =>
             {
-                if (RvolutionBusiness.Instance.Configuration.IsOffline)
+                if (ValvatroBusiness.Instance.Configuration.IsOffline)
                     return false;
                 // Both read-only modes hide this option, unlike the plain rescrape, which is
                 // hidden only by ReadOnly.
-                RvolutionBehaviourModeEnum behaviourMode = RvolutionBusiness.Instance.CurrentBehaviour;
-                if (behaviourMode == RvolutionBehaviourModeEnum.ReadOnly ||
-                    behaviourMode == RvolutionBehaviourModeEnum.ReadOnlyWithImagesSetting)
+                ValvatroBehaviourModeEnum behaviourMode = ValvatroBusiness.Instance.CurrentBehaviour;
+                if (behaviourMode == ValvatroBehaviourModeEnum.ReadOnly ||
+                    behaviourMode == ValvatroBehaviourModeEnum.ReadOnlyWithImagesSetting)
                     return false;
                 // Series and episode contexts are excluded, so only film buttons and the film
                 // synopsis qualify.

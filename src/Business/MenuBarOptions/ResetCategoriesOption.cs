@@ -27,11 +27,11 @@ namespace Assets.Scripts.Business.MenuBarOptions
         {
             return () =>
             {
-                if (RvolutionBusiness.Instance.Configuration.IsOffline)
+                if (ValvatroBusiness.Instance.Configuration.IsOffline)
                     return false;
-                RvolutionBehaviourModeEnum behaviourMode = RvolutionBusiness.Instance.CurrentBehaviour;
-                if (behaviourMode == RvolutionBehaviourModeEnum.ReadOnly ||
-                    behaviourMode == RvolutionBehaviourModeEnum.ReadOnlyWithImagesSetting)
+                ValvatroBehaviourModeEnum behaviourMode = ValvatroBusiness.Instance.CurrentBehaviour;
+                if (behaviourMode == ValvatroBehaviourModeEnum.ReadOnly ||
+                    behaviourMode == ValvatroBehaviourModeEnum.ReadOnlyWithImagesSetting)
                     return false;
                 switch (context)
                 {

@@ -169,7 +169,7 @@ namespace Assets.Scripts.Components.MireVideo
                 yield return null;
             }
 
-            var menu = new Menu()
+            var menu = new Valvatro.Api.Common.Menu()
             {
                 Id = Guid.NewGuid(),
                 Buttons = buttons.ToArray(),

@@ -7,7 +7,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Rvolution.Api.Common;
+using Valvatro.Api.Common;
 
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
@@ -37,7 +37,7 @@ namespace Assets.Scripts.Helpers.PathHelpers
                 // Si le storageId est dans databasePath
                 string [] pathResult = databasePath.Split(new char[] { '<', '>' }, StringSplitOptions.RemoveEmptyEntries);
                 try {
-                    foreach (var folder in RvolutionBusiness.Instance.Settings.Folders) {
+                    foreach (var folder in ValvatroBusiness.Instance.Settings.Folders) {
                         if (folder.StorageId.ToString() == pathResult[0]) {
                             return folder;
                         }
@@ -52,7 +52,7 @@ namespace Assets.Scripts.Helpers.PathHelpers
             }
             if (databasePath.StartsWith("\\\\"))
             {
-                foreach (var folder in RvolutionBusiness.Instance.Settings.Folders)
+                foreach (var folder in ValvatroBusiness.Instance.Settings.Folders)
                 {
 					// Si la path contient le path du dossier de selection
                     if (IsFileBelowDirectory(databasePath, folder.Path, "\\"))

@@ -5,7 +5,7 @@ using System.Collections;
 
 using UnityEngine;
 
-using Rvolution.Api.Common;
+using Valvatro.Api.Common;
 
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
@@ -23,7 +23,7 @@ namespace Assets.Scripts.Helpers.PathHelpers
                 string[] device;
                 // Stored paths use backslashes and Android uses slashes.
                 folderPath = folderPath.Replace("\\", "/");
-                var bridge = new RvolutionPluginFirmwareBridge();
+                var bridge = new ValvatroPluginFirmwareBridge();
                 // Device roots differ by player model; non-4K players also scan /mnt/media_rw.
                 if (bridge.IsPlayerAmLogic())
                 {
@@ -56,7 +56,7 @@ namespace Assets.Scripts.Helpers.PathHelpers
         public override IEnumerator Mount(Folder folder, Action<MountResult> onResult, bool tryAlternative = true)
         {
             MountResult result = null;
-            var firmwareBridge = new RvolutionPluginFirmwareBridge();
+            var firmwareBridge = new ValvatroPluginFirmwareBridge();
             var mountEnumerator = firmwareBridge.Mount(folder.Path, folder.Host, folder.UserName, folder.UserCryptedPassword, k => result = k);
             while (mountEnumerator.MoveNext())
                 yield return null;
@@ -144,7 +144,7 @@ namespace Assets.Scripts.Helpers.PathHelpers
             // otherwise onCompleted is never called.
             if (folder.UserName != null && folder.UserName != "guest")
                 yield break;
-            var firmwareBridge = new RvolutionPluginFirmwareBridge();
+            var firmwareBridge = new ValvatroPluginFirmwareBridge();
             if (!firmwareBridge.IsPlayerHDR())
                 yield break;
 

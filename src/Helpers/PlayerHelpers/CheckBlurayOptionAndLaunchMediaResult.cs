@@ -1,9 +1,10 @@
-using Rvolution.Api.Common;
+using Valvatro.Api.Common;
 
 using Assets.Scripts.API;
 using Assets.Scripts.Business;
 using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Helpers.AnalyseHelpers;
+using ErrorCode = Assets.Scripts.API.ErrorCode;
 
 namespace Assets.Scripts.Helpers.PlayerHelpers
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-using Rvolution.Api.Common;
+using Valvatro.Api.Common;
 
 using Assets.Scripts.Business.Services.StartVideo;
 using Assets.Scripts.Helpers.AnalyseHelpers;

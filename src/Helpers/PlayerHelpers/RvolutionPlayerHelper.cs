@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-using Rvolution.Api.Common;
+using Valvatro.Api.Common;
 
 using Assets.Scripts.Business;
 using Assets.Scripts.Business.Services.StartVideo;
@@ -13,6 +13,7 @@ using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Helpers.AnalyseHelpers;
 using Assets.Scripts.Helpers.BrowsingHelpers;
 using Assets.Scripts.Helpers.PathHelpers;
+using ErrorCode = Assets.Scripts.API.ErrorCode;
 
 namespace Assets.Scripts.Helpers.PlayerHelpers
 {
@@ -33,7 +34,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             // break.
             using (var playBackInformation = new PlayBackInformation(contextualMediaPath, media, playbackOptions))
             {
-                var firmwareBridge = new RvolutionPluginFirmwareBridge();
+                var firmwareBridge = new ValvatroPluginFirmwareBridge();
                 if (playBackInformation.IsUrl)
                 {
                     // URLs skip the existence check, options popup and trailers, and play from
@@ -70,7 +71,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                     yield break;
                 }
 
-                (RvolutionController.Instance.BackgroundManager as BackgroundsSwapperComponent).StopVideoPlayer();
+                (ValvatroController.Instance.BackgroundManager as BackgroundsSwapperComponent).StopVideoPlayer();
 
                 // Trailers play before the feature and after the background video player is
                 // stopped.
@@ -102,7 +103,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             yield return component.WaitForClose();
         }
 
-        private IEnumerator PlayVideoWithPluginFirmwareCoroutine(RvolutionPluginFirmwareBridge firmwareBridge, 
+        private IEnumerator PlayVideoWithPluginFirmwareCoroutine(ValvatroPluginFirmwareBridge firmwareBridge, 
                                                                  PlayBackInformation playBackInformation, 
                                                                  Action<PlayErrorCode> onPlayResult)
         {
@@ -134,7 +135,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
             onPlayResult?.Invoke(playError);
         }
 
-        private IEnumerator PlayDemoTrailersCoroutine(RvolutionPluginFirmwareBridge firmwareBridge, PlayBackInformation playBackInformation)
+        private IEnumerator PlayDemoTrailersCoroutine(ValvatroPluginFirmwareBridge firmwareBridge, PlayBackInformation playBackInformation)
         {
             // Trailers are skipped entirely when the option is off, even if DemoTrailersToPlay is
             // filled.
@@ -151,7 +152,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
         /// A stop within 30 seconds of a successful launch is reported as VideoCanceledTooEarly,
         /// e.g. stopped at 12 s; at 45 s it is VideoCanceled.
         /// </summary>
-        private PlayErrorCode IsVideoCanceled(RvolutionPluginFirmwareBridge firmwareBridge, PlayErrorCode playError)
+        private PlayErrorCode IsVideoCanceled(ValvatroPluginFirmwareBridge firmwareBridge, PlayErrorCode playError)
         {
             // Si la video a ete stoppee
             if (!firmwareBridge.IsVideoCanceled()) 
@@ -168,9 +169,9 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
         {
             if (trailerUrl == null)
                 yield break;
-            new RvolutionPluginFirmwareBridge();
+            new ValvatroPluginFirmwareBridge();
             var result = ErrorCode.Failed;
-            yield return PlayNatif(trailerUrl, string.Empty, false, k => result = k, MediaType.Video);
+            yield return PlayNatif(trailerUrl, string.Empty, false, k => result = k, MediaType.Video, false, null, 0);
 
             if (trailerStarted != null)
                 trailerStarted(result);
@@ -183,13 +184,13 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
 
         public override string GetLastVideoBookmarkValues()
         {
-            var firmwarePluginBridge = new RvolutionPluginFirmwareBridge();
+            var firmwarePluginBridge = new ValvatroPluginFirmwareBridge();
             return firmwarePluginBridge.GetBookmark(LastVideoPlayedInfo.VideoMountPath);
         }
 
         public override void SetIsPlaying(bool isPlaying)
         {
-            var firmwareBridge = new RvolutionPluginFirmwareBridge();
+            var firmwareBridge = new ValvatroPluginFirmwareBridge();
             firmwareBridge.SetIsPlaying(isPlaying);
         }
 
@@ -197,7 +198,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
         /// The trailer becomes the displayed media while it plays; a trailer that cannot be mounted
         /// is skipped silently without a retry popup.
         /// </summary>
-        private IEnumerator PlayDemoTrailerCoroutine(RvolutionPluginFirmwareBridge firmwareBridge, string demoTrailerPath)
+        private IEnumerator PlayDemoTrailerCoroutine(ValvatroPluginFirmwareBridge firmwareBridge, string demoTrailerPath)
         {
             StartVideoService.SetMedia(demoTrailerPath);
             MountResult mountResult = null;

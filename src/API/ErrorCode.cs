@@ -1,0 +1,11 @@
+namespace Assets.Scripts.API
+{
+    public enum ErrorCode
+    {
+        EverythingOk,
+
+        Exist,
+
+        Failed,
+    }
+}

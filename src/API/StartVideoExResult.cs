@@ -1,0 +1,7 @@
+namespace Assets.Scripts.API
+{
+    public class StartVideoExResult
+    {
+        public ErrorCode ErrorCode { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Business.Authentication
+{
+    public enum TimeoutTypes
+    {
+        NoInternet,
+    }
+}

@@ -1,0 +1,33 @@
+namespace Assets.Scripts.Business.CrossBarEnums
+{
+    public enum MenuBarContextsEnum
+    {
+        CustomButton,
+
+        CustomGroupButton,
+
+        CustomGroupCategory,
+
+        CustomGroupSmartView,
+
+        CustomSynopsis,
+
+        FavouriteSceneButton,
+
+        MovieButton,
+
+        MovieButtonInGroup,
+
+        MovieSynopsis,
+
+        SearchMediaButton,
+
+        TVShowEpisodeButton,
+
+        TVShowEpisodeSynopsis,
+
+        TvShowButton,
+
+        TvShowSeasonButton,
+    }
+}

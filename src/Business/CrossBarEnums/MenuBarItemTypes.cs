@@ -1,0 +1,11 @@
+namespace Assets.Scripts.Business.CrossBarEnums
+{
+    public enum MenuBarItemTypes
+    {
+        Button,
+
+        ScrapErrors,
+
+        Toggle,
+    }
+}

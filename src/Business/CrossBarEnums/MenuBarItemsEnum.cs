@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Business.CrossBarEnums
+{
+    public enum MenuBarItemsEnum
+    {
+
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Assets.Scripts.Business.MireVideo
+{
+    public class MireVideoList : List<MireVideoElement>
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Business.Pictures
+{
+    public enum PictureTypeEnum
+    {
+        Background,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Assets.Scripts.Business
+{
+    public enum ValvatroBehaviourModeEnum
+    {
+        Administrator,
+
+        Integrator,
+
+        ReadOnly,
+
+        ReadOnlyWithImagesSetting,
+    }
+}

@@ -1,0 +1,177 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using Assets.Scripts.Helpers.PathHelpers;
+using Assets.Scripts.Helpers.PlayerHelpers;
+using Valvatro.Api.Common;
+
+namespace Assets.Scripts.Business
+{
+    /// <summary>
+    /// The player's firmware plug-in, reached through its Java class.
+    /// </summary>
+    public class ValvatroPluginFirmwareBridge
+    {
+        private const string PluginClassName = "com.brimemex.valvatro.pluginandroid.Bridge";
+
+        private static AndroidJavaClass Plugin
+        {
+            get { return new AndroidJavaClass(PluginClassName); }
+        }
+
+        public void Command(string command)
+        {
+            Plugin.CallStatic("Command", command);
+        }
+
+        public long GetAvailableSpace()
+        {
+            return Plugin.CallStatic<long>("GetAvailableSpace");
+        }
+
+        public string GetBookmark(string videoMountPath)
+        {
+            return Plugin.CallStatic<string>("GetBookmark", videoMountPath);
+        }
+
+        public string GetDisplayName()
+        {
+            return Plugin.CallStatic<string>("GetDisplayName");
+        }
+
+        public string GetModelName()
+        {
+            return Plugin.CallStatic<string>("GetModelName");
+        }
+
+        public string GetPackageVersion(string packageName)
+        {
+            return Plugin.CallStatic<string>("GetPackageVersion", packageName);
+        }
+
+        public string GetRemoteModel()
+        {
+            return Plugin.CallStatic<string>("GetRemoteModel");
+        }
+
+        public IEnumerator GetSharedFolders(FolderInfo folderInfo, string user, string cryptedPassword, string workgroup, Action<FolderInfo[]> onResult)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void GetSubnetServers()
+        {
+            Plugin.CallStatic("GetSubnetServers");
+        }
+
+        public FolderInfo[] GetSubnetServersResult()
+        {
+            throw new NotImplementedException();
+        }
+
+        public string GetTaskStatus(string taskName)
+        {
+            return Plugin.CallStatic<string>("GetTaskStatus", taskName);
+        }
+
+        public int GetTvSystem()
+        {
+            return Plugin.CallStatic<int>("GetTvSystem");
+        }
+
+        public string[] GetUsbList()
+        {
+            return Plugin.CallStatic<string[]>("GetUsbList");
+        }
+
+        public bool IsBookmarkAvailable()
+        {
+            return Plugin.CallStatic<bool>("IsBookmarkAvailable");
+        }
+
+        public bool IsPackageInstalled(string packageName)
+        {
+            return Plugin.CallStatic<bool>("IsPackageInstalled", packageName);
+        }
+
+        public bool IsPlayer4K()
+        {
+            return Plugin.CallStatic<bool>("IsPlayer4K");
+        }
+
+        public bool IsPlayerAmLogic()
+        {
+            return Plugin.CallStatic<bool>("IsPlayerAmLogic");
+        }
+
+        public bool IsPlayerBlurayMenuAvailable()
+        {
+            return Plugin.CallStatic<bool>("IsPlayerBlurayMenuAvailable");
+        }
+
+        public bool IsPlayerDirectOutputAvailable()
+        {
+            return Plugin.CallStatic<bool>("IsPlayerDirectOutputAvailable");
+        }
+
+        public bool IsPlayerDolbyVision()
+        {
+            return Plugin.CallStatic<bool>("IsPlayerDolbyVision");
+        }
+
+        public bool IsPlayerFavouriteScenesAvailable()
+        {
+            return Plugin.CallStatic<bool>("IsPlayerFavouriteScenesAvailable");
+        }
+
+        public bool IsPlayerHDR()
+        {
+            return Plugin.CallStatic<bool>("IsPlayerHDR");
+        }
+
+        public bool IsPlayerSharedFolderAvailable(string playerName)
+        {
+            return Plugin.CallStatic<bool>("IsPlayerSharedFolderAvailable", playerName);
+        }
+
+        public bool IsPlayerWorksWithToken()
+        {
+            return Plugin.CallStatic<bool>("IsPlayerWorksWithToken");
+        }
+
+        public bool IsVideoCanceled()
+        {
+            return Plugin.CallStatic<bool>("IsVideoCanceled");
+        }
+
+        public PlayErrorCode LaunchBlurayMenu(string path, bool isIso)
+        {
+            return Plugin.CallStatic<PlayErrorCode>("LaunchBlurayMenu", path, isIso);
+        }
+
+        public IEnumerator Mount(string path, string host, string userName, string userCryptedPassword, Action<MountResult> onResult)
+        {
+            throw new NotImplementedException();
+        }
+
+        public PlayErrorCode PlayVideoWithTimers(string path, int beginInSeconds, int endInSeconds, bool flag)
+        {
+            return Plugin.CallStatic<PlayErrorCode>("PlayVideoWithTimers", path, beginInSeconds, endInSeconds, flag);
+        }
+
+        public void SetIsPlaying(bool isPlaying)
+        {
+            Plugin.CallStatic("SetIsPlaying", isPlaying);
+        }
+
+        public void SetTvSystem(int tvSystem)
+        {
+            Plugin.CallStatic("SetTvSystem", tvSystem);
+        }
+
+        public void ShowImage(string path)
+        {
+            Plugin.CallStatic("ShowImage", path);
+        }
+    }
+}

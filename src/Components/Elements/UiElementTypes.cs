@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Components.Elements
+{
+    public enum UiElementTypes
+    {
+
+    }
+}

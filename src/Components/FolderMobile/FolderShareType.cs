@@ -1,0 +1,11 @@
+namespace Assets.Scripts.Components.FolderMobile
+{
+    public enum FolderShareType
+    {
+        External,
+
+        ExternalFromGtk,
+
+        LocalStorage,
+    }
+}

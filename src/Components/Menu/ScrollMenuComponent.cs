@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Components.Menu
+{
+    public class ScrollMenuComponent : BaseMenuComponent
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Components
+{
+    public enum NavDirection
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+namespace Assets.Scripts.Components
+{
+    public enum NotificationType
+    {
+        Error,
+
+        Information,
+
+        Warning,
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Components.Service
+{
+    public class ValvatroService : MonoBehaviour
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Components.Settings.Models
+{
+    public class SettingsSpaceModel : SettingsModel
+    {
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Components
+{
+    public enum WatermarkMode
+    {
+        Hidden,
+
+        VisisbleForCredits,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Components
+{
+    public enum WizardEnum
+    {
+        RemoteDolbyVision1,
+
+        RemoteDolbyVision2,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Controllers.Applications
+{
+    public enum TaskType
+    {
+        RefreshMedias,
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Controllers.Downloads
+{
+    public class ValvatroPictureDownloadManager : MonoBehaviour
+    {
+
+    }
+}

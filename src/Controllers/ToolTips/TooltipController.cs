@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Controllers.ToolTips
+{
+    public class TooltipController : MonoBehaviour
+    {
+
+    }
+}

@@ -1,0 +1,13 @@
+namespace Assets.Scripts.Helpers.AnalyseHelpers
+{
+    public enum MediaFileType
+    {
+        FolderBluray,
+
+        IsoBluray,
+
+        StructureBluray,
+
+        Unknown,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Helpers.BrowsingHelpers
+{
+    public enum BrowsingError
+    {
+        FirmwareNotFound,
+
+        OldFirmware,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Helpers
+{
+    public class RipAudioCodecNasHelper
+    {
+
+    }
+}

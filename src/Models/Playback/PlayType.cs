@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Models.Playback
+{
+    public enum PlayType
+    {
+        Natif,
+
+        Remote,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Valvatro.Api.Common
+{
+    public enum BluRayLaunchMenuBehaviourEnum
+    {
+        Always,
+
+        Ask,
+
+        Never,
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace Valvatro.Api.Common
+{
+    public class Button
+    {
+        public string Icon { get; set; }
+
+        public Guid Id { get; set; }
+
+        public bool IsAllowedForChildren { get; set; }
+
+        public int Rating100 { get; set; }
+
+        public long? ReleaseDate { get; set; }
+
+        public string Text { get; set; }
+
+        public ButtonType Type { get; set; }
+
+        public string YoutubeVideoId { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+namespace Valvatro.Api.Common
+{
+    public enum ButtonType
+    {
+        Folder,
+
+        Image,
+
+        List,
+
+        Movie,
+
+        TvShow,
+
+        TvShowEpisode,
+
+        TvShowSeason,
+
+        YoutubeCategory,
+
+        YoutubeResult,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Valvatro.Api.Common
+{
+    public class FavouriteSceneButton : Button
+    {
+
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Valvatro.Api.Common
+{
+    public class Menu
+    {
+        public Button[] Buttons { get; set; }
+
+        public MenuCode Code { get; set; }
+
+        public Guid Id { get; set; }
+
+        public MenuName Name { get; set; }
+    }
+}

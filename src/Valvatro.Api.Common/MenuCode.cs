@@ -1,0 +1,19 @@
+namespace Valvatro.Api.Common
+{
+    public enum MenuCode
+    {
+        BonusCategory,
+
+        BonusResult,
+
+        BouquetFilm,
+
+        CustomGroupMenu,
+
+        MireVideo,
+
+        SeasonDetails,
+
+        TransitionMenu,
+    }
+}

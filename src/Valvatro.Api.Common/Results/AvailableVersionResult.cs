@@ -1,0 +1,7 @@
+namespace Valvatro.Api.Common.Results
+{
+    public class AvailableVersionResult
+    {
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace Valvatro.Api.Common.Results
+{
+    public class DeviceLicenceResult
+    {
+        public ErrorCode ErrorCode { get; set; }
+
+        public DeviceLicence Licence { get; set; }
+    }
+}

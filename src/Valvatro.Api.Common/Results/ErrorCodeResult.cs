@@ -1,0 +1,7 @@
+namespace Valvatro.Api.Common.Results
+{
+    public class ErrorCodeResult
+    {
+        public ErrorCode ErrorCode { get; set; }
+    }
+}

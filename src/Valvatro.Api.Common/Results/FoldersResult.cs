@@ -1,0 +1,9 @@
+namespace Valvatro.Api.Common.Results
+{
+    public class FoldersResult
+    {
+        public ErrorCode ErrorCode { get; set; }
+
+        public FolderInfo[] Folders { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Valvatro.Api.Common.Results
+{
+    public class IsAliveResult
+    {
+        public ErrorCode ErrorCode { get; set; }
+    }
+}

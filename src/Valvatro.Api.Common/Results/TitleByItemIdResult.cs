@@ -1,0 +1,7 @@
+namespace Valvatro.Api.Common.Results
+{
+    public class TitleByItemIdResult
+    {
+        public string Title { get; set; }
+    }
+}

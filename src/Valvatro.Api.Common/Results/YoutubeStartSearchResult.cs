@@ -1,0 +1,9 @@
+namespace Valvatro.Api.Common.Results
+{
+    public class YoutubeStartSearchResult
+    {
+        public ErrorCode ErrorCode { get; set; }
+
+        public YoutubeVideoStatus[] Status { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Valvatro.Api.Common
+{
+    public enum SeenState
+    {
+        InProgress,
+
+        Seen,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Valvatro.Api.Common
+{
+    public class VersionInfo
+    {
+        public string Version { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Valvatro.Api.Common
+{
+    public enum YoutubeBonusType
+    {
+        OriginalTrailers,
+    }
+}

@@ -1,0 +1,17 @@
+namespace Valvatro.Api.Common
+{
+    public class YoutubeVideoStatus
+    {
+        public YoutubeBonusType Category { get; set; }
+
+        public string Language { get; set; }
+
+        public YoutubeVideoReadability Readability { get; set; }
+
+        public string ThumbnailUrl { get; set; }
+
+        public string VideoId { get; set; }
+
+        public string VideoTitle { get; set; }
+    }
+}

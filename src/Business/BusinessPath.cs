@@ -1,7 +1,15 @@
+using UnityEngine;
+
 namespace Assets.Scripts.Business
 {
     public static class BusinessPath
     {
-        public static string ValvatroPersistentDataPath { get; set; }
+        /// <summary>
+        /// The folder where the application keeps its files.
+        /// </summary>
+        public static string ValvatroPersistentDataPath
+        {
+            get { return Application.persistentDataPath; }
+        }
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.IO;
+using JsonFx.Json;
 using UnityEngine;
 using Assets.Scripts.Business.Authentication;
 using Assets.Scripts.Business.Pictures;
@@ -9,28 +11,85 @@ using Valvatro.Api.Common;
 
 namespace Assets.Scripts.Business
 {
+    /// <summary>
+    /// The application's state: the configuration and the user settings, kept in JSON files under
+    /// the persistent data path, and the session's state (behaviour, authentication, collection).
+    /// </summary>
     public class ValvatroBusiness
     {
+        public const string ConfigurationFileName = "Configuration.json";
+        public const string SettingsFileName = "Settings.json";
+
+        /// <summary>
+        /// Folder under the persistent data path that holds downloaded files; emptied at start.
+        /// </summary>
+        public const string DownloadCacheFolderName = "DownloadCache";
+
+        private static ValvatroBusiness _instance;
+
+        private ValvatroBusiness()
+        {
+            Configuration = Load<ValvatroConfiguration>(ConfigurationFileName) ?? new ValvatroConfiguration();
+            Settings = Load<UserSettings>(SettingsFileName) ?? new UserSettings();
+        }
+
+        /// <summary>
+        /// Created on first use, from the files.
+        /// </summary>
+        public static ValvatroBusiness Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new ValvatroBusiness();
+                }
+                return _instance;
+            }
+        }
+
+        /// <summary>
+        /// Identifier of this device, the same at every start.
+        /// </summary>
         public static string GetDeviceId()
         {
-            throw new NotImplementedException();
+            return SystemInfo.deviceUniqueIdentifier;
         }
 
+        /// <summary>
+        /// Drops the current state: the next use reloads the configuration and settings files.
+        /// </summary>
         public static void Reset()
         {
-            throw new NotImplementedException();
+            _instance = null;
         }
-
-        public static ValvatroBusiness Instance { get; private set; }
 
         public IEnumerator CheckConnection(Action<TimeoutTypes> onResult)
         {
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Deletes the files left in the download cache folder.
+        /// </summary>
         public IEnumerator ClearDownloadCacheCoroutine()
         {
-            throw new NotImplementedException();
+            string folder = Path.Combine(BusinessPath.ValvatroPersistentDataPath, DownloadCacheFolderName);
+            if (Directory.Exists(folder))
+            {
+                foreach (string file in Directory.GetFiles(folder))
+                {
+                    try
+                    {
+                        File.Delete(file);
+                    }
+                    catch (IOException e)
+                    {
+                        Debug.LogWarning("Cannot delete " + file + ": " + e.Message);
+                    }
+                    yield return null;
+                }
+            }
         }
 
         public IEnumerator GetSprite(string hash, PictureTypeEnum pictureType, int width, int height, Action<Sprite> onResult, bool flag)
@@ -40,12 +99,44 @@ namespace Assets.Scripts.Business
 
         public void SaveConfiguration()
         {
-            throw new NotImplementedException();
+            Save(ConfigurationFileName, Configuration);
+        }
+
+        /// <summary>
+        /// Writes the user settings to their file.
+        /// </summary>
+        public void SaveSettings()
+        {
+            Save(SettingsFileName, Settings);
         }
 
         public void SaveDeviceLicence(DeviceLicence licence)
         {
             throw new NotImplementedException();
+        }
+
+        private static T Load<T>(string fileName) where T : class
+        {
+            string file = Path.Combine(BusinessPath.ValvatroPersistentDataPath, fileName);
+            if (!File.Exists(file))
+            {
+                return null;
+            }
+            try
+            {
+                return JsonReader.Deserialize<T>(File.ReadAllText(file));
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Cannot read " + file + ": " + e.Message);
+                return null;
+            }
+        }
+
+        private static void Save(string fileName, object value)
+        {
+            Directory.CreateDirectory(BusinessPath.ValvatroPersistentDataPath);
+            File.WriteAllText(Path.Combine(BusinessPath.ValvatroPersistentDataPath, fileName), JsonWriter.Serialize(value));
         }
 
         public Guid AuthKey { get; set; }
@@ -54,7 +145,10 @@ namespace Assets.Scripts.Business
 
         public ValvatroConfiguration Configuration { get; set; }
 
-        public ValvatroBehaviourModeEnum CurrentBehaviour { get; set; }
+        /// <summary>
+        /// What the user may do; an integrator (no administrator rights, not read-only) until told otherwise.
+        /// </summary>
+        public ValvatroBehaviourModeEnum CurrentBehaviour { get; set; } = ValvatroBehaviourModeEnum.Integrator;
 
         public DeviceLicence DeviceLicenceFile { get; set; }
 

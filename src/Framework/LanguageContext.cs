@@ -2,10 +2,18 @@ using System.Globalization;
 
 namespace Assets.Scripts.Framework
 {
+    /// <summary>
+    /// The culture that the interface is shown in.
+    /// </summary>
     public class LanguageContext
     {
-        public static LanguageContext Instance { get; private set; }
+        private static readonly LanguageContext _instance = new LanguageContext();
 
-        public CultureInfo Culture { get; set; }
+        public static LanguageContext Instance
+        {
+            get { return _instance; }
+        }
+
+        public CultureInfo Culture { get; set; } = CultureInfo.CreateSpecificCulture(LanguageDictionary.DefaultCultureName);
     }
 }

@@ -1,7 +1,12 @@
+using UnityEngine;
+
 namespace Assets.Scripts.Helpers
 {
     public static class ApplicationHelper
     {
-        public static bool IsRunningInEditor { get; set; }
+        public static bool IsRunningInEditor
+        {
+            get { return Application.isEditor; }
+        }
     }
 }

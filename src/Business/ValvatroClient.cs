@@ -1,12 +1,51 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+using Assets.Scripts.Helpers;
+using JsonFx.Json;
 using Valvatro.Api.Common;
 using Valvatro.Api.Common.Results;
 
 namespace Assets.Scripts.Business
 {
+    /// <summary>
+    /// The media server's API: JSON over HTTP at http://{Configuration.Ip}:{Configuration.Port}/{route}.
+    /// </summary>
     public static class ValvatroClient
     {
+        private const int TimeoutMilliseconds = 30000;
+
+        /// <summary>
+        /// Calls the route on a thread while the caller's coroutine yields: a GET, or a POST of the
+        /// body as JSON. onResult gets the answer read as T, or null when the call failed.
+        /// </summary>
+        private static IEnumerator Request<T>(string route, object body, Action<T> onResult) where T : class
+        {
+            var configuration = ValvatroBusiness.Instance.Configuration;
+            string url = string.Format("http://{0}:{1}/{2}", configuration.Ip, configuration.Port, route);
+            var headers = new Dictionary<string, string>
+            {
+                { "ApiKey", AbstractValvatroClient.GetApiKey() },
+                { "AuthKey", ValvatroBusiness.Instance.AuthKey.ToString() },
+            };
+            byte[] data = body == null ? null : Encoding.UTF8.GetBytes(JsonWriter.Serialize(body));
+            T result = null;
+            var method = new ThreadedMethod(() =>
+            {
+                try
+                {
+                    result = JsonReader.Deserialize<T>(new WebRequestHelper().GetStringUtf8(url, headers, data, TimeoutMilliseconds));
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("Request " + url + " failed: " + e.Message);
+                }
+            });
+            yield return method.WaitThreadOver();
+            onResult?.Invoke(result);
+        }
+
         public static IEnumerator GetFolderRequest(string path, string user, string host, string workgroup, string cryptedPassword, Action<FoldersResult> onResult)
         {
             throw new NotImplementedException();
@@ -22,9 +61,13 @@ namespace Assets.Scripts.Business
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Keeps the user settings in their file and sends them to the media server.
+        /// </summary>
         public static IEnumerator SaveSettings(Action<ErrorCodeResult> onResult)
         {
-            throw new NotImplementedException();
+            ValvatroBusiness.Instance.SaveSettings();
+            yield return Request("SaveSettings", ValvatroBusiness.Instance.Settings, onResult);
         }
 
         public static IEnumerator SaveYoutubeSearch(Guid authKey, Guid mediaId, YoutubeVideoStatus[] statuses, Action<SaveYoutubeSearchResult> onResult)

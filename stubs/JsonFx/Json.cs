@@ -1,5 +1,6 @@
 // Stand-in for the JsonFx library (JsonFx.Json), which is not served on NuGet: handed on to System.Text.Json.
 using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace JsonFx.Json
 {
@@ -8,6 +9,7 @@ namespace JsonFx.Json
         private static readonly JsonSerializerOptions Options = new JsonSerializerOptions
         {
             IncludeFields = true,
+            Converters = { new JsonStringEnumConverter() },
         };
 
         public static string Serialize(object value)
@@ -22,6 +24,7 @@ namespace JsonFx.Json
         {
             IncludeFields = true,
             PropertyNameCaseInsensitive = true,
+            Converters = { new JsonStringEnumConverter() },
         };
 
         public static T Deserialize<T>(string value)

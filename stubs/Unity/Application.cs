@@ -99,8 +99,27 @@ namespace UnityEngine
         }
     }
 
+    public enum ScreenOrientation
+    {
+        Portrait = 1,
+        PortraitUpsideDown = 2,
+        LandscapeLeft = 3,
+        LandscapeRight = 4,
+        AutoRotation = 5,
+    }
+
     public sealed class Screen
     {
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+
+        public static bool autorotateToPortrait { get; set; } = true;
+
+        public static bool autorotateToPortraitUpsideDown { get; set; } = true;
+
+        public static bool autorotateToLandscapeLeft { get; set; } = true;
+
+        public static bool autorotateToLandscapeRight { get; set; } = true;
+
         private static int _width = 1920;
         private static int _height = 1080;
         private static float _dpi = 160f;
@@ -170,6 +189,11 @@ namespace UnityEngine
             _dpi = 160f;
             _refreshRate = 60;
             _mode = FullScreenMode.FullScreenWindow;
+            orientation = ScreenOrientation.LandscapeLeft;
+            autorotateToPortrait = true;
+            autorotateToPortraitUpsideDown = true;
+            autorotateToLandscapeLeft = true;
+            autorotateToLandscapeRight = true;
         }
     }
 

@@ -1,14 +1,26 @@
-using System;
+using UnityEngine;
 
 namespace Assets.Scripts.Helpers.DeviceHelpers
 {
     public class DeviceHelper
     {
-        public static DeviceHelper Instance { get; private set; }
+        private static readonly DeviceHelper _instance = new DeviceHelper();
 
+        public static DeviceHelper Instance
+        {
+            get { return _instance; }
+        }
+
+        /// <summary>
+        /// Lets the screen turn with the device between the two landscape orientations only.
+        /// </summary>
         public void SetScreenAutoRotate()
         {
-            throw new NotImplementedException();
+            Screen.autorotateToPortrait = false;
+            Screen.autorotateToPortraitUpsideDown = false;
+            Screen.autorotateToLandscapeLeft = true;
+            Screen.autorotateToLandscapeRight = true;
+            Screen.orientation = ScreenOrientation.AutoRotation;
         }
     }
 }

@@ -26,7 +26,7 @@ namespace UnityEngine
 
         internal object Waiting { get; set; }
 
-        internal float ResumeTime { get; set; }
+        internal double ResumeTime { get; set; }
 
         internal int StepFrame { get; set; }
 

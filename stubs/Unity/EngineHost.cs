@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         private static readonly List<GameObject> Roots = new List<GameObject>();
         private static readonly List<Component> PendingStart = new List<Component>();
-        private static readonly List<KeyValuePair<Object, float>> PendingDestroy = new List<KeyValuePair<Object, float>>();
+        private static readonly List<KeyValuePair<Object, double>> PendingDestroy = new List<KeyValuePair<Object, double>>();
         private static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         private static readonly Dictionary<(Type, string, int), MethodInfo> Messages = new Dictionary<(Type, string, int), MethodInfo>();
 
@@ -20,16 +20,16 @@ namespace UnityEngine
             get { return Application.QuitFlag; }
         }
 
-        /// <summary>Runs one frame: Time, Input, Start, Update, LateUpdate, coroutines, end of frame, destruction.</summary>
+        /// <summary>Runs one frame: Time, Input, Start, Update, coroutine steps, LateUpdate, WaitForEndOfFrame steps, destruction.</summary>
         public static void RunFrame(float deltaTime)
         {
             Time.Advance(deltaTime);
             Input.BeginFrame();
             RunStarts();
             RunMessage("Update");
+            StepCoroutines(false);
             RunStarts();
             RunMessage("LateUpdate");
-            StepCoroutines(false);
             StepCoroutines(true);
             ProcessDestroy();
             Input.EndFrame();
@@ -38,21 +38,21 @@ namespace UnityEngine
         /// <summary>Runs frames of deltaTime until the given number of seconds of game time has passed.</summary>
         public static void RunFrames(float seconds, float deltaTime = 0.1f)
         {
-            float end = Time.time + seconds - deltaTime * 0.001f;
+            double end = Time.Now + seconds - 1e-6;
             do
             {
                 RunFrame(deltaTime);
             }
-            while (Time.time < end);
+            while (Time.Now < end);
         }
 
         /// <summary>Runs frames until the condition holds (checked before each frame); false when maxSeconds passed first.</summary>
         public static bool RunUntil(Func<bool> condition, float maxSeconds, float deltaTime = 0.1f)
         {
-            float end = Time.time + maxSeconds;
+            double end = Time.Now + maxSeconds - 1e-6;
             while (!condition())
             {
-                if (Time.time >= end)
+                if (Time.Now >= end)
                 {
                     return false;
                 }
@@ -134,7 +134,7 @@ namespace UnityEngine
 
         internal static void Track(GameObject go)
         {
-            if (!go.IsDestroyed && !Roots.Contains(go) && ReferenceEquals(go.transform.parent, null))
+            if (!go.IsDestroyed && !Roots.Exists(x => ReferenceEquals(x, go)) && ReferenceEquals(go.transform.parent, null))
             {
                 Roots.Add(go);
             }
@@ -142,7 +142,7 @@ namespace UnityEngine
 
         internal static void Untrack(GameObject go)
         {
-            Roots.Remove(go);
+            Roots.RemoveAll(x => ReferenceEquals(x, go));
         }
 
         // ---- messages and lifecycle ----
@@ -344,10 +344,10 @@ namespace UnityEngine
 
         // ---- destruction ----
 
-        internal static void MarkForDestroy(Object obj, float time)
+        internal static void MarkForDestroy(Object obj, float delay)
         {
             obj.IsMarkedForDestroy = true;
-            PendingDestroy.Add(new KeyValuePair<Object, float>(obj, time));
+            PendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.Now + delay));
         }
 
         private static void ProcessDestroy()
@@ -356,16 +356,16 @@ namespace UnityEngine
             {
                 return;
             }
-            List<KeyValuePair<Object, float>> due = new List<KeyValuePair<Object, float>>();
+            List<KeyValuePair<Object, double>> due = new List<KeyValuePair<Object, double>>();
             for (int i = PendingDestroy.Count - 1; i >= 0; i--)
             {
-                if (PendingDestroy[i].Value <= Time.time + 1e-5f)
+                if (PendingDestroy[i].Value <= Time.Now + 1e-6)
                 {
                     due.Insert(0, PendingDestroy[i]);
                     PendingDestroy.RemoveAt(i);
                 }
             }
-            foreach (KeyValuePair<Object, float> item in due)
+            foreach (KeyValuePair<Object, double> item in due)
             {
                 DestroyNow(item.Key);
             }
@@ -408,11 +408,11 @@ namespace UnityEngine
                 Transform parent = go.transform.parent;
                 if (ReferenceEquals(parent, null))
                 {
-                    Roots.Remove(go);
+                    Roots.RemoveAll(x => ReferenceEquals(x, go));
                 }
                 else
                 {
-                    parent.ChildList.Remove(go.transform);
+                    parent.ChildList.RemoveAll(x => ReferenceEquals(x, go.transform));
                 }
                 return;
             }
@@ -437,7 +437,7 @@ namespace UnityEngine
                     Send(component, "OnDestroy");
                 }
                 component.IsDestroyed = true;
-                component.gameObject.ComponentList.Remove(component);
+                component.gameObject.ComponentList.RemoveAll(x => ReferenceEquals(x, component));
                 return;
             }
             obj.IsDestroyed = true;
@@ -565,7 +565,7 @@ namespace UnityEngine
                 }
                 if (current is WaitForSeconds wait)
                 {
-                    c.ResumeTime = Time.time + wait.Seconds;
+                    c.ResumeTime = Time.Now + wait.Seconds;
                 }
                 c.Waiting = current;
                 return;
@@ -593,7 +593,7 @@ namespace UnityEngine
             }
             if (waiting is WaitForSeconds)
             {
-                return Time.time + 1e-5f >= c.ResumeTime;
+                return Time.Now + 1e-6 >= c.ResumeTime;
             }
             if (waiting is AsyncOperation operation)
             {

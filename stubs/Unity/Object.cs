@@ -38,7 +38,7 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             Object o = other as Object;
-            if (other != null && o == null)
+            if (other != null && ReferenceEquals(o, null))
             {
                 return false;
             }
@@ -92,7 +92,7 @@ namespace UnityEngine
             {
                 return;
             }
-            EngineHost.MarkForDestroy(obj, Time.time + Math.Max(0f, t));
+            EngineHost.MarkForDestroy(obj, Math.Max(0f, t));
         }
 
         public static void DestroyImmediate(Object obj)
@@ -122,7 +122,7 @@ namespace UnityEngine
                 }
                 foreach (Component c in go.ComponentList)
                 {
-                    if (c is T found && (!(c is Behaviour b) || b.enabled))
+                    if (c is T found && !c.IsDestroyed)
                     {
                         return found;
                     }
@@ -142,7 +142,7 @@ namespace UnityEngine
                 }
                 foreach (Component c in go.ComponentList)
                 {
-                    if (c is T found && (!(c is Behaviour b) || b.enabled))
+                    if (c is T found && !c.IsDestroyed)
                     {
                         result.Add(found);
                     }

@@ -51,7 +51,7 @@ namespace UnityEngine
             switch (c)
             {
                 case Text text:
-                    return "\"" + text.text + "\"";
+                    return Quote(text.text);
                 case Button _:
                     return "[button]";
                 case Toggle toggle:
@@ -59,7 +59,7 @@ namespace UnityEngine
                 case Slider slider:
                     return "<" + Number(slider.value) + " " + Number(slider.minValue) + ".." + Number(slider.maxValue) + ">";
                 case InputField input:
-                    return "input \"" + input.text + "\"";
+                    return "input " + Quote(input.text);
                 case Image image:
                     return image.sprite != null ? "image:" + image.sprite.name : null;
                 case CanvasGroup group:
@@ -67,6 +67,11 @@ namespace UnityEngine
                 default:
                     return null;
             }
+        }
+
+        private static string Quote(string value)
+        {
+            return "\"" + (value ?? string.Empty).Replace("\r", string.Empty).Replace("\n", "\\n") + "\"";
         }
 
         private static string Number(float value)

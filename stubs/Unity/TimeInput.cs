@@ -6,7 +6,13 @@ namespace UnityEngine
 {
     public class Time
     {
-        public static float time { get; private set; }
+        // Game time kept in double so that many small steps add up exactly enough.
+        internal static double Now;
+
+        public static float time
+        {
+            get { return (float)Now; }
+        }
 
         public static float deltaTime { get; private set; }
 
@@ -23,14 +29,14 @@ namespace UnityEngine
             frameCount++;
             deltaTime = delta;
             unscaledDeltaTime = delta;
-            time += delta;
+            Now += delta;
             unscaledTime += delta;
             realtimeSinceStartup += delta;
         }
 
         internal static void Reset()
         {
-            time = 0f;
+            Now = 0d;
             deltaTime = 0f;
             unscaledTime = 0f;
             unscaledDeltaTime = 0f;

@@ -75,7 +75,7 @@ namespace UnityEngine
             }
             else
             {
-                _parent.ChildList.Remove(this);
+                _parent.ChildList.RemoveAll(x => ReferenceEquals(x, this));
             }
             _parent = parent;
             if (ReferenceEquals(parent, null))
@@ -109,7 +109,7 @@ namespace UnityEngine
 
         public int GetSiblingIndex()
         {
-            return ReferenceEquals(_parent, null) ? 0 : _parent.ChildList.IndexOf(this);
+            return ReferenceEquals(_parent, null) ? 0 : _parent.ChildList.FindIndex(x => ReferenceEquals(x, this));
         }
 
         public void SetSiblingIndex(int index)
@@ -118,7 +118,7 @@ namespace UnityEngine
             {
                 return;
             }
-            _parent.ChildList.Remove(this);
+            _parent.ChildList.RemoveAll(x => ReferenceEquals(x, this));
             int clamped = index < 0 ? 0 : (index > _parent.ChildList.Count ? _parent.ChildList.Count : index);
             _parent.ChildList.Insert(clamped, this);
         }

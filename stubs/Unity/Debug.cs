@@ -15,12 +15,12 @@ namespace UnityEngine
 
     public class Debug
     {
-        private static readonly List<string> Log_ = new List<string>();
+        private static readonly List<string> Entries = new List<string>();
 
         /// <summary>For the host: every message logged, as "Type: text", oldest first.</summary>
         public static IReadOnlyList<string> Messages
         {
-            get { return Log_.ToArray(); }
+            get { return Entries.ToArray(); }
         }
 
         /// <summary>For the host: raised for each message (type, text).</summary>
@@ -92,9 +92,9 @@ namespace UnityEngine
         private static void Write(LogType type, object message)
         {
             string text = message == null ? "Null" : message.ToString();
-            lock (Log_)
+            lock (Entries)
             {
-                Log_.Add(type + ": " + text);
+                Entries.Add(type + ": " + text);
             }
             if (WriteToConsole)
             {
@@ -105,9 +105,9 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            lock (Log_)
+            lock (Entries)
             {
-                Log_.Clear();
+                Entries.Clear();
             }
         }
     }

@@ -1,5 +1,10 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+using Assets.Scripts.Helpers;
+using JsonFx.Json;
+using UnityEngine;
 using Valvatro.Api.Common.Results;
 
 namespace Assets.Scripts.Business
@@ -16,9 +21,31 @@ namespace Assets.Scripts.Business
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Sends a contact-support request for this device to the cloud; null when the call fails.
+        /// </summary>
         public static IEnumerator ContactSupport(Action<ContactSupportResult> onResult)
         {
-            throw new NotImplementedException();
+            ContactSupportResult result = null;
+            string url = ValvatroBusiness.Instance.Configuration.CloudUrl + "ContactSupport";
+            try
+            {
+                var request = new Dictionary<string, string>
+                {
+                    { "DeviceId", ValvatroBusiness.GetDeviceId() },
+                    { "ModelName", new ValvatroPluginFirmwareBridge().GetModelName() },
+                    { "Version", Application.version }
+                };
+                byte[] body = Encoding.UTF8.GetBytes(JsonWriter.Serialize(request));
+                result = JsonReader.Deserialize<ContactSupportResult>(new WebRequestHelper().GetStringUtf8(url, body: body, timeOut: 30000));
+            }
+            catch (Exception ex)
+            {
+                Debug.LogError($"Failed to contact the support at {url}. Exception : {ex.Message}");
+            }
+
+            onResult(result);
+            yield break;
         }
 
         public static IEnumerator GetDeviceLicence(Guid authKey, string deviceId, string token, Action<DeviceLicenceResult> onResult)

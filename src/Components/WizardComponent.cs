@@ -1,14 +1,49 @@
-using System;
 using System.Collections;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Assets.Scripts.Components
 {
+    /// <summary>
+    /// Shows tutorial steps one after the other, each with its picture and text, and a Next button.
+    /// </summary>
     public class WizardComponent : MonoBehaviour
     {
+        private bool _next;
+
+        /// <summary>
+        /// Shows each step until Next is pressed, then closes; ends early when the wizard is destroyed.
+        /// </summary>
         public IEnumerator Show(WizardEnum[] steps)
         {
-            throw new NotImplementedException();
+            var picture = new GameObject("Picture").AddComponent<Image>();
+            picture.transform.SetParent(transform, false);
+            var text = new GameObject("Text").AddComponent<Text>();
+            text.transform.SetParent(transform, false);
+
+            var button = new GameObject("Button.Next").AddComponent<Button>();
+            button.transform.SetParent(transform, false);
+            var label = new GameObject("Text").AddComponent<Text>();
+            label.transform.SetParent(button.transform, false);
+            label.text = LocalizationComponent.TranslateText("Button.Next");
+            button.onClick.AddListener(() => _next = true);
+
+            foreach (WizardEnum step in steps)
+            {
+                _next = false;
+                picture.sprite = Resources.Load<Sprite>("Wizards/" + step);
+                text.text = LocalizationComponent.TranslateText("Wizard." + step);
+                while (!_next)
+                {
+                    if (this == null)
+                    {
+                        yield break;
+                    }
+                    yield return null;
+                }
+            }
+
+            Destroy(gameObject);
         }
     }
 }

@@ -256,7 +256,7 @@ namespace Assets.Scripts.Controllers
             yield return null;
 
             string response = null;
-            const string url = "https://globalalert.example/GlobalAlert";
+            string url = ValvatroBusiness.Instance.Configuration.GlobalAlertUrl;
             try
             {
                 byte[] data = new WebRequestHelper().GetData(

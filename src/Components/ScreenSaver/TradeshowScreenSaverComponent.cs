@@ -1,13 +1,15 @@
-using System;
 using UnityEngine;
 
 namespace Assets.Scripts.Components.ScreenSaver
 {
     public class TradeshowScreenSaverComponent : MonoBehaviour
     {
+        /// <summary>
+        /// Removes the screensaver.
+        /// </summary>
         public void Kill()
         {
-            throw new NotImplementedException();
+            Destroy(gameObject);
         }
     }
 }

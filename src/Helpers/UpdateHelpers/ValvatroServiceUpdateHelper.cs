@@ -1,25 +1,15 @@
-using System;
-using System.Collections;
-using Valvatro.Api.Common;
-using Valvatro.Api.Common.Results;
+using Assets.Scripts.Business;
 
 namespace Assets.Scripts.Helpers.UpdateHelpers
 {
+    /// <summary>
+    /// Versions and package of the Valvatro service on the update channel.
+    /// </summary>
     public class ValvatroServiceUpdateHelper : UpdateHelper
     {
-        public int CompareVersion(string version1, string version2)
+        public override string PackageName
         {
-            throw new NotImplementedException();
-        }
-
-        public IEnumerator GetAllVersions(Action<AvailableVersionResult> onResult)
-        {
-            throw new NotImplementedException();
-        }
-
-        public VersionInfo GetLastVersion(VersionChannel channel, AvailableVersionResult availableVersions)
-        {
-            throw new NotImplementedException();
+            get { return AppPackages.Service; }
         }
     }
 }

@@ -302,7 +302,8 @@ namespace Valvatro.Tests
             GameObject updater = Find("ContextualViews/PopupWindows/UpdaterView");
             Assert.NotNull(updater);
             string file = Path.Combine(_persistentPath, "Updates", AppPackages.Service + "-2.1.0.apk");
-            Assert.True(EngineHost.RunUntil(() => Texts(updater).Contains("2.1.0 - 100%"), 10f));
+            // The download runs on its own thread: frames are given real time.
+            Assert.True(EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(5); return Texts(updater).Contains("2.1.0 - 100%"); }, 100f));
 
             Assert.Equal(package, File.ReadAllBytes(file));
             Assert.Equal(ticksAtYes, ticks);

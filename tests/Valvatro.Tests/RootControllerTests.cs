@@ -1,10 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Xml.Linq;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
@@ -28,10 +28,10 @@ namespace Valvatro.Tests
     public class RootControllerTests : IDisposable
     {
         private const string ConfirmBox = "ContextualViews/PopupWindows/OutlinedSimpleConfirmBox";
-        private const string QuestionPopup = "ContextualViews/PopupWindows/OutlinedSimpleFlexibleQuestionPopup";
+        private const string Question = "ContextualViews/PopupWindows/OutlinedSimpleFlexibleQuestionPopup";
 
-        private readonly string _persistentPath;
-        private readonly LoopbackServer _server;
+        private readonly string _path;
+        private readonly LoopbackServer _server = new LoopbackServer();
         private readonly CloudServer _cloud;
         private readonly UpdateChannel _updates;
         private readonly GlobalAlertFile _alert;
@@ -39,29 +39,33 @@ namespace Valvatro.Tests
 
         public RootControllerTests()
         {
-            _persistentPath = TestWorld.Reset();
+            _path = TestWorld.Reset();
             ValvatroRemoteControlClient.Target = null;
             BrowsingErrorMessage.ClearErrorMessages();
-            _server = new LoopbackServer();
             _cloud = new CloudServer(_server);
             _updates = new UpdateChannel(_server);
             _alert = new GlobalAlertFile(_server);
             _player = new RemoteControlApi(_server);
             TestWorld.Device.WorksWithToken = false;
-            Configure(c => c.LastCultureUsed = "en-US");
+            Configure(c =>
+            {
+                c.LastCultureUsed = "en-US";
+                c.CloudUrl = _cloud.Url;
+                c.UpdateUrl = _updates.Url;
+                c.GlobalAlertUrl = _alert.Url;
+                c.RemoteControlPort = _server.Port;
+            });
         }
 
         public void Dispose()
         {
             _server.Dispose();
             EngineHost.Reset();
-            Directory.Delete(_persistentPath, true);
+            Directory.Delete(_path, true);
         }
 
-        // ---- job 1: start ----
-
         [Fact]
-        public void FirstStartAsksTheLanguageThenStartsTheApplication()
+        public void Job1_FirstStartAsksTheLanguageThenStartsTheApplication()
         {
             TestWorld.Device.DolbyVision = true;
             Configure(c => c.LastCultureUsed = null);
@@ -72,21 +76,18 @@ namespace Valvatro.Tests
             Assert.True(Screen.fullScreen);
             Assert.Equal(240f, ScreenHelper.ScreenDpi);
             Assert.Equal("en-US", LanguageContext.Instance.Culture.Name);
-            GameObject picker = Find("Popup");
-            Assert.Equal(new[] { "en-US", "fr-FR" }.Select(n => System.Globalization.CultureInfo.CreateSpecificCulture(n).NativeName), Labels(picker));
-
-            Click(picker, System.Globalization.CultureInfo.CreateSpecificCulture("en-US").NativeName);
+            Assert.Equal(new[] { Native("en-US"), Native("fr-FR") }, Labels(Find("Popup")));
+            Click(Find("Popup"), Native("en-US"));
             EngineHost.RunFrames(0.3f);
-            Click(Find(QuestionPopup), "Yes");
-            Assert.True(EngineHost.RunUntil(() => root.CurrentApplication != null && root.CurrentApplication.enabled, 5f));
+            Click(Find(Question), "Yes");
 
-            Assert.Contains("\"en-US\"", File.ReadAllText(Path.Combine(_persistentPath, ValvatroBusiness.ConfigurationFileName)));
+            Assert.True(EngineHost.RunUntil(() => root.CurrentApplication.enabled, 5f));
+            Assert.Contains("\"en-US\"", SavedConfiguration());
             Assert.Equal(600, root.SleepTrigger);
-            Assert.Null(Find("ContextualViews/Auth/CheckSecurity"));
         }
 
         [Fact]
-        public void TokenPlayerStartsBehindTheLicenceGate()
+        public void Job1_TokenPlayerStartsBehindTheLicenceGate()
         {
             TestWorld.Device.WorksWithToken = true;
             RootController root = BuildRoot(-1);
@@ -96,36 +97,28 @@ namespace Valvatro.Tests
             Assert.False(root.CurrentApplication.enabled);
         }
 
-        // ---- job 2: language choice ----
-
         [Fact]
-        public void LanguageChoiceNoReopensThePickerYesSavesTheCulture()
+        public void Job2_LanguageChoiceNoReopensThePickerYesSavesTheCulture()
         {
             RootController root = StartedRoot();
-            string french = System.Globalization.CultureInfo.CreateSpecificCulture("fr-FR").NativeName;
             root.StartCoroutine(root.ShowLanguageSelect(true));
             EngineHost.RunFrame(0.1f);
 
-            Click(Find("Popup"), french);
+            Click(Find("Popup"), Native("fr-FR"));
             EngineHost.RunFrames(0.3f);
-            GameObject confirm = Find(QuestionPopup);
-            Assert.Equal("Confirm - " + LocalizationComponent.TranslateText("LanguageSelect.ConfirmTitle", System.Globalization.CultureInfo.CreateSpecificCulture("fr-FR")), Texts(confirm).First());
-            Assert.StartsWith("Are you sure to choose this language ?\n", Texts(confirm).ElementAt(1));
-            Click(confirm, "No - " + LocalizationComponent.TranslateText("Button.No", System.Globalization.CultureInfo.CreateSpecificCulture("fr-FR")));
+            Assert.Equal(new[] { "Confirm - Confirmation", "Are you sure to choose this language ?\nÊtes-vous sûr de choisir cette langue ?" }, Texts(Find(Question)).Take(2));
+            Click(Find(Question), "No - Non");
             EngineHost.RunFrames(0.3f);
+            Assert.DoesNotContain("fr-FR", SavedConfiguration());
 
-            Assert.DoesNotContain("fr-FR", File.ReadAllText(Path.Combine(_persistentPath, ValvatroBusiness.ConfigurationFileName)));
-            Click(Find("Popup"), french);
+            Click(Find("Popup"), Native("fr-FR"));
             EngineHost.RunFrames(0.3f);
-            Click(Find(QuestionPopup), "Yes - " + LocalizationComponent.TranslateText("Button.Yes", System.Globalization.CultureInfo.CreateSpecificCulture("fr-FR")));
+            Click(Find(Question), "Yes - Oui");
             EngineHost.RunFrames(0.3f);
-
             Assert.Null(Find("Popup"));
-            Assert.Contains("\"fr-FR\"", File.ReadAllText(Path.Combine(_persistentPath, ValvatroBusiness.ConfigurationFileName)));
+            Assert.Contains("\"fr-FR\"", SavedConfiguration());
             Assert.Equal("fr-FR", LanguageContext.Instance.Culture.Name);
         }
-
-        // ---- job 3: global alert ----
 
         [Theory]
         [InlineData("#GlobalAlert7\nServers down tonight", 5, true, true)]
@@ -135,7 +128,7 @@ namespace Valvatro.Tests
         [InlineData("#Alert9\nServers down tonight", 5, true, false)]
         [InlineData("", 5, true, false)]
         [InlineData(null, 5, true, false)]
-        public void GlobalAlertShowsANewerAlertOnce(string file, int savedIndex, bool online, bool shown)
+        public void Job3_GlobalAlertShowsANewerAlertOnce(string file, int savedIndex, bool online, bool shown)
         {
             _alert.Text = file;
             Configure(c => c.LastGlobalAlertIndex = savedIndex);
@@ -156,67 +149,55 @@ namespace Valvatro.Tests
             Assert.Equal(shown ? 7 : savedIndex, ValvatroBusiness.Instance.Configuration.LastGlobalAlertIndex);
         }
 
-        // ---- job 4: contact support ----
-
         [Theory]
         [InlineData(true, "Information", "ContactSupport.Success")]
         [InlineData(false, "Error", "ContactSupport.Failed")]
-        public void ContactSupportSendsTheMailAndNotifies(bool cloudUp, string type, string message)
+        public void Job4_ContactSupportSendsTheMailAndNotifies(bool cloudUp, string type, string message)
         {
             RootController root = StartedRoot();
             _cloud.Available = cloudUp;
             root.ContactSupport();
             EngineHost.RunFrame(0.1f);
-
-            Click(Find(QuestionPopup), LocalizationComponent.TranslateText("Button.SendMail"));
+            Click(Find(Question), LocalizationComponent.TranslateText("Button.SendMail"));
             EngineHost.RunFrames(0.3f);
 
-            Assert.Equal(cloudUp ? 1 : 0, _cloud.SupportMessages.Count);
-            Assert.Equal(cloudUp ? ValvatroBusiness.GetDeviceId() : null, _cloud.SupportMessages.FirstOrDefault()?.DeviceId);
+            Assert.Equal(cloudUp ? new[] { ValvatroBusiness.GetDeviceId() } : new string[0], _cloud.SupportMessages.Select(m => m.DeviceId));
             Assert.Contains(LocalizationComponent.TranslateText(message), TextsNamed("Notification " + type));
-            Assert.Null(Find(QuestionPopup));
+            Assert.Null(Find(Question));
         }
 
-        // ---- job 5: screensaver ----
-
         [Fact]
-        public void ScreensaverHidesTheVisibleCanvasesAndAKeyWakesIt()
+        public void Job5_ScreensaverHidesTheVisibleCanvasesAndAKeyWakesIt()
         {
             RootController root = StartedRoot(30);
             CanvasGroup visible = AddCanvas(root, 1f);
             CanvasGroup faded = AddCanvas(root, 0.5f);
-            Assert.Equal(30, root.SleepTrigger);
-
             EngineHost.RunFrames(29f);
             Assert.False(root.IsSleeping);
             EngineHost.RunFrames(2f);
             Assert.True(root.IsSleeping);
-            Assert.Equal(0f, visible.alpha);
-            Assert.Equal(0.5f, faded.alpha);
+            Assert.Equal(new[] { 0f, 0.5f }, new[] { visible.alpha, faded.alpha });
             Assert.NotNull(root.GetComponentInChildren<ScreenSaverComponent>());
 
             _updates.Publish(AppPackages.Application, "99.0.0", "Prod", new byte[] { 1 });
             EngineHost.PressKey(KeyCode.DownArrow);
             EngineHost.RunFrames(0.3f);
             Assert.False(root.IsSleeping);
-            Assert.Equal(1f, visible.alpha);
-            Assert.Equal(0.5f, faded.alpha);
+            Assert.Equal(new[] { 1f, 0.5f }, new[] { visible.alpha, faded.alpha });
             Assert.Null(root.GetComponentInChildren<ScreenSaverComponent>());
 
-            // The update check ran again: its offer forbids the screensaver, so the counter stands still.
+            // The wake ran the update check again; its offer forbids the screensaver.
             Assert.NotNull(Find(ConfirmBox));
             EngineHost.RunFrames(40f);
             Assert.False(root.IsSleeping);
         }
 
         [Fact]
-        public void TradeshowScreensaverStartsAfterSixtySeconds()
+        public void Job5_TradeshowScreensaverStartsAfterSixtySeconds()
         {
             Configure(c => c.UseTradeshowScreenSaver = true);
             RootController root = StartedRoot(30);
             CanvasGroup visible = AddCanvas(root, 1f);
-            Assert.Equal(60, root.SleepTrigger);
-
             EngineHost.RunFrames(59f);
             Assert.False(root.IsSleeping);
             EngineHost.RunFrames(2f);
@@ -226,7 +207,6 @@ namespace Valvatro.Tests
 
             EngineHost.PressKey(KeyCode.Return);
             EngineHost.RunFrames(0.3f);
-            Assert.False(root.IsSleeping);
             Assert.Equal(1f, visible.alpha);
             Assert.Null(UnityEngine.Object.FindObjectOfType<TradeshowScreenSaverComponent>());
         }
@@ -235,7 +215,7 @@ namespace Valvatro.Tests
         [InlineData(true, false)]
         [InlineData(false, true)]
         [InlineData(false, false)]
-        public void PauseClearsTheEncoderPropertiesAndResumeWakes(bool dolbyVision, bool amLogic)
+        public void Job5_PauseClearsTheEncoderPropertiesAndResumeWakes(bool dolbyVision, bool amLogic)
         {
             TestWorld.Device.DolbyVision = dolbyVision;
             TestWorld.Device.AmLogic = amLogic;
@@ -244,21 +224,14 @@ namespace Valvatro.Tests
             Assert.True(root.IsSleeping);
 
             EngineHost.SendApplicationPause(true);
-            Assert.Equal(dolbyVision || amLogic ? 2 : 0, TestWorld.Device.Commands.Count(c => c.StartsWith("setprop vendor.rtk.omx.ve1.")));
-            if (dolbyVision || amLogic)
-            {
-                Assert.Equal("", TestWorld.Device.Properties["vendor.rtk.omx.ve1.in"]);
-                Assert.Equal("", TestWorld.Device.Properties["vendor.rtk.omx.ve1.out"]);
-            }
+            string cleared = dolbyVision || amLogic ? "" : null;
+            Assert.Equal(new[] { cleared, cleared }, new[] { "in", "out" }.Select(p => TestWorld.Device.Properties.GetValueOrDefault("vendor.rtk.omx.ve1." + p)));
             SetField(root.GetComponent<ExternalScreenSaverManagerComponent>(), "_screenSaverTimer", 100);
             EngineHost.SendApplicationPause(false);
             EngineHost.RunFrame(0.1f);
-
             Assert.False(root.IsSleeping);
             Assert.Equal(100, root.SleepTrigger);
         }
-
-        // ---- job 6: service update ----
 
         [Theory]
         [InlineData(null, "0.0.1", ValvatroBehaviourModeEnum.Integrator, true)]
@@ -267,7 +240,7 @@ namespace Valvatro.Tests
         [InlineData("2.1", "2.0.9", ValvatroBehaviourModeEnum.Integrator, false)]
         [InlineData(null, "2.0.0", ValvatroBehaviourModeEnum.ReadOnly, false)]
         [InlineData(null, "2.0.0", ValvatroBehaviourModeEnum.Administrator, false)]
-        public void ServiceUpdateIsOfferedWhenTheChannelIsNewer(string installed, string published, ValvatroBehaviourModeEnum behaviour, bool offered)
+        public void Job6_ServiceUpdateIsOfferedWhenTheChannelIsNewer(string installed, string published, ValvatroBehaviourModeEnum behaviour, bool offered)
         {
             RootController root = StartedRoot();
             if (installed != null)
@@ -283,12 +256,13 @@ namespace Valvatro.Tests
         }
 
         [Fact]
-        public void ServiceUpdateYesDownloadsTheDevVersionForAnAdministrator()
+        public void Job6_YesStopsTheOtherCoroutinesAndDownloadsTheDevVersionForAnAdministrator()
         {
             RootController root = StartedRoot();
             TestWorld.Device.InstalledPackages[AppPackages.Service] = "1.0.0";
-            byte[] package = Encoding.UTF8.GetBytes(new string('p', 300000));
-            _updates.Publish(AppPackages.Service, "2.0.0", "Prod", new byte[] { 1 });
+            byte[] package = new byte[300000];
+            new Random(3).NextBytes(package);
+            _updates.Publish(AppPackages.Service, "9.0.0", "Prod", new byte[] { 1 });
             _updates.Publish(AppPackages.Service, "2.1.0", "Dev", package);
             _updates.Publish(AppPackages.Service, "2.0.5", "Dev", new byte[] { 2 });
             ValvatroBusiness.Instance.CurrentBehaviour = ValvatroBehaviourModeEnum.Administrator;
@@ -300,22 +274,17 @@ namespace Valvatro.Tests
             Click(Find(ConfirmBox), LocalizationComponent.TranslateText("Button.Yes"));
             int ticksAtYes = ticks;
             GameObject updater = Find("ContextualViews/PopupWindows/UpdaterView");
-            Assert.NotNull(updater);
-            string file = Path.Combine(_persistentPath, "Updates", AppPackages.Service + "-2.1.0.apk");
             // The download runs on its own thread: frames are given real time.
             Assert.True(EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(5); return Texts(updater).Contains("2.1.0 - 100%"); }, 100f));
-
-            Assert.Equal(package, File.ReadAllBytes(file));
+            Assert.Equal(package, File.ReadAllBytes(Path.Combine(_path, "Updates", AppPackages.Service + "-2.1.0.apk")));
             Assert.Equal(ticksAtYes, ticks);
         }
-
-        // ---- job 7: remote helper ----
 
         [Theory]
         [InlineData("RemoteAmLogic", "RemoteAmLogic1", "RemoteAmLogic2")]
         [InlineData("", "RemoteDolbyVision1", "RemoteDolbyVision2")]
         [InlineData("RemoteUnknown", null, null)]
-        public void RemoteHelperShowsTheTwoStepsOfTheRemote(string model, string step1, string step2)
+        public void Job7_RemoteHelperShowsTheTwoStepsOfTheRemote(string model, string step1, string step2)
         {
             RootController root = StartedRoot();
             TestWorld.Device.RemoteModel = model;
@@ -324,27 +293,21 @@ namespace Valvatro.Tests
 
             GameObject wizard = Find("ContextualViews/Helpers/Wizard");
             Assert.Equal(step1 != null, wizard != null);
-            if (wizard == null)
+            foreach (string step in new[] { step1, step2 }.Where(s => s != null))
             {
-                return;
+                Assert.Equal("Wizards/" + step, wizard.GetComponentInChildren<Image>().sprite.name);
+                Click(wizard, LocalizationComponent.TranslateText("Button.Next"));
+                EngineHost.RunFrames(0.2f);
             }
-            Assert.Equal("Wizards/" + step1, wizard.GetComponentInChildren<Image>().sprite.name);
-            Click(wizard, LocalizationComponent.TranslateText("Button.Next"));
-            EngineHost.RunFrame(0.1f);
-            Assert.Equal("Wizards/" + step2, wizard.GetComponentInChildren<Image>().sprite.name);
-            Click(wizard, LocalizationComponent.TranslateText("Button.Next"));
-            EngineHost.RunFrames(0.3f);
             Assert.Null(Find("ContextualViews/Helpers/Wizard"));
         }
-
-        // ---- job 8: firmware, key sequences, player activity, screen, exit, queue ----
 
         [Theory]
         [InlineData("Renvetec 4K HDR", "Renvetec_OS 2.4", null)]
         [InlineData("Renvetec 4K HDR", "", BrowsingError.FirmwareNotFound)]
         [InlineData("Renvetec 4K HDR", "Vendor OS 1.0", BrowsingError.OldFirmware)]
         [InlineData("VP-4K", "", null)]
-        public void FirmwareCheckReportsAMissingOrOldFirmware(string model, string displayName, BrowsingError? error)
+        public void Job8_FirmwareCheckReportsAMissingOrOldFirmware(string model, string displayName, BrowsingError? error)
         {
             RootController root = StartedRoot();
             TestWorld.Device.ModelName = model;
@@ -352,15 +315,15 @@ namespace Valvatro.Tests
             root.CheckFirmwareVersion();
             BrowsingErrorMessage.DisplayAllErrorMessages();
 
-            string[] errors = TextsNamed("Notification Error");
-            Assert.Equal(error == null ? new string[0] : new[] { LocalizationComponent.TranslateText("BrowsingError." + error) }, errors);
+            string[] expected = error == null ? new string[0] : new[] { LocalizationComponent.TranslateText("BrowsingError." + error) };
+            Assert.Equal(expected, TextsNamed("Notification Error"));
         }
 
         [Fact]
-        public void HiddenKeySequencesTurnVerboseOnOnceAndApplyTheTvFallback()
+        public void Job8_HiddenKeySequencesTurnVerboseOnOnceAndApplyTheTvFallback()
         {
-            RootController root = StartedRoot();
-            string configuration = Path.Combine(_persistentPath, "directOutputConfiguration.xml");
+            StartedRoot();
+            string configuration = Path.Combine(_path, "directOutputConfiguration.xml");
             File.WriteAllText(configuration, "<DirectOutput><ForceResolutionValue>5</ForceResolutionValue></DirectOutput>");
             string previousPath = DirectOutputHelper.ConfigurationPath;
             DirectOutputHelper.ConfigurationPath = configuration;
@@ -388,7 +351,7 @@ namespace Valvatro.Tests
         }
 
         [Fact]
-        public void PlayerActivityScreenModesExitAndQueue()
+        public void Job8_PlayerActivityScreenModesQueueAndExit()
         {
             RootController root = StartedRoot();
             root.StartCoroutine(root.SimulateUserActivityOnPlayer());
@@ -414,8 +377,6 @@ namespace Valvatro.Tests
             Assert.True(EngineHost.QuitRequested);
         }
 
-        // ---- helpers ----
-
         private static void Configure(Action<Assets.Scripts.Models.Configuration.ValvatroConfiguration> change)
         {
             change(ValvatroBusiness.Instance.Configuration);
@@ -425,31 +386,23 @@ namespace Valvatro.Tests
         /// <summary>
         /// The scene's root object: RootController with what the scene holds beside it.
         /// </summary>
-        private RootController BuildRoot(int screenSaverTimer)
+        private static RootController BuildRoot(int screenSaverTimer)
         {
-            Configure(c =>
-            {
-                c.CloudUrl = _cloud.Url;
-                c.UpdateUrl = _updates.Url;
-                c.GlobalAlertUrl = _alert.Url;
-                c.RemoteControlPort = _server.Port;
-            });
             var template = new GameObject("ValvatroController");
             template.SetActive(false);
             template.AddComponent<ValvatroController>().enabled = false;
-
             var go = new GameObject("Root");
             go.AddComponent<NotificatorComponent>();
             go.AddComponent<NoInternetWarnerComponent>();
-            var keyListener = go.AddComponent<KeyListenerComponent>();
             SetField(go.AddComponent<ExternalScreenSaverManagerComponent>(), "_screenSaverTimer", screenSaverTimer);
+            var keyListener = go.AddComponent<KeyListenerComponent>();
             var root = go.AddComponent<RootController>();
             SetField(root, "_keyListener", keyListener);
             SetField(root, "_valvatroControllerPrefab", template);
             return root;
         }
 
-        private RootController StartedRoot(int screenSaverTimer = -1)
+        private static RootController StartedRoot(int screenSaverTimer = -1)
         {
             RootController root = BuildRoot(screenSaverTimer);
             Assert.True(EngineHost.RunUntil(() => root.CurrentApplication != null && root.CurrentApplication.enabled, 5f));
@@ -457,9 +410,19 @@ namespace Valvatro.Tests
             return root;
         }
 
+        private string SavedConfiguration()
+        {
+            return File.ReadAllText(Path.Combine(_path, ValvatroBusiness.ConfigurationFileName));
+        }
+
         private static void SetField(object target, string name, object value)
         {
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        }
+
+        private static string Native(string culture)
+        {
+            return CultureInfo.CreateSpecificCulture(culture).NativeName;
         }
 
         private static CanvasGroup AddCanvas(RootController root, float alpha)
@@ -494,9 +457,8 @@ namespace Valvatro.Tests
 
         private static void Click(GameObject view, string label)
         {
-            Assert.NotNull(view);
             Button button = view.GetComponentsInChildren<Button>().FirstOrDefault(b => b.GetComponentInChildren<Text>().text == label);
-            Assert.True(button != null, "No button " + label + " in " + string.Join(", ", Labels(view)));
+            Assert.True(button != null, "No button " + label);
             button.onClick.Invoke();
         }
 

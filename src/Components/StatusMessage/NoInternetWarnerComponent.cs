@@ -9,7 +9,22 @@ namespace Assets.Scripts.Components.StatusMessage
     {
         private bool _warned;
 
-        public static NoInternetWarnerComponent Instance { get; private set; }
+        private static NoInternetWarnerComponent _instance;
+
+        /// <summary>
+        /// The scene's warner; one is made when the scene has none.
+        /// </summary>
+        public static NoInternetWarnerComponent Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new GameObject("NoInternetWarner").AddComponent<NoInternetWarnerComponent>();
+                }
+                return _instance;
+            }
+        }
 
         public bool IsInternetActive
         {
@@ -18,15 +33,7 @@ namespace Assets.Scripts.Components.StatusMessage
 
         void Awake()
         {
-            Instance = this;
-        }
-
-        void OnDestroy()
-        {
-            if (Instance == this)
-            {
-                Instance = null;
-            }
+            _instance = this;
         }
 
         void Update()
@@ -35,7 +42,7 @@ namespace Assets.Scripts.Components.StatusMessage
             {
                 _warned = false;
             }
-            else if (!_warned && NotificatorComponent.Instance != null)
+            else if (!_warned)
             {
                 _warned = true;
                 NotificatorComponent.Instance.Show("Messages.NoInternet", NotificationType.Warning);

@@ -2,6 +2,10 @@ using System;
 
 namespace Valvatro.Api.Common
 {
+    /// <summary>
+    /// The licence that the cloud grants a device: the account, the token it was activated with,
+    /// the device it is bound to, its end, and the cloud's signature over all of them.
+    /// </summary>
     public class DeviceLicence
     {
         public string Email { get; set; }
@@ -9,5 +13,14 @@ namespace Valvatro.Api.Common
         public string Token { get; set; }
 
         public Guid UserId { get; set; }
+
+        public string DeviceId { get; set; }
+
+        public DateTime ExpirationDate { get; set; }
+
+        /// <summary>
+        /// Base64 RSA-SHA256 signature by the cloud of "UserId|Email|Token|DeviceId|ExpirationDate (round-trip format)".
+        /// </summary>
+        public string Signature { get; set; }
     }
 }

@@ -2,10 +2,11 @@ using System;
 
 namespace Valvatro.Api.Common.Results
 {
-    public class AuthResult
+    /// <summary>
+    /// Answer of the cloud to a sign-in: the user's key when ErrorCode is None.
+    /// </summary>
+    public class AuthResult : ErrorCodeResult
     {
-        public ErrorCode ErrorCode { get; set; }
-
         public Guid Key { get; set; }
     }
 }

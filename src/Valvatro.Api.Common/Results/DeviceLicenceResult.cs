@@ -1,9 +1,10 @@
 namespace Valvatro.Api.Common.Results
 {
-    public class DeviceLicenceResult
+    /// <summary>
+    /// Answer of the cloud to a device licence request: the licence when ErrorCode is None.
+    /// </summary>
+    public class DeviceLicenceResult : ErrorCodeResult
     {
-        public ErrorCode ErrorCode { get; set; }
-
         public DeviceLicence Licence { get; set; }
     }
 }

@@ -1,7 +1,9 @@
 namespace Valvatro.Api.Common.Results
 {
-    public class IsAliveResult
+    /// <summary>
+    /// Answer of the cloud's alive check.
+    /// </summary>
+    public class IsAliveResult : ErrorCodeResult
     {
-        public ErrorCode ErrorCode { get; set; }
     }
 }

@@ -1,7 +1,9 @@
 namespace Valvatro.Api.Common.Results
 {
-    public class ValidationCodeResult
+    /// <summary>
+    /// Answer of the cloud to a validation code sent for an account.
+    /// </summary>
+    public class ValidationCodeResult : ErrorCodeResult
     {
-        public ErrorCode ErrorCode { get; set; }
     }
 }

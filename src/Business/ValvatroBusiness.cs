@@ -64,9 +64,13 @@ namespace Assets.Scripts.Business
             _instance = null;
         }
 
+        /// <summary>
+        /// Tells why the cloud did not answer: no network on the player, or the cloud out of reach.
+        /// </summary>
         public IEnumerator CheckConnection(Action<TimeoutTypes> onResult)
         {
-            throw new NotImplementedException();
+            onResult(Application.internetReachability == NetworkReachability.NotReachable ? TimeoutTypes.NoInternet : TimeoutTypes.NoCloud);
+            yield break;
         }
 
         /// <summary>
@@ -110,9 +114,12 @@ namespace Assets.Scripts.Business
             Save(SettingsFileName, Settings);
         }
 
+        /// <summary>
+        /// Saves the licence that the cloud granted, so that it is read back at the next start.
+        /// </summary>
         public void SaveDeviceLicence(DeviceLicence licence)
         {
-            throw new NotImplementedException();
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, DeviceLicenceFileName), JsonWriter.Serialize(licence));
         }
 
         private static T Load<T>(string fileName) where T : class
@@ -150,7 +157,27 @@ namespace Assets.Scripts.Business
         /// </summary>
         public ValvatroBehaviourModeEnum CurrentBehaviour { get; set; } = ValvatroBehaviourModeEnum.Integrator;
 
-        public DeviceLicence DeviceLicenceFile { get; set; }
+        private const string DeviceLicenceFileName = "DeviceLicence.json";
+
+        /// <summary>
+        /// The saved licence, or null when none was saved or the file cannot be read.
+        /// </summary>
+        public DeviceLicence DeviceLicenceFile
+        {
+            get
+            {
+                string path = Path.Combine(Application.persistentDataPath, DeviceLicenceFileName);
+                try
+                {
+                    return File.Exists(path) ? JsonReader.Deserialize<DeviceLicence>(File.ReadAllText(path)) : null;
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("Unreadable device licence: " + e.Message);
+                    return null;
+                }
+            }
+        }
 
         public bool IsAdminUser { get; set; }
 
@@ -158,7 +185,17 @@ namespace Assets.Scripts.Business
 
         public bool IsCurrentUserInTrialMode { get; set; }
 
-        public bool IsLicenceValid { get; set; }
+        /// <summary>
+        /// True when a licence was saved for this device and has not expired.
+        /// </summary>
+        public bool IsLicenceValid
+        {
+            get
+            {
+                DeviceLicence licence = DeviceLicenceFile;
+                return licence != null && licence.DeviceId == GetDeviceId() && licence.ExpirationDate.ToUniversalTime() > DateTime.UtcNow;
+            }
+        }
 
         public bool IsValvatroCloud { get; set; }
 

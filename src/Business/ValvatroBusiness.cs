@@ -66,6 +66,10 @@ namespace Assets.Scripts.Business
 
         public bool IsLicenceValid { get; set; }
 
+        /// <summary>
+        /// True when the program runs against the maker's cloud rather than a media server of the
+        /// user's network (the server then has no folders of its own to browse).
+        /// </summary>
         public bool IsValvatroCloud { get; set; }
 
         public PlayType PlayType { get; set; }

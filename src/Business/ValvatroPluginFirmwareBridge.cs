@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 using Assets.Scripts.Helpers.PathHelpers;
 using Assets.Scripts.Helpers.PlayerHelpers;
@@ -54,9 +55,16 @@ namespace Assets.Scripts.Business
             return Plugin.CallStatic<string>("GetRemoteModel");
         }
 
+        /// <summary>
+        /// The shares of a server for the credentials given, as "\\server\share" entries; none
+        /// when the server refuses the credentials.
+        /// </summary>
         public IEnumerator GetSharedFolders(FolderInfo folderInfo, string user, string cryptedPassword, string workgroup, Action<FolderInfo[]> onResult)
         {
-            throw new NotImplementedException();
+            string[] shares = Plugin.CallStatic<string[]>("GetSharedFolders", folderInfo.Name, user, cryptedPassword, workgroup);
+            if (onResult != null)
+                onResult(shares.Select(share => FolderInfo.Create(share, "\\\\" + folderInfo.Name + "\\" + share, FolderInfoType.SharedFolder)).ToArray());
+            yield break;
         }
 
         public void GetSubnetServers()
@@ -64,9 +72,18 @@ namespace Assets.Scripts.Business
             Plugin.CallStatic("GetSubnetServers");
         }
 
+        /// <summary>
+        /// The servers that the subnet scan has found so far; the plug-in gives "name|workgroup".
+        /// </summary>
         public FolderInfo[] GetSubnetServersResult()
         {
-            throw new NotImplementedException();
+            return Plugin.CallStatic<string[]>("GetSubnetServersResult").Select(server =>
+            {
+                string[] nameAndWorkgroup = server.Split('|');
+                FolderInfo folderInfo = FolderInfo.Create(nameAndWorkgroup[0], "\\\\" + nameAndWorkgroup[0], FolderInfoType.ServerDevice);
+                folderInfo.Workgroup = nameAndWorkgroup[1];
+                return folderInfo;
+            }).ToArray();
         }
 
         public string GetTaskStatus(string taskName)

@@ -1,36 +1,82 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Business;
+using UnityEngine;
 using Valvatro.Api.Common;
 using Valvatro.Api.Common.Results;
 
 namespace Assets.Scripts.Helpers.BrowsingHelpers
 {
-    public abstract class AbstractBrowsingHelper
+    /// <summary>
+    /// Lists the player's devices, drives, network servers, shares, folders and files; one
+    /// implementation per player family.
+    /// </summary>
+    public abstract class AbstractBrowsingHelper : MonoBehaviour
     {
         public static AbstractBrowsingHelper Instance { get; private set; }
 
-        protected Dictionary<string, string> _volumeLabels;
+        /// <summary>
+        /// Volume label by mount path of the removable drives.
+        /// </summary>
+        protected Dictionary<string, string> _volumeLabels = new Dictionary<string, string>();
+
+        private void Awake()
+        {
+            Instance = this;
+            ReloadVolumeLabels();
+        }
 
         public abstract IEnumerator GetDevices(Action<FolderInfo[]> onGetDevicesCompleted);
 
         public abstract IEnumerator GetFiles(List<FolderInfo> pathList, string[] extensions, Action<FilesResult> onRefreshCompleted);
 
+        /// <summary>
+        /// The files of a local folder whose extension is one of the given ones (any case, with
+        /// or without the dot).
+        /// </summary>
         protected FilesResult GetFilesFromUnity(string path, string[] extensions)
         {
-            throw new NotImplementedException();
+            var wanted = new HashSet<string>(extensions.Select(k => k.TrimStart('.')), StringComparer.OrdinalIgnoreCase);
+            return new FilesResult
+            {
+                FilesWithPath = Directory.GetFiles(path)
+                    .Where(k => wanted.Contains(Path.GetExtension(k).TrimStart('.')))
+                    .OrderBy(k => k, StringComparer.OrdinalIgnoreCase)
+                    .ToArray()
+            };
         }
 
+        /// <summary>
+        /// The network folder to mount for a path list: the share named by the first two parts of
+        /// the last path ("\\server\share\..."), on the server entry of the list (else the server
+        /// the path names), with the credentials kept by TestCredential.
+        /// </summary>
         protected Folder GetFolderFromCurrentPath(List<FolderInfo> pathList)
         {
-            throw new NotImplementedException();
+            var path = pathList.Last();
+            var split = path.Path.Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
+            var server = pathList.FirstOrDefault(k => k.FolderInfoType == FolderInfoType.ServerDevice)
+                ?? FolderInfo.Create(split[0], "", FolderInfoType.ServerDevice);
+            return GetNetworkFolderInfo("\\\\" + string.Join("\\", split.Take(2).ToArray()), FolderType.Network, server);
         }
 
         public abstract IEnumerator GetFolders(List<FolderInfo> pathList, Action<FoldersResult> onRefreshCompleted);
 
+        /// <summary>
+        /// The sub-folders of a local folder, sorted by name, hidden ones (hidden attribute or a
+        /// name starting with a dot) left out.
+        /// </summary>
         protected FolderInfo[] GetFoldersFromUnity(string path)
         {
-            throw new NotImplementedException();
+            return Directory.GetDirectories(path)
+                .Where(k => Path.GetFileName(k).StartsWith(".") == false
+                    && (new DirectoryInfo(k).Attributes & FileAttributes.Hidden) == 0)
+                .OrderBy(k => k, StringComparer.OrdinalIgnoreCase)
+                .Select(k => FolderInfo.Create(Path.GetFileName(k), k, FolderInfoType.LocalFolder))
+                .ToArray();
         }
 
         public abstract string GetLabelIfAny(string path);
@@ -48,9 +94,25 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The players of the subnet that share folders, as servers whose shares can be listed;
+        /// scans the subnet first when no scan has completed.
+        /// </summary>
         protected IEnumerator GetValvatroShareDevices(Action<FoldersResult> onResult)
         {
-            throw new NotImplementedException();
+            var bridge = new ValvatroPluginFirmwareBridge();
+            string status = bridge.GetTaskStatus("getSubnetServers");
+            if (status != "COMPLETED" && status != "RUNNING")
+                bridge.GetSubnetServers();
+            while (bridge.GetTaskStatus("getSubnetServers") == "RUNNING")
+                yield return null;
+
+            var servers = bridge.GetSubnetServersResult() ?? new FolderInfo[0];
+            onResult(new FoldersResult
+            {
+                ErrorCode = ErrorCode.Ok,
+                Folders = servers.Where(k => IsPlayerSharedFolderAvailable(k.Name)).ToArray()
+            });
         }
 
         public abstract bool IsPlayerSharedFolderAvailable(string playerName);
@@ -61,6 +123,9 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
 
         public abstract IEnumerator TestCredential(FolderInfo folderInfo, string username, string cryptedPassword, Action<bool> onResult);
 
+        /// <summary>
+        /// Local folder where the share being browsed is mounted.
+        /// </summary>
         protected string ContextualPath { get; set; }
 
         protected string CryptedPassword { get; set; }

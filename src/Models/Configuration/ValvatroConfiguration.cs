@@ -1,13 +1,24 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Valvatro.Api.Common;
 
 namespace Assets.Scripts.Models.Configuration
 {
     public class ValvatroConfiguration
     {
-        public object GetCredential(string host)
+        /// <summary>
+        /// The credentials kept for a network host (matched without case), or null.
+        /// </summary>
+        public Folder GetCredential(string host)
         {
-            throw new NotImplementedException();
+            return Credentials.FirstOrDefault(k => string.Equals(k.Host, host, StringComparison.OrdinalIgnoreCase));
         }
+
+        /// <summary>
+        /// Credentials kept for network hosts: host, user name and crypted password.
+        /// </summary>
+        public List<Folder> Credentials { get; set; } = new List<Folder>();
 
         public bool AutoUseFourCC { get; set; }
 

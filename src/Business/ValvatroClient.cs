@@ -41,5 +41,58 @@ namespace Assets.Scripts.Business
         {
             throw new NotImplementedException();
         }
+
+        /// <summary>
+        /// The main menu of the library.
+        /// </summary>
+        public static IEnumerator GetMainMenu(Action<Menu> onResult)
+        {
+            return Request("menus/main", null, onResult);
+        }
+
+        /// <summary>
+        /// A menu of the library with its buttons and their seen states.
+        /// </summary>
+        public static IEnumerator GetMenu(Guid menuId, Action<Menu> onResult)
+        {
+            return Request("menus/" + menuId, null, onResult);
+        }
+
+        /// <summary>
+        /// Sets the seen state of a button's media; onResult gets the button as the server now has it.
+        /// </summary>
+        public static IEnumerator SetSeenState(Guid buttonId, SeenState seenState, Action<Button> onResult)
+        {
+            return Request("buttons/" + buttonId + "/seenstate", new { SeenState = seenState }, onResult);
+        }
+
+        /// <summary>
+        /// Runs a task of the server (e.g. RefreshMedias); onResult tells whether it was done.
+        /// </summary>
+        public static IEnumerator StartTask(string taskName, Action<bool> onResult)
+        {
+            return Request("tasks/" + taskName, new { }, (ErrorCodeResult r) => onResult(r != null && r.ErrorCode == ErrorCode.EverythingOK));
+        }
+
+        // TEMPORARY (menus branch): stands for the core developer's request helper until main has it.
+        private static IEnumerator Request<T>(string route, object body, Action<T> onResult) where T : class
+        {
+            var configuration = ValvatroBusiness.Instance.Configuration;
+            string url = string.Format("http://{0}:{1}/{2}", configuration.Ip, configuration.Port, route);
+            var client = new System.Net.Http.HttpClient();
+            var task = body == null
+                ? client.GetAsync(url)
+                : client.PostAsync(url, new System.Net.Http.StringContent(JsonFx.Json.JsonWriter.Serialize(body)));
+            while (!task.IsCompleted)
+            {
+                yield return null;
+            }
+            T result = null;
+            if (!task.IsFaulted && task.Result.IsSuccessStatusCode)
+            {
+                result = JsonFx.Json.JsonReader.Deserialize<T>(task.Result.Content.ReadAsStringAsync().Result);
+            }
+            onResult(result);
+        }
     }
 }

@@ -1,55 +1,68 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using Assets.Scripts.Business;
+using Assets.Scripts.Components.Menu;
+using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Models.MenuBar;
+using Valvatro.Api.Common;
+using Button = Valvatro.Api.Common.Button;
 
 namespace Assets.Scripts.Components
 {
     public abstract class AbstractContextualBarComponent : MonoBehaviour
     {
+        private MenuBarContext _context = new MenuBarContext();
+        private bool _isSeenOn;
+        private bool _isOnGoingOn;
+        private bool _isGroupPlaylistLoop;
+        private bool _isGroupPlaylistRandom;
+
         public bool AutoUseFourCC()
         {
-            throw new NotImplementedException();
+            return ValvatroBusiness.Instance.Configuration.AutoUseFourCC;
         }
 
         public void GroupPlaylistLoopingChanged(bool value)
         {
-            throw new NotImplementedException();
+            _isGroupPlaylistLoop = value;
         }
 
         public void GroupPlaylistRandomChanged(bool value)
         {
-            throw new NotImplementedException();
+            _isGroupPlaylistRandom = value;
         }
 
         public bool IsAnimatedBackgroundEnabled()
         {
-            throw new NotImplementedException();
+            return ValvatroController.Instance.AnimatedBackgroundManager.IsEnabled;
         }
 
         public void IsAnimatedBackgroundEnabledValueChanged(bool value)
         {
-            throw new NotImplementedException();
+            ValvatroController.Instance.AnimatedBackgroundManager.IsEnabled = value;
         }
 
         public bool IsGroupPlaylistLoop()
         {
-            throw new NotImplementedException();
+            return _isGroupPlaylistLoop;
         }
 
         public bool IsGroupPlaylistRandom()
         {
-            throw new NotImplementedException();
+            return _isGroupPlaylistRandom;
         }
 
         public bool IsOnGoingOn()
         {
-            throw new NotImplementedException();
+            return _isOnGoingOn;
         }
 
         public bool IsSeenOn()
         {
-            throw new NotImplementedException();
+            return _isSeenOn;
         }
 
         public void MultipleRemoveFromGroup()
@@ -59,12 +72,12 @@ namespace Assets.Scripts.Components
 
         public void MultipleSetStateAsSeenOperation()
         {
-            throw new NotImplementedException();
+            StartCoroutine(ChangeSeenStateOfSelectionCoroutine(SeenState.Seen));
         }
 
         public void MultipleSetStateAsUnseenOperation()
         {
-            throw new NotImplementedException();
+            StartCoroutine(ChangeSeenStateOfSelectionCoroutine(SeenState.NotSeen));
         }
 
         public void OfflineBackup()
@@ -74,12 +87,13 @@ namespace Assets.Scripts.Components
 
         public void OnGoingSelected()
         {
-            throw new NotImplementedException();
+            ChangeSeenStateOfSource(SeenState.InProgress);
         }
 
         public void OngoingValueChanged(bool value)
         {
-            throw new NotImplementedException();
+            _isOnGoingOn = value;
+            RefreshCurrentMenu();
         }
 
         public void PlayFavouriteScene()
@@ -114,7 +128,11 @@ namespace Assets.Scripts.Components
 
         public void Reset()
         {
-            throw new NotImplementedException();
+            _isSeenOn = false;
+            _isOnGoingOn = false;
+            _isGroupPlaylistLoop = false;
+            _isGroupPlaylistRandom = false;
+            Context = new MenuBarContext();
         }
 
         public void ResetCategories()
@@ -139,12 +157,13 @@ namespace Assets.Scripts.Components
 
         public void SeenSelected()
         {
-            throw new NotImplementedException();
+            ChangeSeenStateOfSource(SeenState.Seen);
         }
 
         public void SeenValueChanged(bool value)
         {
-            throw new NotImplementedException();
+            _isSeenOn = value;
+            RefreshCurrentMenu();
         }
 
         public void SelectShowcasedModule()
@@ -219,9 +238,63 @@ namespace Assets.Scripts.Components
 
         public void ToggleAutoUseFourCCChanged(bool value)
         {
-            throw new NotImplementedException();
+            ValvatroBusiness.Instance.Configuration.AutoUseFourCC = value;
+            ValvatroBusiness.Instance.SaveConfiguration();
         }
 
-        public MenuBarContext Context { get; set; }
+        /// <summary>
+        /// The selection the bar works on; setting it shows the entries of its context.
+        /// </summary>
+        public MenuBarContext Context
+        {
+            get { return _context; }
+            set
+            {
+                _context = value ?? new MenuBarContext();
+                Refresh();
+            }
+        }
+
+        /// <summary>
+        /// Shows the entries that are visible for the current context.
+        /// </summary>
+        public abstract void Refresh();
+
+        private void RefreshCurrentMenu()
+        {
+            BaseMenuComponent menu = MenuManagerComponent.Instance == null ? null : MenuManagerComponent.Instance.LastMenuComponent;
+            if (menu != null)
+            {
+                menu.RefreshButtons();
+            }
+        }
+
+        private void ChangeSeenStateOfSource(SeenState seenState)
+        {
+            Button button = Context.Source as Button;
+            if (button != null)
+            {
+                StartCoroutine(ValvatroController.Instance.ChangeSeenStateCoroutine(button, seenState));
+            }
+        }
+
+        /// <summary>
+        /// The menu's multi-selection, or else the selected button, one after the other.
+        /// </summary>
+        private IEnumerator ChangeSeenStateOfSelectionCoroutine(SeenState seenState)
+        {
+            BaseMenuComponent menu = MenuManagerComponent.Instance == null ? null : MenuManagerComponent.Instance.LastMenuComponent;
+            List<Button> buttons = menu != null && menu.MultiSelection.Count > 0
+                ? menu.MultiSelection.ToList()
+                : new List<Button> { Context.Source as Button };
+            foreach (Button button in buttons.Where(b => b != null))
+            {
+                yield return ValvatroController.Instance.ChangeSeenStateCoroutine(button, seenState);
+            }
+            if (menu != null)
+            {
+                menu.MultiSelection.Clear();
+            }
+        }
     }
 }

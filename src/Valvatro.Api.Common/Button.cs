@@ -6,6 +6,13 @@ namespace Valvatro.Api.Common
     {
         public string Icon { get; set; }
 
+        /// <summary>
+        /// The menu that the button opens, or Guid.Empty.
+        /// </summary>
+        public Guid MenuId { get; set; }
+
+        public SeenState SeenState { get; set; }
+
         public Guid Id { get; set; }
 
         public bool IsAllowedForChildren { get; set; }

@@ -19,5 +19,13 @@ namespace Valvatro.Api.Common
         YoutubeCategory,
 
         YoutubeResult,
+
+        Custom,
+
+        CustomGroup,
+
+        CustomGroupCategory,
+
+        CustomGroupSmartView,
     }
 }

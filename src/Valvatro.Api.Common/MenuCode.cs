@@ -2,6 +2,8 @@ namespace Valvatro.Api.Common
 {
     public enum MenuCode
     {
+        Standard,
+
         BonusCategory,
 
         BonusResult,

@@ -29,5 +29,10 @@ namespace Assets.Scripts.Business.CrossBarEnums
         TvShowButton,
 
         TvShowSeasonButton,
+
+        /// <summary>
+        /// Nothing selected, or a button that only opens a menu.
+        /// </summary>
+        Menu,
     }
 }

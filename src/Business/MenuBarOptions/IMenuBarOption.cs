@@ -4,16 +4,13 @@ using Assets.Scripts.Models.MenuBar;
 
 namespace Assets.Scripts.Business.MenuBarOptions
 {
+    /// <summary>
+    /// An entry of the contextual bar: the item it shows and the rule that makes it visible.
+    /// </summary>
     public interface IMenuBarOption
     {
-        public MenuBarItem GetMenuBarItem(MenuBarContextsEnum context, MenuBarItemsEnum type)
-        {
-            throw new NotImplementedException();
-        }
+        MenuBarItem GetMenuBarItem(MenuBarContextsEnum context, MenuBarItemsEnum type);
 
-        public Func<bool> IsVisible(MenuBarContextsEnum context, MenuBarItemsEnum type)
-        {
-            throw new NotImplementedException();
-        }
+        Func<bool> IsVisible(MenuBarContextsEnum context, MenuBarItemsEnum type);
     }
 }

@@ -1,7 +1,9 @@
 namespace Assets.Scripts.Components.Menu
 {
-    public class SearchMenuComponent
+    /// <summary>
+    /// A menu of search results; its media buttons give the bar the search context.
+    /// </summary>
+    public class SearchMenuComponent : BaseMenuComponent
     {
-
     }
 }

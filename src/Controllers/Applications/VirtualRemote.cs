@@ -1,12 +1,29 @@
-using System;
+using UnityEngine;
 
 namespace Assets.Scripts.Controllers.Applications
 {
+    /// <summary>
+    /// The on-screen remote of the players on the network, shown when a video is played remotely.
+    /// </summary>
     public class VirtualRemote
     {
+        private readonly GameObject _view;
+
+        public VirtualRemote(Transform parent)
+        {
+            _view = new GameObject("VirtualRemote");
+            _view.transform.SetParent(parent, false);
+            _view.SetActive(false);
+        }
+
+        public bool IsShown
+        {
+            get { return _view != null && _view.activeSelf; }
+        }
+
         public void HideOrShow(bool show)
         {
-            throw new NotImplementedException();
+            _view.SetActive(show);
         }
     }
 }

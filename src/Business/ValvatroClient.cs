@@ -47,7 +47,7 @@ namespace Assets.Scripts.Business
         /// </summary>
         public static IEnumerator GetMainMenu(Action<Menu> onResult)
         {
-            return Request("menus/main", null, onResult);
+            return Request("Menus/Main", null, onResult);
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Assets.Scripts.Business
         /// </summary>
         public static IEnumerator GetMenu(Guid menuId, Action<Menu> onResult)
         {
-            return Request("menus/" + menuId, null, onResult);
+            return Request("Menus/" + menuId, null, onResult);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace Assets.Scripts.Business
         /// </summary>
         public static IEnumerator SetSeenState(Guid buttonId, SeenState seenState, Action<Button> onResult)
         {
-            return Request("buttons/" + buttonId + "/seenstate", new { SeenState = seenState }, onResult);
+            return Request("SeenState/" + buttonId, new { SeenState = seenState }, onResult);
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Assets.Scripts.Business
         /// </summary>
         public static IEnumerator StartTask(string taskName, Action<bool> onResult)
         {
-            return Request("tasks/" + taskName, new { }, (ErrorCodeResult r) => onResult(r != null && r.ErrorCode == ErrorCode.EverythingOK));
+            return Request("Tasks/" + taskName, new { }, (ErrorCodeResult r) => onResult(r != null && r.ErrorCode == ErrorCode.EverythingOK));
         }
 
         // TEMPORARY (menus branch): stands for the core developer's request helper until main has it.

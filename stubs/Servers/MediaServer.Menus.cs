@@ -1,110 +1,113 @@
-// Stand-in for the maker's media server, menus part: the menus of the library file with their
-// buttons, the seen states of the buttons (kept in memory) and the server's tasks.
-// Library: { "Menus": [ { "Id", "Code", "Name", "Buttons": [ { "Id", "Text", "Type", "MenuId", "SeenState", ... } ] } ] };
-// the first menu is the main menu.
+// Stand-in for the maker's media server, menus part: the menus of the library with their buttons, the
+// seen states of the buttons (from the library, then kept in memory) and the server's tasks.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
+using System.Text.Json;
 
 namespace Servers
 {
+    public partial class LibraryButton
+    {
+        /// <summary>"NotSeen", "InProgress" or "Seen"; null counts as "NotSeen".</summary>
+        public string SeenState;
+    }
+
     public partial class MediaServer
     {
-        private readonly Dictionary<string, JsonNode> _seenStates = new Dictionary<string, JsonNode>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>
+        /// The library file, read again by the RefreshMedias task (when set).
+        /// </summary>
+        public string LibraryFile { get; set; }
 
         /// <summary>
-        /// The seen state of a button, as the server keeps it ("NotSeen" when never set).
+        /// The seen state of a button as the server keeps it.
         /// </summary>
         public string GetSeenState(Guid buttonId)
         {
-            lock (_seenStates)
-            {
-                JsonNode state;
-                if (_seenStates.TryGetValue(buttonId.ToString(), out state))
-                {
-                    return state.ToString();
-                }
-            }
-            JsonNode button = FindButton(buttonId.ToString());
-            return button?["SeenState"]?.ToString() ?? "NotSeen";
+            LibraryButton button = FindButton(buttonId);
+            return button == null ? null : button.SeenState ?? "NotSeen";
         }
 
         /// <summary>
-        /// menus/main, menus/{id} (GET), buttons/{id}/seenstate (POST {"SeenState"}), tasks/{name} (POST);
-        /// null for other routes.
+        /// Menus/Main (the first menu of the library) and Menus/{id}.
         /// </summary>
-        private Reply AnswerMenus(Request request)
+        [Route("Menus")]
+        private Reply GetMenu(Request request)
         {
-            string[] parts = request.Path.Split('/');
-            if (parts.Length == 2 && parts[0] == "menus" && request.Method == "GET")
+            string id = request.Path.Substring("Menus".Length).Trim('/');
+            Guid menuId;
+            LibraryMenu menu = id.Equals("Main", StringComparison.OrdinalIgnoreCase)
+                ? Library.Menus.FirstOrDefault()
+                : Guid.TryParse(id, out menuId) ? Library.Menus.FirstOrDefault(m => m.Id == menuId) : null;
+            if (menu == null)
             {
-                JsonArray menus = Library["Menus"] as JsonArray;
-                JsonNode menu = parts[1] == "main"
-                    ? menus?.FirstOrDefault()
-                    : menus?.FirstOrDefault(m => SameId(m["Id"], parts[1]));
-                return menu == null ? Reply.NotFound() : Json(WithSeenStates(menu.DeepClone()));
+                return Reply.NotFound();
             }
-            if (parts.Length == 3 && parts[0] == "buttons" && parts[2] == "seenstate" && request.Method == "POST")
+            return Json(new
             {
-                JsonNode button = FindButton(parts[1]);
-                JsonNode state = JsonNode.Parse(request.BodyText)?["SeenState"];
-                if (button == null || state == null)
-                {
-                    return Reply.NotFound();
-                }
-                lock (_seenStates)
-                {
-                    _seenStates[parts[1]] = state.DeepClone();
-                }
-                return Json(WithSeenState(button.DeepClone()));
-            }
-            if (parts.Length == 2 && parts[0] == "tasks" && request.Method == "POST")
-            {
-                if (parts[1] != "RefreshMedias")
-                {
-                    return Reply.NotFound();
-                }
-                // The library is read again from its file.
-                ReloadLibrary();
-                return Json(new JsonObject { ["ErrorCode"] = "EverythingOK" });
-            }
-            return null;
+                menu.Id,
+                Code = menu.Code ?? "Standard",
+                Name = menu.Name ?? "Standard",
+                Buttons = menu.Buttons.Select(ToApiButton).ToArray(),
+            });
         }
 
-        private JsonNode FindButton(string id)
+        /// <summary>
+        /// SeenState/{buttonId}, POST {"SeenState": ...}: the button as it now is.
+        /// </summary>
+        [Route("SeenState")]
+        private Reply SetSeenState(Request request)
         {
-            return (Library["Menus"] as JsonArray ?? new JsonArray())
-                .SelectMany(m => m["Buttons"] as JsonArray ?? new JsonArray())
-                .FirstOrDefault(b => SameId(b["Id"], id));
-        }
-
-        private JsonNode WithSeenStates(JsonNode menu)
-        {
-            foreach (JsonNode button in menu["Buttons"] as JsonArray ?? new JsonArray())
+            Guid buttonId;
+            LibraryButton button = Guid.TryParse(request.Path.Substring("SeenState".Length).Trim('/'), out buttonId) ? FindButton(buttonId) : null;
+            Dictionary<string, JsonElement> body = request.Method == "POST" ? Read<Dictionary<string, JsonElement>>(request) : null;
+            JsonElement state;
+            if (button == null || body == null || !body.TryGetValue("SeenState", out state) || state.ValueKind != JsonValueKind.String)
             {
-                WithSeenState(button);
+                return Reply.NotFound();
             }
-            return menu;
+            button.SeenState = state.GetString();
+            return Json(ToApiButton(button));
         }
 
-        private JsonNode WithSeenState(JsonNode button)
+        /// <summary>
+        /// Tasks/RefreshMedias: the library is read again from its file; the seen states are kept.
+        /// </summary>
+        [Route("Tasks/RefreshMedias")]
+        private Reply RefreshMedias(Request request)
         {
-            lock (_seenStates)
+            if (LibraryFile == null)
             {
-                JsonNode state;
-                if (_seenStates.TryGetValue(button["Id"].ToString(), out state))
-                {
-                    button["SeenState"] = state.DeepClone();
-                }
+                return Result("Failed");
             }
-            return button;
+            Dictionary<Guid, string> seen = Library.Menus.SelectMany(m => m.Buttons).Where(b => b.SeenState != null)
+                .GroupBy(b => b.Id).ToDictionary(g => g.Key, g => g.First().SeenState);
+            Library = JsonSerializer.Deserialize<MediaLibrary>(File.ReadAllText(LibraryFile), JsonOptions) ?? new MediaLibrary();
+            foreach (LibraryButton button in Library.Menus.SelectMany(m => m.Buttons).Where(b => seen.ContainsKey(b.Id)))
+            {
+                button.SeenState = seen[button.Id];
+            }
+            return Result("EverythingOK");
         }
 
-        private static bool SameId(JsonNode id, string value)
+        private LibraryButton FindButton(Guid id)
         {
-            Guid a, b;
-            return id != null && Guid.TryParse(id.ToString(), out a) && Guid.TryParse(value, out b) && a == b;
+            return Library.Menus.SelectMany(m => m.Buttons).FirstOrDefault(b => b.Id == id);
+        }
+
+        private static object ToApiButton(LibraryButton button)
+        {
+            return new
+            {
+                button.Id,
+                button.Text,
+                Type = button.Type ?? "Folder",
+                button.Icon,
+                MenuId = button.MenuId ?? Guid.Empty,
+                SeenState = button.SeenState ?? "NotSeen",
+            };
         }
     }
 }

@@ -37,7 +37,8 @@ namespace Valvatro.Tests
             world.LibraryPath = Path.Combine(folder, "library.json");
             world.WriteLibrary(library);
             world.Server = new LoopbackServer();
-            world.Media = new MediaServer(world.Server, world.LibraryPath);
+            world.Media = new MediaServer(world.LibraryPath) { LibraryFile = world.LibraryPath };
+            world.Media.Register(world.Server);
             ValvatroBusiness.Instance.Configuration.Ip = "127.0.0.1";
             ValvatroBusiness.Instance.Configuration.Port = world.Server.Port;
             ValvatroBusiness.Instance.SaveConfiguration();

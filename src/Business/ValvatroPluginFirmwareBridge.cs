@@ -144,19 +144,45 @@ namespace Assets.Scripts.Business
             return Plugin.CallStatic<bool>("IsVideoCanceled");
         }
 
+        /// <summary>
+        /// The plug-in answers "Success" when the disc menu starts, "Failed" otherwise.
+        /// </summary>
         public PlayErrorCode LaunchBlurayMenu(string path, bool isIso)
         {
-            return Plugin.CallStatic<PlayErrorCode>("LaunchBlurayMenu", path, isIso);
+            return ToPlayErrorCode(Plugin.CallStatic<string>("LaunchBlurayMenu", path, isIso));
         }
 
+        /// <summary>
+        /// Mounts a network share (\\host\share[\folder]); the plug-in answers "Mounted|localFolder" or the
+        /// name of the failure (BadCredentials, BadHostName, BadSharedFolder, Failed).
+        /// </summary>
         public IEnumerator Mount(string path, string host, string userName, string userCryptedPassword, Action<MountResult> onResult)
         {
-            throw new NotImplementedException();
+            var answer = (Plugin.CallStatic<string>("Mount", path, host, userName, userCryptedPassword) ?? string.Empty).Split(new[] { '|' }, 2);
+            MountErrorCode code;
+            if (!Enum.TryParse(answer[0], out code))
+                code = MountErrorCode.Failed;
+            onResult?.Invoke(new MountResult
+            {
+                MountErrorCode = code,
+                MountedPath = code == MountErrorCode.Mounted && answer.Length == 2 ? answer[1] : null,
+            });
+            yield break;
         }
 
+        /// <summary>
+        /// Plays from beginInSeconds to endInSeconds (0 = to the end); the last flag lets the player
+        /// keep a bookmark of the video. The plug-in answers "Success" or "Failed".
+        /// </summary>
         public PlayErrorCode PlayVideoWithTimers(string path, int beginInSeconds, int endInSeconds, bool flag)
         {
-            return Plugin.CallStatic<PlayErrorCode>("PlayVideoWithTimers", path, beginInSeconds, endInSeconds, flag);
+            return ToPlayErrorCode(Plugin.CallStatic<string>("PlayVideoWithTimers", path, beginInSeconds, endInSeconds, flag));
+        }
+
+        private static PlayErrorCode ToPlayErrorCode(string answer)
+        {
+            PlayErrorCode code;
+            return Enum.TryParse(answer, out code) ? code : PlayErrorCode.Failed;
         }
 
         public void SetIsPlaying(bool isPlaying)

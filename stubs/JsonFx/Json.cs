@@ -1,6 +1,5 @@
 // Stand-in for the JsonFx library (JsonFx.Json), which is not served on NuGet: handed on to System.Text.Json.
 using System.Text.Json;
-using System.Text.Json.Serialization;
 
 namespace JsonFx.Json
 {
@@ -23,8 +22,6 @@ namespace JsonFx.Json
         {
             IncludeFields = true,
             PropertyNameCaseInsensitive = true,
-            // JsonFx reads enums from their names as well as their numbers.
-            Converters = { new JsonStringEnumConverter() },
         };
 
         public static T Deserialize<T>(string value)

@@ -48,7 +48,7 @@ namespace Valvatro.Tests
 
         private readonly string _folder;
         private readonly LoopbackServer _server = new LoopbackServer();
-        private readonly MediaServer _mediaServer = new MediaServer();
+        private readonly MediaServer _mediaServer;
         private readonly Runner _runner;
         private readonly GameObject _scene;
 
@@ -57,7 +57,9 @@ namespace Valvatro.Tests
             TestWorld.Reset();
             _folder = Path.Combine(Path.GetTempPath(), "valvatro-play-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_folder);
-            _mediaServer.RegisterPlaybackRoutes(_server);
+            File.WriteAllText(Path.Combine(_folder, "library.json"), "{}");
+            _mediaServer = new MediaServer(Path.Combine(_folder, "library.json"));
+            _mediaServer.Register(_server);
             var configuration = ValvatroBusiness.Instance.Configuration;
             configuration.Ip = "127.0.0.1";
             configuration.Port = _server.Port;
@@ -110,7 +112,7 @@ namespace Valvatro.Tests
         private Media AddMedia(string databasePath)
         {
             var media = new Media { Id = Guid.NewGuid(), Path = databasePath };
-            _mediaServer.MediaPaths[media.Id] = databasePath;
+            _mediaServer.Library.Media.Add(new LibraryMedia { Id = media.Id, Path = databasePath, BookmarkVideoPosition = 77 });
             return media;
         }
 
@@ -181,7 +183,7 @@ namespace Valvatro.Tests
             TestWorld.Device.StopVideo(stoppedAt);
             WaitFor(() => launcher == null);
 
-            Assert.Equal(expectedBookmark, _mediaServer.Bookmarks[media.Id]);
+            Assert.Equal(expectedBookmark, _mediaServer.Library.Media.Single().BookmarkVideoPosition);
         }
 
         // Job 1: a failed mount asks to retry; Retry mounts again, Cancel stops with the error notification.

@@ -51,9 +51,12 @@ namespace Assets.Scripts.Business
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The media of that id, with the position to resume it from.
+        /// </summary>
         public static IEnumerator GetMedia(Guid mediaId, Action<MediaResult> onResult)
         {
-            throw new NotImplementedException();
+            yield return Request("Media/" + mediaId, null, onResult);
         }
 
         public static IEnumerator GetTitleByItemId(Guid authKey, Guid mediaId, string cultureName, Action<TitleByItemIdResult> onResult)
@@ -75,9 +78,12 @@ namespace Assets.Scripts.Business
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Stores on the media server the position to resume the media from.
+        /// </summary>
         public static IEnumerator UpdateBookmarkPosition(int bookmarkInSeconds, Guid mediaId, Action<UpdateBookmarkPositionResult> onResult)
         {
-            throw new NotImplementedException();
+            yield return Request("UpdateBookmarkPosition", new { MediaId = mediaId, BookmarkInSeconds = bookmarkInSeconds }, onResult);
         }
 
         public static IEnumerator YoutubeStartSearchRequest(Guid authKey, Guid mediaId, string language, Action<YoutubeStartSearchResult> onResult)

@@ -192,9 +192,13 @@ namespace Assets.Scripts.Components
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Opens the settings popup, which lists the rows of the advanced section.
+        /// </summary>
         public void ShowSettings()
         {
-            throw new NotImplementedException();
+            StartCoroutine(Assets.Scripts.Business.Prefabs.Instance.InstanciatePopupComponentWithGrid<Assets.Scripts.Components.Settings.SettingsPopupComponent>(
+                "ContextualViews/Settings/SettingsPopup", k => { }));
         }
 
         public void ShowSortOptions()

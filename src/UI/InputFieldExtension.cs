@@ -1,12 +1,13 @@
-using System;
-
 namespace Assets.Scripts.UI
 {
     public static class InputFieldExtension
     {
+        /// <summary>
+        /// Input validator that drops line breaks and keeps every other character.
+        /// </summary>
         public static char ValidateNoNewLine(string text, int charIndex, char addedChar)
         {
-            throw new NotImplementedException();
+            return addedChar == '\n' || addedChar == '\r' ? '\0' : addedChar;
         }
     }
 }

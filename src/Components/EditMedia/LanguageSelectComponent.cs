@@ -1,31 +1,65 @@
 using System;
 using System.Collections;
+using System.Globalization;
+using System.Linq;
+using Assets.Scripts.UI;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Assets.Scripts.Components.EditMedia
 {
+    /// <summary>
+    /// Popup listing the languages of its asset, one button each (named by the code); a click
+    /// sends the code to OnLanguageSelected and closes the popup.
+    /// </summary>
     public class LanguageSelectComponent : MonoBehaviour
     {
-        public event Action<string> OnLanguageSelected;
+        private LanguageSelectAsset _asset;
+        private Text _title;
 
-        public void Prepare(string[] languagesToHide)
-        {
-            throw new NotImplementedException();
-        }
+        public event Action<string> OnLanguageSelected;
 
         public void SetLanguageAsset(LanguageSelectAsset asset)
         {
-            throw new NotImplementedException();
+            _asset = asset;
         }
 
         public void SetTitle(string title)
         {
-            throw new NotImplementedException();
+            if (_title == null)
+            {
+                _title = UiWidgets.AddText(transform, "Title", title);
+            }
+            _title.text = title;
+        }
+
+        /// <summary>
+        /// Lists the asset's languages but those given, which are compared without case.
+        /// </summary>
+        public void Prepare(string[] languagesToHide)
+        {
+            var hidden = languagesToHide ?? new string[0];
+            foreach (var code in (_asset ?? new LanguageSelectAsset()).Languages)
+            {
+                if (hidden.Any(k => string.Equals(k?.Trim(), code, StringComparison.OrdinalIgnoreCase)))
+                {
+                    continue;
+                }
+                UiWidgets.AddButton(transform, code, CultureInfo.GetCultureInfo(code.ToLowerInvariant()).NativeName, () =>
+                {
+                    OnLanguageSelected?.Invoke(code);
+                    Destroy(gameObject);
+                });
+            }
+            UiWidgets.AddButton(transform, "Cancel", LocalizationComponent.TranslateText("EditableChoices.Cancel"), () => Destroy(gameObject));
         }
 
         public IEnumerator WaitForClose()
         {
-            throw new NotImplementedException();
+            while (this != null)
+            {
+                yield return null;
+            }
         }
     }
 }

@@ -1,0 +1,114 @@
+using Assets.Scripts.Components.EditMedia;
+using Assets.Scripts.Components.Elements;
+using Assets.Scripts.Components.Settings.Models;
+using Assets.Scripts.UI;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Assets.Scripts.Components.Settings
+{
+    /// <summary>
+    /// The settings popup: the rows of the advanced section shown through the element
+    /// components (a title as a header, a toggle as a toggle element, a button as a button
+    /// element, a space as a gap), and a close button.
+    /// </summary>
+    public class SettingsPopupComponent : MonoBehaviour
+    {
+        public LanguageSelectAsset LanguageSelectAsset;
+
+        private AdvancedSettingsSection _section;
+        private Transform _rows;
+        private ButtonElementComponent _choiceElement;
+
+        private void Awake()
+        {
+            _section = new AdvancedSettingsSection(RefreshChoiceElement, Build)
+            {
+                LanguageSelectAsset = LanguageSelectAsset ?? new LanguageSelectAsset()
+            };
+            UiWidgets.AddText(transform, "Title", LocalizationComponent.TranslateText("SettingsPopup.Title"));
+            _rows = UiWidgets.AddChild(transform, "Rows").transform;
+            UiWidgets.AddButton(transform, "Close", LocalizationComponent.TranslateText("SettingsPopup.Close"), () => Destroy(gameObject));
+            Build();
+        }
+
+        /// <summary>
+        /// Makes the rows again from the section.
+        /// </summary>
+        private void Build()
+        {
+            foreach (Transform row in _rows)
+            {
+                Destroy(row.gameObject);
+            }
+            _rows.DetachChildren();
+            _choiceElement = null;
+
+            foreach (var item in _section.GetItems())
+            {
+                AddRow(item);
+            }
+        }
+
+        private void AddRow(SettingsModel item)
+        {
+            switch (item)
+            {
+                case SettingsTitleModel title:
+                    var header = UiWidgets.AddChild(_rows, "Header").AddComponent<HeaderComponent>();
+                    header.Caption = UiWidgets.AddText(header.transform, "Caption", "");
+                    header.UiElement = new UiElement { Type = UiElementTypes.Header, Caption = LocalizationComponent.TranslateText(title.TitleKey) };
+                    break;
+
+                case SettingsToggleModel toggle:
+                    var toggleElement = UiWidgets.AddChild(_rows, "Toggle").AddComponent<ToggleComponent>();
+                    toggleElement.Toggle = toggleElement.gameObject.AddComponent<Toggle>();
+                    toggleElement.Caption = UiWidgets.AddText(toggleElement.transform, "Caption", "");
+                    toggleElement.UiElement = new ToggleUiElement
+                    {
+                        Type = UiElementTypes.Toggle,
+                        Caption = LocalizationComponent.TranslateText(toggle.LabelKey),
+                        Value = toggle.Value,
+                        OnValueChanged = toggle.OnValueChanged
+                    };
+                    toggleElement.Init();
+                    break;
+
+                case SettingsButtonModel button:
+                    var buttonElement = UiWidgets.AddChild(_rows, "Button").AddComponent<ButtonElementComponent>();
+                    buttonElement.Button = buttonElement.gameObject.AddComponent<Button>();
+                    buttonElement.Caption = UiWidgets.AddText(buttonElement.transform, "Caption", "");
+                    buttonElement.UiElement = new UiElement
+                    {
+                        Type = UiElementTypes.Button,
+                        Caption = LocalizationComponent.TranslateText(button.LabelKey),
+                        // The clicked button is the one a later choice relabels.
+                        OnClickAction = () =>
+                        {
+                            _choiceElement = buttonElement;
+                            button.OnClick?.Invoke();
+                        }
+                    };
+                    buttonElement.Init();
+                    break;
+
+                case SettingsSpaceModel _:
+                    UiWidgets.AddChild(_rows, "Gap");
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Shows the label of the choice just made on the button that asked for it.
+        /// </summary>
+        private void RefreshChoiceElement(string label)
+        {
+            if (_choiceElement == null)
+            {
+                return;
+            }
+            _choiceElement.UiElement.Caption = label;
+            _choiceElement.Init();
+        }
+    }
+}

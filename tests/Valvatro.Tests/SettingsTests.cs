@@ -1,10 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using Assets.Scripts.Business;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Elements;
+using Assets.Scripts.Components.Menu;
+using Assets.Scripts.Components.Settings;
+using Assets.Scripts.Components.Settings.Models;
 using Assets.Scripts.Controllers;
+using Assets.Scripts.Controllers.Applications;
+using Assets.Scripts.Framework;
 using Assets.Scripts.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -15,6 +22,170 @@ namespace Valvatro.Tests
 {
     public class SettingsTests
     {
+        // A clean world in English, with the application controller that runs the section's
+        // coroutines.
+        private static void Start()
+        {
+            TestWorld.Reset();
+            LanguageLoader.LoadRessource();
+            LanguageContext.Instance.Culture = CultureInfo.CreateSpecificCulture("en-US");
+            var controller = new GameObject("Valvatro").AddComponent<ValvatroController>();
+            typeof(ValvatroController).GetProperty("Instance").SetValue(null, controller);
+        }
+
+        private static Transform Popup(string name)
+        {
+            EngineHost.RunFrame(0.1f);
+            return Prefabs.Instance.PopupGrid.Cast<Transform>().LastOrDefault(k => k.name == name && k.gameObject.activeInHierarchy);
+        }
+
+        // Invokes the button of the popup whose object name or label is the given text.
+        private static void Click(Transform parent, string text)
+        {
+            var button = parent.GetComponentsInChildren<Button>().First(k => k.name == text || k.GetComponentInChildren<Text>()?.text == text);
+            button.onClick.Invoke();
+            EngineHost.RunFrame(0.1f);
+        }
+
+        private static string Describe(SettingsModel model)
+        {
+            switch (model)
+            {
+                case SettingsTitleModel title: return "T:" + title.TitleKey;
+                case SettingsToggleModel toggle: return "G:" + toggle.LabelKey;
+                case SettingsButtonModel button: return "B:" + button.LabelKey;
+                default: return "S";
+            }
+        }
+
+        // Job 1: the advanced section's rows and what each of them does.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AdvancedSectionRowsDoTheirJobs(bool blurayMenu)
+        {
+            Start();
+            var settings = ValvatroBusiness.Instance.Settings;
+            settings.TimeBetweenEpisodes = 10;
+            settings.BluRayMenuLaunchBehaviour = "Never";
+            TestWorld.Device.BlurayMenu = blurayMenu;
+            TestWorld.Device.StartUpOnBoot = true;
+            var labels = new List<string>();
+            var section = new AdvancedSettingsSection(labels.Add, null);
+            var items = section.GetItems();
+
+            var expected = new List<string> { "T:SettingsPopup.FilterOptions", "G:SettingsPopup.SortBarVisibility", "B:SettingsTabOptions.ArticleFilterButton", "S",
+                "T:SettingsPopup.PlaybackOptions", "G:SettingsTabOptions.NextEpisodeActive", "T:SettingsTabOptions.NextEpisodeTime", "B:10", "S",
+                "B:SettingsTabOptions.CollectionCsv", "S", "T:SettingsTabOptions.SubtitleManagement", "B:SettingsTabOptions.OrderSubtitlesLanguages",
+                "G:SettingsTabOptions.AllowHearingImpairedSubtitles", "G:SettingsTabOptions.AllowAiSubtitles" };
+            if (blurayMenu)
+            {
+                expected.AddRange(new[] { "S", "T:SettingTabOptions.BluRayMenu", "B:Never" });
+            }
+            expected.AddRange(new[] { "S", "T:SettingsTabOptions.BootValvatroOnStartup", "G:SettingsTabOptions.StartValvatroOnBoot" });
+            Assert.Equal(expected, items.Select(Describe));
+            if (!blurayMenu)
+            {
+                return;
+            }
+
+            // Toggles write their setting; start-on-boot goes through the bridge; the sort bar is
+            // refreshed on scroll menus only.
+            var manager = new GameObject("Menus").AddComponent<MenuManagerComponent>();
+            var scrollMenu = new GameObject("Scroll").AddComponent<ScrollMenuComponent>();
+            var plainMenu = new GameObject("Plain").AddComponent<BaseMenuComponent>();
+            manager.Menus.Add(scrollMenu);
+            manager.Menus.Add(plainMenu);
+            var toggles = items.OfType<SettingsToggleModel>().ToList();
+            Assert.True(toggles.Last().Value);
+            foreach (var toggle in toggles)
+            {
+                toggle.OnValueChanged(toggle != toggles.Last());
+            }
+            Assert.True(settings.IsSortBarActivated && settings.NextEpisode && settings.ShowHearingImpairedSubtitles && settings.ShowAiSubtitles);
+            Assert.False(TestWorld.Device.StartUpOnBoot);
+            Assert.True(scrollMenu.transform.Find("SortBar").gameObject.activeSelf);
+            Assert.Equal(0, plainMenu.transform.childCount);
+
+            // Time between episodes: chosen among the four values, shown on its button.
+            var buttons = items.OfType<SettingsButtonModel>().ToList();
+            buttons[1].OnClick();
+            var picker = Popup("Popup");
+            Assert.Equal(new[] { "5", "10", "15", "20" }, picker.GetComponentsInChildren<Button>().Select(k => k.GetComponentInChildren<Text>().text));
+            Click(picker, "15");
+            Assert.Equal(15, settings.TimeBetweenEpisodes);
+
+            // Blu-ray behaviour: chosen by its translated label, stored by its key.
+            buttons.Last().OnClick();
+            Click(Popup("Popup"), "Ask");
+            Assert.Equal("Ask", settings.BluRayMenuLaunchBehaviour);
+            Assert.Equal(new[] { "15", "Ask" }, labels);
+
+            // Article filters: trailing newlines removed.
+            buttons[0].OnClick();
+            var namer = Popup("ContextualViews/PopupWindows/PopupInputFieldSingle");
+            namer.GetComponentInChildren<InputField>().text = "le\nla\n\n";
+            namer.GetComponentsInChildren<Button>().First().onClick.Invoke();
+            Assert.Equal("le\nla", settings.ArticlesFilters);
+
+            // Subtitle languages: reordered, added and changed without duplicates.
+            settings.SubtitlesLanguageOrder = "EN,FR";
+            settings.InterfaceLanguage = "fr-FR";
+            buttons[3].OnClick();
+            var choices = Popup("ContextualViews/EditMedia/EditableChoicesWindow");
+            var rows = choices.Find("Choices");
+            Click(rows.GetChild(1), "Up");
+            Click(choices, "New");
+            var languages = Popup("ContextualViews/EditMedia/OutlinedLanguageSelectPopup");
+            Assert.Null(languages.Find("EN"));
+            Assert.Null(languages.Find("FR"));
+            Click(languages, "DE");
+            rows.GetChild(1).GetComponent<Button>().onClick.Invoke();
+            Click(Popup("ContextualViews/EditMedia/OutlinedLanguageSelectPopup"), "ES");
+            Click(choices, "Validate");
+            Assert.Equal("FR,ES,DE", settings.SubtitlesLanguageOrder);
+
+            // Emptied, the order falls back to the interface language's code.
+            buttons[3].OnClick();
+            choices = Popup("ContextualViews/EditMedia/EditableChoicesWindow");
+            foreach (Transform row in choices.Find("Choices").Cast<Transform>().ToList())
+            {
+                row.Find("Remove").GetComponent<Button>().onClick.Invoke();
+            }
+            Click(choices, "Validate");
+            Assert.Equal("FR", settings.SubtitlesLanguageOrder);
+        }
+
+        // Job 2: the settings popup opened from the bar shows the rows through the element components.
+        [Fact]
+        public void SettingsPopupFromTheBarShowsWorkingRows()
+        {
+            Start();
+            ValvatroBusiness.Instance.Settings.TimeBetweenEpisodes = 5;
+            AbstractContextualBarComponent bar = null;
+            var open = Prefabs.Instance.InstanciateAssetBundleView<AbstractContextualBarComponent>("ContextualViews/Crossbar/CrossBar", null, k => bar = k);
+            while (open.MoveNext())
+            {
+            }
+            bar.ShowSettings();
+            var popup = Popup("ContextualViews/Settings/SettingsPopup");
+            var rows = popup.Find("Rows").Cast<Transform>().ToList();
+            Assert.Equal(new[] { "Header", "Toggle", "Button", "Gap", "Header", "Toggle", "Header", "Button" }, rows.Take(8).Select(k => k.name));
+            Assert.Equal("Filters", rows[0].GetComponent<HeaderComponent>().Caption.text);
+
+            // The toggle element writes the setting.
+            rows[5].GetComponent<ToggleComponent>().Toggle.isOn = true;
+            Assert.True(ValvatroBusiness.Instance.Settings.NextEpisode);
+
+            // The button element opens the picker; the choice is shown on that button.
+            var timeButton = rows[7].GetComponent<ButtonElementComponent>();
+            Assert.Equal("5", timeButton.Caption.text);
+            timeButton.Button.onClick.Invoke();
+            Click(Popup("Popup"), "20");
+            Assert.Equal(20, ValvatroBusiness.Instance.Settings.TimeBetweenEpisodes);
+            Assert.Equal("20", timeButton.Caption.text);
+        }
+
         // Builds a component on an inactive object, wires its fields as a prefab would, then
         // activates it so that Awake sees them.
         private static T Build<T>(params (string field, object value)[] fields) where T : Component

@@ -215,7 +215,7 @@ namespace Valvatro.Tests
         [Fact]
         public void ElementComponentsBindTheirUiElement()
         {
-            TestWorld.Reset();
+            Start();
             var culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             try
@@ -230,6 +230,26 @@ namespace Valvatro.Tests
                 button.Init();
                 button.Button.onClick.Invoke();
                 Assert.Equal((0, 1), (first, second));
+
+                // Dropdown: label before the button, values filled, the default key applied
+                // without a callback, later choices reach it.
+                var chosen = new List<string>();
+                var dropdown = Widget<DropdownElementComponent>("Dropdown");
+                dropdown.Button = dropdown.gameObject.AddComponent<Button>();
+                (dropdown.Label, dropdown.Gap, dropdown.popup) = (Widget<Text>("Label"), new GameObject("Gap"), new Popup());
+                dropdown.Label.gameObject.SetActive(false);
+                dropdown.UiElement = new DropdownUiElement
+                {
+                    PopupTitle = "SettingTabOptions.BluRayMenu", IsLabelBeforeButtonEnabled = true, DefaultSelectedKey = "b",
+                    DropdownValuesDictionary = new Dictionary<string, object> { { "a", "Always" }, { "b", "Never" } }, OnValueChangedAction = chosen.Add
+                };
+                dropdown.Init();
+                Assert.True(dropdown.Label.gameObject.activeSelf);
+                Assert.Equal(("Blu-ray menu at launch", "b"), (dropdown.Label.text, dropdown.popup.SelectedKey));
+                Assert.Empty(chosen);
+                dropdown.Button.onClick.Invoke();
+                Click(Popup("Popup"), "Always");
+                Assert.Equal(new[] { "a" }, chosen);
 
                 // Slider and its decimal field in step, captions to two decimals.
                 float reported = -1;

@@ -33,9 +33,29 @@ namespace Assets.Scripts.Business
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Downloads the picture of a hash from the media server at the given size and hands it on
+        /// as a sprite, or null when there is none. The last flag is passed as false by its only
+        /// caller and asks for nothing more.
+        /// </summary>
         public IEnumerator GetSprite(string hash, PictureTypeEnum pictureType, int width, int height, Action<Sprite> onResult, bool flag)
         {
-            throw new NotImplementedException();
+            Sprite sprite = null;
+            if (!string.IsNullOrEmpty(hash))
+            {
+                var url = $"http://{Configuration.Ip}:{Configuration.Port}/Picture?hash={Uri.EscapeDataString(hash)}" +
+                          $"&type={pictureType}&width={width}&height={height}";
+                byte[] data = null;
+                yield return Controllers.Downloads.ValvatroPictureDownloadManager.Instance.Download(url, result => { data = result; });
+
+                var texture = new Texture2D(2, 2);
+                if (data != null && texture.LoadImage(data))
+                {
+                    sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                }
+            }
+
+            onResult?.Invoke(sprite);
         }
 
         public void SaveConfiguration()

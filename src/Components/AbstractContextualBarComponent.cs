@@ -207,9 +207,13 @@ namespace Assets.Scripts.Components
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Starts gathering the bonus videos of the selected button.
+        /// </summary>
         public void ShowYoutubeBonus()
         {
-            throw new NotImplementedException();
+            var searchBonus = new GameObject("SearchBonus").AddComponent<Youtube.SearchBonusComponent>();
+            searchBonus.Source = Context.Source as Valvatro.Api.Common.Button;
         }
 
         public void SwapServer()

@@ -1,11 +1,14 @@
 namespace Valvatro.Api.Common
 {
+    /// <summary>
+    /// Whether a bonus video could be played: not checked yet, playable, or banned.
+    /// </summary>
     public enum YoutubeVideoReadability
     {
-        Ban,
-
         NotDefined,
 
         OK,
+
+        Ban,
     }
 }

@@ -1,5 +1,8 @@
 namespace Valvatro.Api.Common
 {
+    /// <summary>
+    /// What the players learnt about one bonus video of a media item, shared through the media server.
+    /// </summary>
     public class YoutubeVideoStatus
     {
         public YoutubeBonusType Category { get; set; }

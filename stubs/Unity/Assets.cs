@@ -23,9 +23,17 @@ namespace UnityEngine
 
         internal byte[] Data { get; private set; }
 
+        /// <summary>
+        /// Takes the image's bytes; like the engine, the texture takes the size of a PNG image.
+        /// </summary>
         public bool LoadImage(byte[] data)
         {
             Data = data;
+            if (data != null && data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
+            {
+                width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+                height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+            }
             return data != null && data.Length > 0;
         }
     }

@@ -91,9 +91,33 @@ namespace UnityEngine.UI
         public float aspectRatio { get; set; } = 1f;
     }
 
+    public struct Navigation
+    {
+        public enum Mode
+        {
+            None = 0,
+            Horizontal = 1,
+            Vertical = 2,
+            Automatic = 3,
+            Explicit = 4,
+        }
+
+        public Mode mode { get; set; }
+
+        public Selectable selectOnUp { get; set; }
+
+        public Selectable selectOnDown { get; set; }
+
+        public Selectable selectOnLeft { get; set; }
+
+        public Selectable selectOnRight { get; set; }
+    }
+
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
+
+        public Navigation navigation { get; set; } = new Navigation { mode = Navigation.Mode.Automatic };
 
         public virtual void Select()
         {

@@ -1,4 +1,4 @@
-using System;
+using System.Collections.Generic;
 using Assets.Scripts.Components.Search;
 using UnityEngine;
 using UnityEngine.UI;
@@ -6,23 +6,85 @@ using Assets.Scripts.Components.Menu;
 
 namespace Assets.Scripts.Components.ScrollList
 {
+    /// <summary>
+    /// Vertical list of search results: one row made from the element prefab per result, below a
+    /// selectable through which the focus enters the list.
+    /// </summary>
     public class ScrollListVerticalSearchResults : MonoBehaviour
     {
-        public void ChangeEntranceTriggerNavigation(NavDirection navDirection, Selectable selectable)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void Init(GameObject elementPrefab, SearchMenuComponent parent)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void Replace(VerticalSearchResultModel[] results)
-        {
-            throw new NotImplementedException();
-        }
+        private readonly List<GameObject> _rows = new List<GameObject>();
+        private GameObject _elementPrefab;
 
         public Selectable EntranceListTrigger { get; set; }
+
+        /// <summary>
+        /// Keeps the row prefab and makes the entrance trigger when none was given. The rows have
+        /// nothing to ask of the menu holding the list.
+        /// </summary>
+        public void Init(GameObject elementPrefab, SearchMenuComponent parent)
+        {
+            _elementPrefab = elementPrefab;
+
+            if (EntranceListTrigger == null)
+            {
+                var trigger = new GameObject("EntranceListTrigger");
+                trigger.transform.SetParent(transform, false);
+                EntranceListTrigger = trigger.AddComponent<Button>();
+            }
+        }
+
+        /// <summary>
+        /// Replaces every row by one row per result, showing its name.
+        /// </summary>
+        public void Replace(VerticalSearchResultModel[] results)
+        {
+            foreach (var row in _rows)
+            {
+                Destroy(row);
+            }
+
+            _rows.Clear();
+
+            foreach (var result in results)
+            {
+                var row = Instantiate(_elementPrefab, transform);
+                row.name = result.Name;
+                var label = row.GetComponentInChildren<Text>();
+                if (label != null)
+                {
+                    label.text = result.Name;
+                }
+
+                row.SetActive(true);
+                _rows.Add(row);
+            }
+        }
+
+        /// <summary>
+        /// Makes the focus go from the entrance trigger to the given selectable in that direction.
+        /// </summary>
+        public void ChangeEntranceTriggerNavigation(NavDirection navDirection, Selectable selectable)
+        {
+            var navigation = EntranceListTrigger.navigation;
+            navigation.mode = Navigation.Mode.Explicit;
+
+            switch (navDirection)
+            {
+                case NavDirection.Up:
+                    navigation.selectOnUp = selectable;
+                    break;
+                case NavDirection.Down:
+                    navigation.selectOnDown = selectable;
+                    break;
+                case NavDirection.Left:
+                    navigation.selectOnLeft = selectable;
+                    break;
+                case NavDirection.Right:
+                    navigation.selectOnRight = selectable;
+                    break;
+            }
+
+            EntranceListTrigger.navigation = navigation;
+        }
     }
 }

@@ -437,8 +437,8 @@ namespace Assets.Scripts.Components.Youtube
                 });
 
             // When extraction reports an error, the video is neither stored nor reported, so later
-            // duplicates of it can be checked again.
-            if (error != ErrorCode.Success)
+            // duplicates of it can be checked again. The player helper reports success as NoError.
+            if (error != ErrorCode.NoError)
             {
                 yield break;
             }

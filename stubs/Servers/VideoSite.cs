@@ -21,28 +21,10 @@ namespace Servers
             public string[] Topics = new string[0];
         }
 
-        private readonly List<Video> _catalogue;
-
         /// <summary>
-        /// Address of the site, ending with a slash (the configuration's VideoSiteUrl).
+        /// The videos that the site knows.
         /// </summary>
-        public string Url { get; private set; }
-
-        public VideoSite(LoopbackServer server, IEnumerable<Video> catalogue, string prefix = "videosite")
-        {
-            prefix = prefix.Trim('/');
-            _catalogue = catalogue.ToList();
-            Url = server.BaseUrl + prefix + "/";
-            server.Register(prefix + "/search", Search);
-            RegisterWatchRoutes(server, prefix);
-        }
-
-        partial void RegisterWatchRoutes(LoopbackServer server, string prefix);
-
-        public IReadOnlyList<Video> Catalogue
-        {
-            get { return _catalogue; }
-        }
+        public List<Video> Catalogue = new List<Video>();
 
         /// <summary>
         /// GET search?q=...&amp;topicId=...&amp;maxResults=...: the videos of the topic whose title
@@ -50,7 +32,7 @@ namespace Servers
         /// all match, "|" separates alternatives of a term, and a quoted phrase matches a title
         /// holding all its words.
         /// </summary>
-        private Reply Search(Request request)
+        public Reply Search(Request request)
         {
             string query;
             request.Query.TryGetValue("q", out query);
@@ -63,7 +45,7 @@ namespace Servers
             }
 
             List<List<string[]>> terms = ParseQuery(query ?? string.Empty);
-            var items = _catalogue
+            var items = Catalogue
                 .Where(v => string.IsNullOrEmpty(topicId) || v.Topics.Contains(topicId))
                 .Where(v => Matches(Words(v.Title), terms))
                 .Take(maxResults)

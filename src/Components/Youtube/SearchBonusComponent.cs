@@ -437,8 +437,9 @@ namespace Assets.Scripts.Components.Youtube
                 });
 
             // When extraction reports an error, the video is neither stored nor reported, so later
-            // duplicates of it can be checked again. The player helper reports success as NoError.
-            if (error != ErrorCode.NoError)
+            // duplicates of it can be checked again. The player helper reports a playable video as
+            // NoError and a page with no playable stream as Failed (empty URL).
+            if (error != ErrorCode.NoError && error != ErrorCode.Failed)
             {
                 yield break;
             }

@@ -56,27 +56,24 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
                     new PhysicalDeviceType { Name = "Xperia 25", Diagonal =4.6f, Width = 1280, Height =  720 },
                     new PhysicalDeviceType { Name = "Archos", Diagonal =4f, Width = 800, Height =  480 }
                 };
-
-                return;
             }
-
-            // ScreenDpi must be set before this class is first used. At 0 the division gives
-            // infinities, and the diagonal becomes infinite.
-            Vector2 dims = GetCurrentScreenDimensionsInInches();
-
-            float diag = GetCurrentScreenDiagonalFromDimensionInInches(dims.x, dims.y);
-
-            CurrentDevice = new PhysicalDeviceType { Name = "", Diagonal = diag, Width = Screen.width, Height = Screen.height };
         }
 
         /// <summary>
-        /// DeviceTypes is only filled in the editor, so on a device this getter relies on the
-        /// static constructor having set the device.
+        /// DeviceTypes is only filled in the editor; on a device the real screen is measured at
+        /// the first read, so ScreenDpi must be set before. At 0 the division gives infinities,
+        /// and the diagonal becomes infinite.
         /// </summary>
         public static PhysicalDeviceType CurrentDevice
         {
             get
             {
+                if (_currentDevice == null && DeviceTypes == null)
+                {
+                    Vector2 dims = GetCurrentScreenDimensionsInInches();
+                    float diag = GetCurrentScreenDiagonalFromDimensionInInches(dims.x, dims.y);
+                    _currentDevice = new PhysicalDeviceType { Name = "", Diagonal = diag, Width = Screen.width, Height = Screen.height };
+                }
                 if (_currentDevice == null)
                 {
                     _currentDevice = DeviceTypes[0];

@@ -87,7 +87,7 @@ namespace Example
         /// </summary>
         private static void BuildScene()
         {
-            var prefabs = new GameObject("Prefabs");
+            var prefabs = new GameObject("PrefabAssets");
             prefabs.SetActive(false);
             var valvatroControllerPrefab = new GameObject("ValvatroController");
             valvatroControllerPrefab.transform.SetParent(prefabs.transform, false);

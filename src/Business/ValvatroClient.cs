@@ -46,9 +46,13 @@ namespace Assets.Scripts.Business
             onResult?.Invoke(result);
         }
 
+        /// <summary>
+        /// The folders that the media server lists for a path of its own, or of a share of the host
+        /// that it reaches with the credentials given; null when the server cannot be reached.
+        /// </summary>
         public static IEnumerator GetFolderRequest(string path, string user, string host, string workgroup, string cryptedPassword, Action<FoldersResult> onResult)
         {
-            throw new NotImplementedException();
+            yield return Request("GetFolder", new { Path = path, User = user, Host = host, Workgroup = workgroup, CryptedPassword = cryptedPassword }, onResult);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for the player device, browsing part: the firmware plug-in's USB volume list, its subnet
-// scan (a background task whose status is polled), the servers of the subnet with their shares and
-// credentials, and the SMB listing of an smb:// address.
+// scan (a background task whose status is polled), the servers of the subnet, the shares a server
+// lists for an account (those of NetworkShares that the account opens), and the SMB listing of an
+// smb:// address.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,30 +11,17 @@ using UnityEngine;
 namespace Device
 {
     /// <summary>
-    /// A server of the player's subnet: its SMB shares, each mapped to a local folder, reached
-    /// with its user name and password (none: guest access).
+    /// A server of the player's subnet; its shares are the NetworkShares of that host.
     /// </summary>
     public class SubnetServer
     {
         public string Name;
         public string Workgroup = "WORKGROUP";
-        public string User;
-        public string Password;
 
         /// <summary>
         /// True for a player of the family that shares its folders.
         /// </summary>
         public bool SharesPlayerFolders;
-
-        /// <summary>
-        /// Local folder by share name.
-        /// </summary>
-        public Dictionary<string, string> Shares = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-
-        public bool Accepts(string user, string password)
-        {
-            return string.IsNullOrEmpty(User) || (user == User && password == Password);
-        }
     }
 
     public partial class DevicePlugin
@@ -89,15 +77,12 @@ namespace Device
         }
 
         /// <summary>
-        /// The share names of a server for the credentials given; none when they are refused or
-        /// the server is unknown.
+        /// The names of the shares of a host that the account opens (guest shares open to anyone);
+        /// the workgroup is not checked.
         /// </summary>
         public string[] GetSharedFolders(string host, string user, string cryptedPassword, string workgroup)
         {
-            SubnetServer server = FindServer(host);
-            if (server == null || server.Accepts(user, cryptedPassword) == false)
-                return new string[0];
-            return server.Shares.Keys.ToArray();
+            return SharesFor(host, user, cryptedPassword).Select(k => k.Name).ToArray();
         }
 
         public bool IsPlayerSharedFolderAvailable(string playerName)
@@ -115,20 +100,27 @@ namespace Device
         {
             Uri uri = new Uri(url);
             string[] userInfo = Uri.UnescapeDataString(uri.UserInfo).Split(new[] { ':' }, 2);
-            SubnetServer server = FindServer(uri.Host);
-            if (server == null)
-                throw new IOException("Unknown host " + uri.Host);
-            if (server.Accepts(userInfo[0], userInfo.Length > 1 ? userInfo[1] : null) == false)
-                throw new UnauthorizedAccessException("Logon failure on " + uri.Host);
+            List<NetworkShare> shares = SharesFor(uri.Host, userInfo[0].Length == 0 ? null : userInfo[0], userInfo.Length > 1 ? userInfo[1] : null);
+            if (shares.Count == 0)
+                throw new UnauthorizedAccessException("No share of " + uri.Host + " opens to this account");
 
             string[] parts = Uri.UnescapeDataString(uri.AbsolutePath).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0)
-                return server.Shares.Keys.ToArray();
-            if (server.Shares.ContainsKey(parts[0]) == false)
+                return shares.Select(k => k.Name).ToArray();
+            NetworkShare share = shares.FirstOrDefault(k => string.Equals(k.Name, parts[0], StringComparison.OrdinalIgnoreCase));
+            if (share == null)
                 throw new IOException("No share " + parts[0] + " on " + uri.Host);
-
-            string folder = Path.Combine(new[] { server.Shares[parts[0]] }.Concat(parts.Skip(1)).ToArray());
+            string folder = Path.Combine(new[] { share.LocalFolder }.Concat(parts.Skip(1)).ToArray());
             return Directory.GetDirectories(folder).Select(Path.GetFileName).ToArray();
+        }
+
+        /// <summary>
+        /// The shares of the host that the account opens: guest shares, and those of that account.
+        /// </summary>
+        public List<NetworkShare> SharesFor(string host, string user, string cryptedPassword)
+        {
+            return NetworkShares.Where(k => string.Equals(k.Host, host, StringComparison.OrdinalIgnoreCase)
+                && (k.UserName == null || k.UserName == "guest" || (k.UserName == user && k.CryptedPassword == cryptedPassword))).ToList();
         }
 
         /// <summary>

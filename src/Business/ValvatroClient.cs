@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Text;
 using Assets.Scripts.Helpers;
 using JsonFx.Json;
@@ -8,79 +9,127 @@ using Valvatro.Api.Common.Results;
 
 namespace Assets.Scripts.Business
 {
+    /// <summary>
+    /// The media server's API: JSON over HTTP at http://{Configuration.Ip}:{Configuration.Port}/{route}.
+    /// </summary>
     public static class ValvatroClient
     {
+        private const int TimeoutMilliseconds = 30000;
+
+        /// <summary>
+        /// Calls the route on a thread while the caller's coroutine yields: a GET, or a POST of the
+        /// body as JSON. onResult gets the answer read as T, or null when the call failed.
+        /// </summary>
+        private static IEnumerator Request<T>(string route, object body, Action<T> onResult) where T : class
+        {
+            var configuration = ValvatroBusiness.Instance.Configuration;
+            string url = string.Format("http://{0}:{1}/{2}", configuration.Ip, configuration.Port, route);
+            var headers = new Dictionary<string, string>
+            {
+                { "ApiKey", AbstractValvatroClient.GetApiKey() },
+                { "AuthKey", ValvatroBusiness.Instance.AuthKey.ToString() },
+            };
+            byte[] data = body == null ? null : Encoding.UTF8.GetBytes(JsonWriter.Serialize(body));
+            T result = null;
+            var method = new ThreadedMethod(() =>
+            {
+                try
+                {
+                    result = JsonReader.Deserialize<T>(new WebRequestHelper().GetStringUtf8(url, headers, data, TimeoutMilliseconds));
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("Request " + url + " failed: " + e.Message);
+                }
+            });
+            yield return method.WaitThreadOver();
+            onResult?.Invoke(result);
+        }
+
         public static IEnumerator GetFolderRequest(string path, string user, string host, string workgroup, string cryptedPassword, Action<FoldersResult> onResult)
         {
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The media of that id, with the position to resume it from.
+        /// </summary>
         public static IEnumerator GetMedia(Guid mediaId, Action<MediaResult> onResult)
         {
-            throw new NotImplementedException();
+            yield return Request("Media/" + mediaId, null, onResult);
         }
 
         /// <summary>
-        /// The title of the media in that culture, from the media server; null when the server
-        /// cannot be reached.
+        /// The title of the media in that culture.
         /// </summary>
         public static IEnumerator GetTitleByItemId(Guid authKey, Guid mediaId, string cultureName, Action<TitleByItemIdResult> onResult)
         {
-            TitleByItemIdResult result = null;
-            var request = new ThreadedMethod(() =>
-            {
-                var json = new WebRequestHelper().GetStringUtf8(MediaServerUrl($"TitleByItemId?mediaId={mediaId}&culture={Uri.EscapeDataString(cultureName)}"));
-                result = JsonReader.Deserialize<TitleByItemIdResult>(json);
-            });
-            yield return request.WaitThreadOver();
-            onResult?.Invoke(result);
-        }
-
-        public static IEnumerator SaveSettings(Action<ErrorCodeResult> onResult)
-        {
-            throw new NotImplementedException();
+            return Request($"TitleByItemId?mediaId={mediaId}&culture={Uri.EscapeDataString(cultureName)}", null, onResult);
         }
 
         /// <summary>
-        /// Shares with the media server what was learnt about the bonus videos of the media.
+        /// Keeps the user settings in their file and sends them to the media server.
+        /// </summary>
+        public static IEnumerator SaveSettings(Action<ErrorCodeResult> onResult)
+        {
+            ValvatroBusiness.Instance.SaveSettings();
+            yield return Request("SaveSettings", ValvatroBusiness.Instance.Settings, onResult);
+        }
+
+        /// <summary>
+        /// Shares what was learnt about the bonus videos of the media.
         /// </summary>
         public static IEnumerator SaveYoutubeSearch(Guid authKey, Guid mediaId, YoutubeVideoStatus[] statuses, Action<SaveYoutubeSearchResult> onResult)
         {
-            SaveYoutubeSearchResult result = null;
-            var request = new ThreadedMethod(() =>
-            {
-                var body = Encoding.UTF8.GetBytes(JsonWriter.Serialize(statuses));
-                var json = new WebRequestHelper().GetStringUtf8(MediaServerUrl($"SaveYoutubeSearch?mediaId={mediaId}"), body: body);
-                result = JsonReader.Deserialize<SaveYoutubeSearchResult>(json);
-            });
-            yield return request.WaitThreadOver();
-            onResult?.Invoke(result);
-        }
-
-        public static IEnumerator UpdateBookmarkPosition(int bookmarkInSeconds, Guid mediaId, Action<UpdateBookmarkPositionResult> onResult)
-        {
-            throw new NotImplementedException();
-        }
-
-        private static string MediaServerUrl(string route)
-        {
-            var business = ValvatroBusiness.Instance;
-            return $"http://{business.Configuration.Ip}:{business.Configuration.Port}/{route}&authKey={business.AuthKey}";
+            return Request($"SaveYoutubeSearch?mediaId={mediaId}", statuses, onResult);
         }
 
         /// <summary>
-        /// The bonus video statuses that the players shared for the media in that language.
+        /// Stores on the media server the position to resume the media from.
+        /// </summary>
+        public static IEnumerator UpdateBookmarkPosition(int bookmarkInSeconds, Guid mediaId, Action<UpdateBookmarkPositionResult> onResult)
+        {
+            yield return Request("UpdateBookmarkPosition", new { MediaId = mediaId, BookmarkInSeconds = bookmarkInSeconds }, onResult);
+        }
+
+        /// <summary>
+        /// The bonus video statuses shared for the media in that language.
         /// </summary>
         public static IEnumerator YoutubeStartSearchRequest(Guid authKey, Guid mediaId, string language, Action<YoutubeStartSearchResult> onResult)
         {
-            YoutubeStartSearchResult result = null;
-            var request = new ThreadedMethod(() =>
-            {
-                var json = new WebRequestHelper().GetStringUtf8(MediaServerUrl($"YoutubeStartSearch?mediaId={mediaId}&language={Uri.EscapeDataString(language)}"));
-                result = JsonReader.Deserialize<YoutubeStartSearchResult>(json);
-            });
-            yield return request.WaitThreadOver();
-            onResult?.Invoke(result);
+            return Request($"YoutubeStartSearch?mediaId={mediaId}&language={Uri.EscapeDataString(language)}", null, onResult);
+        }
+
+        /// <summary>
+        /// The main menu of the library.
+        /// </summary>
+        public static IEnumerator GetMainMenu(Action<Menu> onResult)
+        {
+            return Request("Menus/Main", null, onResult);
+        }
+
+        /// <summary>
+        /// A menu of the library with its buttons and their seen states.
+        /// </summary>
+        public static IEnumerator GetMenu(Guid menuId, Action<Menu> onResult)
+        {
+            return Request("Menus/" + menuId, null, onResult);
+        }
+
+        /// <summary>
+        /// Sets the seen state of a button's media; onResult gets the button as the server now has it.
+        /// </summary>
+        public static IEnumerator SetSeenState(Guid buttonId, SeenState seenState, Action<Button> onResult)
+        {
+            return Request("SeenState/" + buttonId, new { SeenState = seenState }, onResult);
+        }
+
+        /// <summary>
+        /// Runs a task of the server (e.g. RefreshMedias); onResult tells whether it was done.
+        /// </summary>
+        public static IEnumerator StartTask(string taskName, Action<bool> onResult)
+        {
+            return Request("Tasks/" + taskName, new { }, (ErrorCodeResult r) => onResult(r != null && r.ErrorCode == ErrorCode.EverythingOK));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 using Assets.Scripts.Helpers.PathHelpers;
 using Assets.Scripts.Helpers.PlayerHelpers;
@@ -54,9 +55,16 @@ namespace Assets.Scripts.Business
             return Plugin.CallStatic<string>("GetRemoteModel");
         }
 
+        /// <summary>
+        /// The shares of a server for the credentials given, as "\\server\share" entries; none
+        /// when the server refuses the credentials.
+        /// </summary>
         public IEnumerator GetSharedFolders(FolderInfo folderInfo, string user, string cryptedPassword, string workgroup, Action<FolderInfo[]> onResult)
         {
-            throw new NotImplementedException();
+            string[] shares = Plugin.CallStatic<string[]>("GetSharedFolders", folderInfo.Name, user, cryptedPassword, workgroup);
+            if (onResult != null)
+                onResult(shares.Select(share => FolderInfo.Create(share, "\\\\" + folderInfo.Name + "\\" + share, FolderInfoType.SharedFolder)).ToArray());
+            yield break;
         }
 
         public void GetSubnetServers()
@@ -64,9 +72,18 @@ namespace Assets.Scripts.Business
             Plugin.CallStatic("GetSubnetServers");
         }
 
+        /// <summary>
+        /// The servers that the subnet scan has found so far; the plug-in gives "name|workgroup".
+        /// </summary>
         public FolderInfo[] GetSubnetServersResult()
         {
-            throw new NotImplementedException();
+            return Plugin.CallStatic<string[]>("GetSubnetServersResult").Select(server =>
+            {
+                string[] nameAndWorkgroup = server.Split('|');
+                FolderInfo folderInfo = FolderInfo.Create(nameAndWorkgroup[0], "\\\\" + nameAndWorkgroup[0], FolderInfoType.ServerDevice);
+                folderInfo.Workgroup = nameAndWorkgroup[1];
+                return folderInfo;
+            }).ToArray();
         }
 
         public string GetTaskStatus(string taskName)
@@ -144,19 +161,45 @@ namespace Assets.Scripts.Business
             return Plugin.CallStatic<bool>("IsVideoCanceled");
         }
 
+        /// <summary>
+        /// The plug-in answers "Success" when the disc menu starts, "Failed" otherwise.
+        /// </summary>
         public PlayErrorCode LaunchBlurayMenu(string path, bool isIso)
         {
-            return Plugin.CallStatic<PlayErrorCode>("LaunchBlurayMenu", path, isIso);
+            return ToPlayErrorCode(Plugin.CallStatic<string>("LaunchBlurayMenu", path, isIso));
         }
 
+        /// <summary>
+        /// Mounts a network share (\\host\share[\folder]); the plug-in answers "Mounted|localFolder" or the
+        /// name of the failure (BadCredentials, BadHostName, BadSharedFolder, Failed).
+        /// </summary>
         public IEnumerator Mount(string path, string host, string userName, string userCryptedPassword, Action<MountResult> onResult)
         {
-            throw new NotImplementedException();
+            var answer = (Plugin.CallStatic<string>("Mount", path, host, userName, userCryptedPassword) ?? string.Empty).Split(new[] { '|' }, 2);
+            MountErrorCode code;
+            if (!Enum.TryParse(answer[0], out code))
+                code = MountErrorCode.Failed;
+            onResult?.Invoke(new MountResult
+            {
+                MountErrorCode = code,
+                MountedPath = code == MountErrorCode.Mounted && answer.Length == 2 ? answer[1] : null,
+            });
+            yield break;
         }
 
+        /// <summary>
+        /// Plays from beginInSeconds to endInSeconds (0 = to the end); the last flag lets the player
+        /// keep a bookmark of the video. The plug-in answers "Success" or "Failed".
+        /// </summary>
         public PlayErrorCode PlayVideoWithTimers(string path, int beginInSeconds, int endInSeconds, bool flag)
         {
-            return Plugin.CallStatic<PlayErrorCode>("PlayVideoWithTimers", path, beginInSeconds, endInSeconds, flag);
+            return ToPlayErrorCode(Plugin.CallStatic<string>("PlayVideoWithTimers", path, beginInSeconds, endInSeconds, flag));
+        }
+
+        private static PlayErrorCode ToPlayErrorCode(string answer)
+        {
+            PlayErrorCode code;
+            return Enum.TryParse(answer, out code) ? code : PlayErrorCode.Failed;
         }
 
         public void SetIsPlaying(bool isPlaying)

@@ -186,23 +186,23 @@ namespace Valvatro.Tests
             {
                 var bar = world.AddBar();
                 ValvatroController.Instance.enabled = true;
-                Assert.True(UnityEngine.EngineHost.RunUntil(() => world.Manager.Menus.Count == 1, 10));
+                Assert.True(MenusWorld.WaitFor(() => world.Manager.Menus.Count == 1));
                 ValvatroBusiness.Instance.CurrentBehaviour = ValvatroBehaviourModeEnum.Administrator;
                 var menu = world.Manager.LastMenuComponent;
 
                 MenusWorld.Click(menu, "Heat");
                 MenusWorld.Click(bar, "SeenButton");
-                Assert.True(UnityEngine.EngineHost.RunUntil(() => world.Media.GetSeenState(heat.Id) == "Seen", 10));
-                Assert.True(UnityEngine.EngineHost.RunUntil(() => menu.MenuModel.Buttons[0].SeenState == SeenState.Seen, 10));
+                Assert.True(MenusWorld.WaitFor(() => world.Media.GetSeenState(heat.Id) == "Seen"));
+                Assert.True(MenusWorld.WaitFor(() => menu.MenuModel.Buttons[0].SeenState == SeenState.Seen));
 
                 MenusWorld.Click(menu, "Alien");
                 MenusWorld.Click(bar, "OngoingButton");
-                Assert.True(UnityEngine.EngineHost.RunUntil(() => world.Media.GetSeenState(alien.Id) == "InProgress", 10));
+                Assert.True(MenusWorld.WaitFor(() => world.Media.GetSeenState(alien.Id) == "InProgress"));
 
                 // The multi-selection goes before the selected button.
                 menu.MultiSelection.AddRange(menu.MenuModel.Buttons.Where(b => b.Id != alien.Id));
                 MenusWorld.Click(bar, "MultipleSetStateAsUnseenOperation");
-                Assert.True(UnityEngine.EngineHost.RunUntil(() => world.Media.GetSeenState(brazil.Id) == "NotSeen" && world.Media.GetSeenState(heat.Id) == "NotSeen", 10));
+                Assert.True(MenusWorld.WaitFor(() => world.Media.GetSeenState(brazil.Id) == "NotSeen" && world.Media.GetSeenState(heat.Id) == "NotSeen"));
                 Assert.Equal("InProgress", world.Media.GetSeenState(alien.Id));
                 Assert.Equal(new[] { SeenState.NotSeen, SeenState.InProgress, SeenState.NotSeen }, menu.MenuModel.Buttons.Select(b => b.SeenState));
             }

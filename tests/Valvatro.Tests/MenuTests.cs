@@ -97,6 +97,24 @@ namespace Valvatro.Tests
             view.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == name).onClick.Invoke();
         }
 
+        /// <summary>
+        /// Runs frames until the condition holds, letting the server's answers arrive (at most 10 s).
+        /// </summary>
+        public static bool WaitFor(Func<bool> condition)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > 10000)
+                {
+                    return false;
+                }
+                EngineHost.RunFrame(0.1f);
+                System.Threading.Thread.Sleep(5);
+            }
+            return true;
+        }
+
         public void Dispose()
         {
             Server.Dispose();
@@ -109,7 +127,7 @@ namespace Valvatro.Tests
         private static readonly Menu Movies = MenusWorld.Menu(MenuCode.Standard,
             MenusWorld.Button("Heat"), MenusWorld.Button("Alien", state: SeenState.Seen), MenusWorld.Button("Brazil", state: SeenState.InProgress));
 
-        private static Menu Main()
+        private static Menu MainMenu()
         {
             return MenusWorld.Menu(MenuCode.Standard,
                 MenusWorld.Button("Movies", ButtonType.Folder, Movies.Id), MenusWorld.Button("Shows", ButtonType.Folder, Guid.NewGuid()));
@@ -118,10 +136,10 @@ namespace Valvatro.Tests
         [Fact]
         public void StartApplication_CreatesTheBarAndShowsTheMainMenuOfTheServer()
         {
-            using (var world = MenusWorld.Create(Main(), Movies))
+            using (var world = MenusWorld.Create(MainMenu(), Movies))
             {
                 world.Root.StartApplication();
-                Assert.True(EngineHost.RunUntil(() => world.Manager.Menus.Count == 1, 10));
+                Assert.True(MenusWorld.WaitFor(() => world.Manager.Menus.Count == 1));
 
                 Assert.IsType<CrossBarComponent>(world.Root.MenuBar);
                 Assert.Same(ValvatroController.Instance.ForegroundSection, world.Root.MenuBar.transform.parent);
@@ -134,12 +152,12 @@ namespace Valvatro.Tests
         [Fact]
         public void ClickingAButton_LoadsItsSubmenu_AndSelectingSetsTheBarContext()
         {
-            using (var world = MenusWorld.Create(Main(), Movies))
+            using (var world = MenusWorld.Create(MainMenu(), Movies))
             {
                 var bar = world.AddBar();
-                world.Open(Main());
+                world.Open(MainMenu());
                 MenusWorld.Click(world.Manager.LastMenuComponent, "Movies");
-                Assert.True(EngineHost.RunUntil(() => world.Manager.Menus.Count == 2, 10));
+                Assert.True(MenusWorld.WaitFor(() => world.Manager.Menus.Count == 2));
 
                 var submenu = world.Manager.LastMenuComponent;
                 Assert.IsType<ScrollMenuComponent>(submenu);
@@ -163,10 +181,10 @@ namespace Valvatro.Tests
         [Fact]
         public void BonusAndTestPatternMenus_FadeTheMenuOutAndBackIn()
         {
-            using (var world = MenusWorld.Create(Main()))
+            using (var world = MenusWorld.Create(MainMenu()))
             {
                 world.AddBar();
-                var main = world.Open(Main());
+                var main = world.Open(MainMenu());
                 world.Manager.StartCoroutine(world.Manager.FadeOutLastMenu(false));
                 EngineHost.RunFrames(1);
                 Assert.False(main.gameObject.activeSelf);
@@ -198,7 +216,7 @@ namespace Valvatro.Tests
         [Fact]
         public void SeasonDetails_SelectsTheNextEpisode_AndStopsAfterTheLast()
         {
-            using (var world = MenusWorld.Create(Main()))
+            using (var world = MenusWorld.Create(MainMenu()))
             {
                 var bar = world.AddBar();
                 var season = MenusWorld.Menu(MenuCode.SeasonDetails,
@@ -220,7 +238,7 @@ namespace Valvatro.Tests
         [Fact]
         public void RefreshTask_ShowsTheOpenMenusAsTheServerNowHasThem()
         {
-            var main = Main();
+            var main = MainMenu();
             using (var world = MenusWorld.Create(main, Movies))
             {
                 world.AddBar();
@@ -229,7 +247,7 @@ namespace Valvatro.Tests
                 world.WriteLibrary(main, Movies);
 
                 ValvatroController.Instance.StartTask(TaskType.RefreshMedias);
-                Assert.True(EngineHost.RunUntil(() => MenusWorld.Texts(world.Manager.LastMenuComponent).Contains("TV shows"), 10));
+                Assert.True(MenusWorld.WaitFor(() => MenusWorld.Texts(world.Manager.LastMenuComponent).Contains("TV shows")));
             }
         }
     }

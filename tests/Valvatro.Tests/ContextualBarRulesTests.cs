@@ -202,9 +202,9 @@ namespace Valvatro.Tests
                 // The multi-selection goes before the selected button.
                 menu.MultiSelection.AddRange(menu.MenuModel.Buttons.Where(b => b.Id != alien.Id));
                 MenusWorld.Click(bar, "MultipleSetStateAsUnseenOperation");
-                Assert.True(MenusWorld.WaitFor(() => world.Media.GetSeenState(brazil.Id) == "NotSeen" && world.Media.GetSeenState(heat.Id) == "NotSeen"));
-                Assert.Equal("InProgress", world.Media.GetSeenState(alien.Id));
+                Assert.True(MenusWorld.WaitFor(() => menu.MenuModel.Buttons.All(b => b.SeenState != SeenState.Seen)));
                 Assert.Equal(new[] { SeenState.NotSeen, SeenState.InProgress, SeenState.NotSeen }, menu.MenuModel.Buttons.Select(b => b.SeenState));
+                Assert.Equal(new[] { "NotSeen", "InProgress", "NotSeen" }, new[] { heat, alien, brazil }.Select(b => world.Media.GetSeenState(b.Id)));
             }
         }
     }

@@ -1,45 +1,104 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+using Assets.Scripts.Helpers;
+using JsonFx.Json;
 using Valvatro.Api.Common;
 using Valvatro.Api.Common.Results;
 
 namespace Assets.Scripts.Business
 {
+    /// <summary>
+    /// The media server's API: JSON over HTTP at http://{Configuration.Ip}:{Configuration.Port}/{route}.
+    /// </summary>
     public static class ValvatroClient
     {
+        private const int TimeoutMilliseconds = 30000;
+
+        /// <summary>
+        /// Calls the route on a thread while the caller's coroutine yields: a GET, or a POST of the
+        /// body as JSON. onResult gets the answer read as T, or null when the call failed.
+        /// </summary>
+        private static IEnumerator Request<T>(string route, object body, Action<T> onResult) where T : class
+        {
+            var configuration = ValvatroBusiness.Instance.Configuration;
+            string url = string.Format("http://{0}:{1}/{2}", configuration.Ip, configuration.Port, route);
+            var headers = new Dictionary<string, string>
+            {
+                { "ApiKey", AbstractValvatroClient.GetApiKey() },
+                { "AuthKey", ValvatroBusiness.Instance.AuthKey.ToString() },
+            };
+            byte[] data = body == null ? null : Encoding.UTF8.GetBytes(JsonWriter.Serialize(body));
+            T result = null;
+            var method = new ThreadedMethod(() =>
+            {
+                try
+                {
+                    result = JsonReader.Deserialize<T>(new WebRequestHelper().GetStringUtf8(url, headers, data, TimeoutMilliseconds));
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("Request " + url + " failed: " + e.Message);
+                }
+            });
+            yield return method.WaitThreadOver();
+            onResult?.Invoke(result);
+        }
+
         public static IEnumerator GetFolderRequest(string path, string user, string host, string workgroup, string cryptedPassword, Action<FoldersResult> onResult)
         {
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// The media of that id, with the position to resume it from.
+        /// </summary>
         public static IEnumerator GetMedia(Guid mediaId, Action<MediaResult> onResult)
         {
-            throw new NotImplementedException();
+            yield return Request("Media/" + mediaId, null, onResult);
         }
 
+        /// <summary>
+        /// The title of the media in that culture, from the media server; null when the server
+        /// cannot be reached.
+        /// </summary>
         public static IEnumerator GetTitleByItemId(Guid authKey, Guid mediaId, string cultureName, Action<TitleByItemIdResult> onResult)
         {
-            throw new NotImplementedException();
+            yield return Request("TitleByItemId?mediaId=" + mediaId + "&culture=" + Uri.EscapeDataString(cultureName), null, onResult);
         }
 
+        /// <summary>
+        /// Keeps the user settings in their file and sends them to the media server.
+        /// </summary>
         public static IEnumerator SaveSettings(Action<ErrorCodeResult> onResult)
         {
-            throw new NotImplementedException();
+            ValvatroBusiness.Instance.SaveSettings();
+            yield return Request("SaveSettings", ValvatroBusiness.Instance.Settings, onResult);
         }
 
+        /// <summary>
+        /// Shares with the media server what was learnt about the bonus videos of the media.
+        /// </summary>
         public static IEnumerator SaveYoutubeSearch(Guid authKey, Guid mediaId, YoutubeVideoStatus[] statuses, Action<SaveYoutubeSearchResult> onResult)
         {
-            throw new NotImplementedException();
+            yield return Request("SaveYoutubeSearch?mediaId=" + mediaId, statuses, onResult);
         }
 
+        /// <summary>
+        /// Stores on the media server the position to resume the media from.
+        /// </summary>
         public static IEnumerator UpdateBookmarkPosition(int bookmarkInSeconds, Guid mediaId, Action<UpdateBookmarkPositionResult> onResult)
         {
-            throw new NotImplementedException();
+            yield return Request("UpdateBookmarkPosition", new { MediaId = mediaId, BookmarkInSeconds = bookmarkInSeconds }, onResult);
         }
 
+        /// <summary>
+        /// The bonus video statuses that the players shared for the media in that language.
+        /// </summary>
         public static IEnumerator YoutubeStartSearchRequest(Guid authKey, Guid mediaId, string language, Action<YoutubeStartSearchResult> onResult)
         {
-            throw new NotImplementedException();
+            yield return Request("YoutubeStartSearch?mediaId=" + mediaId + "&language=" + Uri.EscapeDataString(language), null, onResult);
         }
 
         /// <summary>
@@ -72,27 +131,6 @@ namespace Assets.Scripts.Business
         public static IEnumerator StartTask(string taskName, Action<bool> onResult)
         {
             return Request("Tasks/" + taskName, new { }, (ErrorCodeResult r) => onResult(r != null && r.ErrorCode == ErrorCode.EverythingOK));
-        }
-
-        // TEMPORARY (menus branch): stands for the core developer's request helper until main has it.
-        private static IEnumerator Request<T>(string route, object body, Action<T> onResult) where T : class
-        {
-            var configuration = ValvatroBusiness.Instance.Configuration;
-            string url = string.Format("http://{0}:{1}/{2}", configuration.Ip, configuration.Port, route);
-            var client = new System.Net.Http.HttpClient();
-            var task = body == null
-                ? client.GetAsync(url)
-                : client.PostAsync(url, new System.Net.Http.StringContent(JsonFx.Json.JsonWriter.Serialize(body)));
-            while (!task.IsCompleted)
-            {
-                yield return null;
-            }
-            T result = null;
-            if (!task.IsFaulted && task.Result.IsSuccessStatusCode)
-            {
-                result = JsonFx.Json.JsonReader.Deserialize<T>(task.Result.Content.ReadAsStringAsync().Result);
-            }
-            onResult(result);
         }
     }
 }

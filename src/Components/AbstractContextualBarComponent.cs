@@ -211,9 +211,13 @@ namespace Assets.Scripts.Components
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Opens the settings popup, which lists the rows of the advanced section.
+        /// </summary>
         public void ShowSettings()
         {
-            throw new NotImplementedException();
+            StartCoroutine(Assets.Scripts.Business.Prefabs.Instance.InstanciatePopupComponentWithGrid<Assets.Scripts.Components.Settings.SettingsPopupComponent>(
+                "ContextualViews/Settings/SettingsPopup", k => { }));
         }
 
         public void ShowSortOptions()
@@ -226,9 +230,13 @@ namespace Assets.Scripts.Components
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Starts gathering the bonus videos of the selected button.
+        /// </summary>
         public void ShowYoutubeBonus()
         {
-            throw new NotImplementedException();
+            var searchBonus = new GameObject("SearchBonus").AddComponent<Youtube.SearchBonusComponent>();
+            searchBonus.Source = Context.Source as Valvatro.Api.Common.Button;
         }
 
         public void SwapServer()

@@ -19,6 +19,7 @@ namespace Assets.Scripts.Business
         /// </summary>
         public static readonly Dictionary<string, Type> ConcreteTypes = new Dictionary<string, Type>
         {
+            { "ContextualViews/Crossbar/CrossBar", typeof(Assets.Scripts.Components.Crossbar.CrossBarComponent) },
         };
 
         private static Prefabs _instance;

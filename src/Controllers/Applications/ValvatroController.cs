@@ -25,7 +25,7 @@ namespace Assets.Scripts.Controllers.Applications
         /// </summary>
         public Transform ForegroundSection { get; private set; }
 
-        public VirtualRemote VirtualRemote { get; private set; }
+        public VirtualRemote VirtualRemote { get; set; }
 
         void Awake()
         {

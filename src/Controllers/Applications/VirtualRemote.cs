@@ -9,7 +9,7 @@ namespace Assets.Scripts.Controllers.Applications
     {
         private readonly GameObject _view;
 
-        public VirtualRemote(Transform parent)
+        public VirtualRemote(Transform parent = null)
         {
             _view = new GameObject("VirtualRemote");
             _view.transform.SetParent(parent, false);

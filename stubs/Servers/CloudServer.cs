@@ -60,7 +60,7 @@ namespace Servers
 
         private static Reply IsAlive(Request request)
         {
-            return Reply.Text(JsonSerializer.Serialize(new { ErrorCode = "NoError", ServerTime = DateTime.UtcNow }));
+            return Reply.Text(JsonSerializer.Serialize(new { ErrorCode = "None", ServerTime = DateTime.UtcNow }));
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using Assets.Scripts.Components.NavigationHelpers;
+using Assets.Scripts.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,23 +15,21 @@ namespace Assets.Scripts.Components.PinCode
         private Text _title;
         private Text _disclaimer;
         private InputField _code;
-        private Button _ok;
         private Text _cancelText;
+        private Action<string> _okAction;
 
         public event Action OnCancel;
 
         void Awake()
         {
-            _title = AddChild<Text>("Title");
-            _disclaimer = AddChild<Text>("Disclaimer");
-            _code = AddChild<InputField>("Code");
+            _title = GUIHelper.AddText(transform, "Title", string.Empty);
+            _disclaimer = GUIHelper.AddText(transform, "Disclaimer", string.Empty);
+            GameObject code = new GameObject("Code");
+            code.transform.SetParent(transform, false);
+            _code = code.AddComponent<InputField>();
             _code.contentType = InputField.ContentType.Pin;
-
-            _ok = AddChild<Button>("Ok");
-            AddChild<Text>("Text", _ok.transform).text = LocalizationComponent.TranslateText("Button.Ok");
-            Button cancel = AddChild<Button>("Cancel");
-            _cancelText = AddChild<Text>("Text", cancel.transform);
-            cancel.onClick.AddListener(Cancel);
+            GUIHelper.AddButton(transform, LocalizationComponent.TranslateText("Button.Ok"), () => _okAction?.Invoke(_code.text));
+            _cancelText = GUIHelper.AddButton(transform, string.Empty, Cancel).GetComponentInChildren<Text>();
         }
 
         void Start()
@@ -47,8 +46,7 @@ namespace Assets.Scripts.Components.PinCode
             _title.text = LocalizationComponent.TranslateText(titleKey);
             _disclaimer.text = LocalizationComponent.TranslateText(disclaimerKey);
             _cancelText.text = LocalizationComponent.TranslateText(cancelTextKey);
-            _ok.onClick.RemoveAllListeners();
-            _ok.onClick.AddListener(() => okAction?.Invoke(_code.text));
+            _okAction = okAction;
         }
 
         public void DestroyThis()
@@ -59,13 +57,6 @@ namespace Assets.Scripts.Components.PinCode
         private void Cancel()
         {
             OnCancel?.Invoke();
-        }
-
-        private T AddChild<T>(string name, Transform parent = null) where T : Component
-        {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent ?? transform, false);
-            return child.AddComponent<T>();
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Assets.Scripts.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -21,16 +22,13 @@ namespace Assets.Scripts.Components.PopupWindows
 
         void Awake()
         {
-            _title = AddChild<Text>("Title");
-            _mailTarget = AddChild<Text>("MailTarget");
-            TokenInput = AddChild<InputField>("Token");
-
-            Button submit = AddChild<Button>("Submit");
-            AddChild<Text>("Text", submit.transform).text = LocalizationComponent.TranslateText("AddToken.Submit");
-            submit.onClick.AddListener(() => Close(OnSubmitEvent));
-            Button changeAccount = AddChild<Button>("ChangeAccount");
-            AddChild<Text>("Text", changeAccount.transform).text = LocalizationComponent.TranslateText("AddToken.ChangeAccount");
-            changeAccount.onClick.AddListener(() => Close(OnChangeAccountEvent));
+            _title = GUIHelper.AddText(transform, "Title", string.Empty);
+            _mailTarget = GUIHelper.AddText(transform, "MailTarget", string.Empty);
+            GameObject token = new GameObject("Token");
+            token.transform.SetParent(transform, false);
+            TokenInput = token.AddComponent<InputField>();
+            GUIHelper.AddButton(transform, LocalizationComponent.TranslateText("AddToken.Submit"), () => Close(OnSubmitEvent));
+            GUIHelper.AddButton(transform, LocalizationComponent.TranslateText("AddToken.ChangeAccount"), () => Close(OnChangeAccountEvent));
         }
 
         public void SetMailTarget(string email)
@@ -47,13 +45,6 @@ namespace Assets.Scripts.Components.PopupWindows
         {
             action?.Invoke();
             Destroy(gameObject);
-        }
-
-        private T AddChild<T>(string name, Transform parent = null) where T : Component
-        {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent ?? transform, false);
-            return child.AddComponent<T>();
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using Assets.Scripts.Business.Authentication;
+using Assets.Scripts.Helpers;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -28,16 +29,11 @@ namespace Assets.Scripts.Components.PopupWindows
 
         void Awake()
         {
-            AddChild<Text>("Title").text = LocalizationComponent.TranslateText("LogIn.Title");
-            Email = AddChild<InputField>("Email");
-            Email.contentType = InputField.ContentType.EmailAddress;
-            Password = AddChild<InputField>("Password");
-            Password.contentType = InputField.ContentType.Password;
-            _errorText = AddChild<Text>("Error");
-
-            Button logIn = AddChild<Button>("LogIn");
-            AddChild<Text>("Text", logIn.transform).text = LocalizationComponent.TranslateText("LogIn.Submit");
-            logIn.onClick.AddListener(() =>
+            GUIHelper.AddText(transform, "Title", LocalizationComponent.TranslateText("LogIn.Title"));
+            Email = AddInput("Email", InputField.ContentType.EmailAddress);
+            Password = AddInput("Password", InputField.ContentType.Password);
+            _errorText = GUIHelper.AddText(transform, "Error", string.Empty);
+            GUIHelper.AddButton(transform, LocalizationComponent.TranslateText("LogIn.Submit"), () =>
             {
                 OnLogin.Invoke();
                 Destroy(gameObject);
@@ -55,11 +51,13 @@ namespace Assets.Scripts.Components.PopupWindows
             _errorText.text = LocalizationComponent.TranslateText(timeoutType == TimeoutTypes.NoInternet ? "Messages.TimeoutNoInternet" : "Messages.TimeoutCloud");
         }
 
-        private T AddChild<T>(string name, Transform parent = null) where T : Component
+        private InputField AddInput(string name, InputField.ContentType contentType)
         {
             GameObject child = new GameObject(name);
-            child.transform.SetParent(parent ?? transform, false);
-            return child.AddComponent<T>();
+            child.transform.SetParent(transform, false);
+            InputField input = child.AddComponent<InputField>();
+            input.contentType = contentType;
+            return input;
         }
     }
 }

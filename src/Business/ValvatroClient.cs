@@ -46,9 +46,13 @@ namespace Assets.Scripts.Business
             onResult?.Invoke(result);
         }
 
+        /// <summary>
+        /// The folders that the media server lists for a path of its own, or of a share of the host
+        /// that it reaches with the credentials given; null when the server cannot be reached.
+        /// </summary>
         public static IEnumerator GetFolderRequest(string path, string user, string host, string workgroup, string cryptedPassword, Action<FoldersResult> onResult)
         {
-            throw new NotImplementedException();
+            yield return Request("GetFolder", new { Path = path, User = user, Host = host, Workgroup = workgroup, CryptedPassword = cryptedPassword }, onResult);
         }
 
         /// <summary>
@@ -59,9 +63,13 @@ namespace Assets.Scripts.Business
             yield return Request("Media/" + mediaId, null, onResult);
         }
 
+        /// <summary>
+        /// The title of the media in that culture, from the media server; null when the server
+        /// cannot be reached.
+        /// </summary>
         public static IEnumerator GetTitleByItemId(Guid authKey, Guid mediaId, string cultureName, Action<TitleByItemIdResult> onResult)
         {
-            throw new NotImplementedException();
+            yield return Request("TitleByItemId?mediaId=" + mediaId + "&culture=" + Uri.EscapeDataString(cultureName), null, onResult);
         }
 
         /// <summary>
@@ -73,9 +81,12 @@ namespace Assets.Scripts.Business
             yield return Request("SaveSettings", ValvatroBusiness.Instance.Settings, onResult);
         }
 
+        /// <summary>
+        /// Shares with the media server what was learnt about the bonus videos of the media.
+        /// </summary>
         public static IEnumerator SaveYoutubeSearch(Guid authKey, Guid mediaId, YoutubeVideoStatus[] statuses, Action<SaveYoutubeSearchResult> onResult)
         {
-            throw new NotImplementedException();
+            yield return Request("SaveYoutubeSearch?mediaId=" + mediaId, statuses, onResult);
         }
 
         /// <summary>
@@ -86,9 +97,12 @@ namespace Assets.Scripts.Business
             yield return Request("UpdateBookmarkPosition", new { MediaId = mediaId, BookmarkInSeconds = bookmarkInSeconds }, onResult);
         }
 
+        /// <summary>
+        /// The bonus video statuses that the players shared for the media in that language.
+        /// </summary>
         public static IEnumerator YoutubeStartSearchRequest(Guid authKey, Guid mediaId, string language, Action<YoutubeStartSearchResult> onResult)
         {
-            throw new NotImplementedException();
+            yield return Request("YoutubeStartSearch?mediaId=" + mediaId + "&language=" + Uri.EscapeDataString(language), null, onResult);
         }
 
         /// <summary>
@@ -121,27 +135,6 @@ namespace Assets.Scripts.Business
         public static IEnumerator StartTask(string taskName, Action<bool> onResult)
         {
             return Request("Tasks/" + taskName, new { }, (ErrorCodeResult r) => onResult(r != null && r.ErrorCode == ErrorCode.EverythingOK));
-        }
-
-        // TEMPORARY (menus branch): stands for the core developer's request helper until main has it.
-        private static IEnumerator Request<T>(string route, object body, Action<T> onResult) where T : class
-        {
-            var configuration = ValvatroBusiness.Instance.Configuration;
-            string url = string.Format("http://{0}:{1}/{2}", configuration.Ip, configuration.Port, route);
-            var client = new System.Net.Http.HttpClient();
-            var task = body == null
-                ? client.GetAsync(url)
-                : client.PostAsync(url, new System.Net.Http.StringContent(JsonFx.Json.JsonWriter.Serialize(body)));
-            while (!task.IsCompleted)
-            {
-                yield return null;
-            }
-            T result = null;
-            if (!task.IsFaulted && task.Result.IsSuccessStatusCode)
-            {
-                result = JsonFx.Json.JsonReader.Deserialize<T>(task.Result.Content.ReadAsStringAsync().Result);
-            }
-            onResult(result);
         }
     }
 }

@@ -106,7 +106,7 @@ namespace Assets.Scripts.Controllers.Applications
         private IEnumerator SendCollectionCsvCoroutine()
         {
             string csv = null;
-            var url = MediaServerUrl("Collection/Csv") + "?collection=" + Uri.EscapeDataString(Business.ValvatroBusiness.Instance.Collection ?? "");
+            var url = MediaServerUrl("Collection/Csv") + "?collection=" + System.Uri.EscapeDataString(Business.ValvatroBusiness.Instance.Collection ?? "");
             var request = new Helpers.ThreadedMethod(() => csv = new Helpers.WebRequestHelper().GetStringUtf8(url, null, null, 30000));
             yield return request.WaitThreadOver();
             if (string.IsNullOrEmpty(csv))

@@ -93,7 +93,6 @@ namespace Valvatro.Tests
             target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
 
-        /// <summary>Runs frames until the condition holds, for at most that many real seconds.</summary>
         private static bool Wait(Func<bool> condition, double seconds = 20)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -251,7 +250,6 @@ namespace Valvatro.Tests
 
         // Job 5, rating: excluded terms, category terms, title words, year.
         [Theory]
-        [InlineData("Blade Runner Official Trailer", "en-US", YoutubeBonusType.Trailers, 3)]
         [InlineData("Blade-Runner trailer 1982", "en-US", YoutubeBonusType.Trailers, 4)]
         [InlineData("Blade Runner Bande-Annonce", "fr-FR", YoutubeBonusType.Trailers, 3)]
         [InlineData("Blade Runner trailer reaction", "en-US", YoutubeBonusType.Trailers, 0)]

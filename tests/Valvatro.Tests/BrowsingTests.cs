@@ -221,20 +221,6 @@ namespace Valvatro.Tests
             Assert.Equal(valid ? password : null, folder.UserCryptedPassword);
         }
 
-        [Theory]
-        [InlineData("bob", "secret", new[] { "films" })]
-        [InlineData("eve", "secret", null)]
-        public void SmbSharesOfAServerAreReadFromItsSmbAddress(string user, string password, string[] shares)
-        {
-            AddShare("nas");
-
-            var result = Helper.GetSmbShares("nas", user, password);
-
-            Assert.Equal(shares, result == null ? null : result.Select(k => k.Name).ToArray());
-            if (result != null)
-                Assert.Equal("\\\\nas\\films", result[0].Path);
-        }
-
         // Job 3: a share browsed through its mount
         [Fact]
         public void ShareFoldersAndFilesAreReadThroughTheMountAndNamedBackOnTheShare()

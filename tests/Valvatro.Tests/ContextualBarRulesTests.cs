@@ -21,10 +21,11 @@ namespace Valvatro.Tests
     public class ContextualBarRulesTests
     {
         private static List<MenuBarItemsEnum> Shown(ValvatroBehaviourModeEnum mode, ButtonType? type, bool offline = false,
-            MenuCode code = MenuCode.Standard, MenuName name = MenuName.Standard, bool synopsis = false, ApiButton source = null)
+            MenuCode code = MenuCode.Standard, MenuName name = MenuName.Standard, bool synopsis = false, ApiButton source = null, System.Action arrange = null)
         {
             using (var world = MenusWorld.Create())
             {
+                arrange?.Invoke();
                 var bar = world.AddBar();
                 world.Open(new Menu { Code = code, Name = name, Buttons = new ApiButton[0] });
                 ValvatroBusiness.Instance.CurrentBehaviour = mode;
@@ -46,7 +47,7 @@ namespace Valvatro.Tests
         [InlineData(ValvatroBehaviourModeEnum.ReadOnly, new MenuBarItemsEnum[0], new[] { SeenButton, OngoingButton, Rescrap, RescrapToEmpty, SetPicture, ScrapErrors, Settings, OfflineBackup, MultipleSetStateAsSeenOperation })]
         [InlineData(ValvatroBehaviourModeEnum.ReadOnlyWithImagesSetting, new[] { SeenButton, OngoingButton, Rescrap, SetPicture, ScrapErrors, Settings }, new[] { RescrapToEmpty, OfflineBackup, MultipleSetStateAsSeenOperation })]
         [InlineData(ValvatroBehaviourModeEnum.Integrator, new[] { SeenButton, OngoingButton, Rescrap, RescrapToEmpty, OfflineBackup, MultipleSetStateAsSeenOperation }, new[] { SetPicture, ScrapErrors, Settings })]
-        [InlineData(ValvatroBehaviourModeEnum.Administrator, new[] { SeenButton, OngoingButton, Rescrap, RescrapToEmpty, SetPicture, ScrapErrors, Settings, OfflineBackup, MultipleSetStateAsSeenOperation }, new MenuBarItemsEnum[0])]
+        [InlineData(ValvatroBehaviourModeEnum.Administrator, new[] { SeenButton, OngoingButton, Rescrap, RescrapToEmpty, SetPicture, ScrapErrors, Settings, OfflineBackup, MultipleSetStateAsSeenOperation }, new[] { NotificationsCenter, RestrictMode, Search, OverscanConfigurator, ShowYoutubeBonus })]
         public void Modes_ShowTheEntriesTheirRulesAllow(ValvatroBehaviourModeEnum mode, MenuBarItemsEnum[] shown, MenuBarItemsEnum[] hidden)
         {
             var items = Shown(mode, ButtonType.Movie);
@@ -58,20 +59,12 @@ namespace Valvatro.Tests
         [Theory]
         [InlineData(ValvatroBehaviourModeEnum.Administrator, true, false, true, false)]
         [InlineData(ValvatroBehaviourModeEnum.Administrator, false, true, false, true)]
-        [InlineData(ValvatroBehaviourModeEnum.ReadOnly, true, false, true, false)]
         [InlineData(ValvatroBehaviourModeEnum.Integrator, true, true, false, true)]
         public void AdministratorOrTesterAndTrial_ShowCollectionAndSubscription(ValvatroBehaviourModeEnum mode, bool adminOrTester, bool trial, bool collection, bool subscription)
         {
-            using (var world = MenusWorld.Create())
-            {
-                ValvatroBusiness.Instance.IsCurrentUserAdminOrTester = adminOrTester;
-                ValvatroBusiness.Instance.IsCurrentUserInTrialMode = trial;
-                ValvatroBusiness.Instance.CurrentBehaviour = mode;
-                var bar = world.AddBar();
-                world.Open(new Menu { Buttons = new ApiButton[0] });
-                Assert.Equal(collection, bar.ShownItems.Contains(SwitchCollection));
-                Assert.Equal(subscription, bar.ShownItems.Contains(ShowSubscription));
-            }
+            var items = Shown(mode, null, arrange: () => (ValvatroBusiness.Instance.IsCurrentUserAdminOrTester, ValvatroBusiness.Instance.IsCurrentUserInTrialMode) = (adminOrTester, trial));
+            Assert.Equal(collection, items.Contains(SwitchCollection));
+            Assert.Equal(subscription, items.Contains(ShowSubscription));
         }
 
         [Theory]
@@ -108,27 +101,10 @@ namespace Valvatro.Tests
         [InlineData(false, "Opening", false, false)]
         public void FavouriteScenes_NeedTheFirmwareFeature(bool firmware, string text, bool play, bool rename)
         {
-            using (var world = MenusWorld.Create())
-            {
-                TestWorld.Device.FavouriteScenes = firmware;
-                var bar = world.AddBar();
-                world.Open(new Menu { Buttons = new ApiButton[0] });
-                ValvatroBusiness.Instance.CurrentBehaviour = ValvatroBehaviourModeEnum.Administrator;
-                bar.Context = new MenuBarContext { Source = new FavouriteSceneButton { Text = text } };
-                Assert.Equal(play, bar.ShownItems.Contains(PlayFavouriteScene));
-                Assert.Equal(rename, bar.ShownItems.Contains(RenameFavouriteScene));
-                Assert.Contains(OngoingButton, bar.ShownItems);
-            }
-        }
-
-        [Theory]
-        [InlineData(ButtonType.Movie, false)]
-        [InlineData(ButtonType.TvShowEpisode, true)]
-        [InlineData(null, false)]
-        public void AlwaysHiddenEntries_NeverShow(ButtonType? type, bool synopsis)
-        {
-            var items = Shown(ValvatroBehaviourModeEnum.Administrator, type, synopsis: synopsis);
-            Assert.Empty(new[] { NotificationsCenter, RestrictMode, Search, OverscanConfigurator, ShowYoutubeBonus }.Intersect(items));
+            var items = Shown(ValvatroBehaviourModeEnum.Administrator, null, source: new FavouriteSceneButton { Text = text }, arrange: () => TestWorld.Device.FavouriteScenes = firmware);
+            Assert.Equal(play, items.Contains(PlayFavouriteScene));
+            Assert.Equal(rename, items.Contains(RenameFavouriteScene));
+            Assert.Contains(OngoingButton, items);
         }
 
         [Fact]

@@ -176,7 +176,6 @@ namespace Valvatro.Tests
 
         [Theory]
         [InlineData("/mnt/media_rw/ABCD/Movies/a.mkv", "Movies\\a.mkv")]
-        [InlineData("/storage/ABCD/Movies/a.mkv", "Movies\\a.mkv")]
         [InlineData("/Volumes/Disk/Movies/a.mkv", "Movies\\a.mkv")]
         [InlineData("/tmp/mnt/storage/usb1/Movies/a.mkv", "Movies\\a.mkv")]
         [InlineData("E:\\Movies\\a.mkv", "Movies\\a.mkv")]

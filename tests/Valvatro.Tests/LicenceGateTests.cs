@@ -85,7 +85,7 @@ namespace Valvatro.Tests
             {
                 Click(Await("Messages.InvalidDeviceLicenceTitle"), "Button.Retry");
             }
-            AddTokenComponent tokenPopup = Await("AuthView.NewToken").GetComponent<AddTokenComponent>();
+            Await("AuthView.NewToken");
             Assert.Null(Find("Messages.InvalidDeviceLicenceTitle"));
             Assert.False(_started);
         }

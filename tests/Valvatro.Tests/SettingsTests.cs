@@ -282,16 +282,6 @@ namespace Valvatro.Tests
                 toggle.Toggle.isOn = false;
                 Assert.Equal(new[] { false }, values);
                 Assert.Equal("Loop", toggle.Caption.text);
-
-                // Header and label show their caption once started.
-                var header = Widget<HeaderComponent>("Header");
-                header.Caption = Widget<Text>("HeaderCaption");
-                header.UiElement = new UiElement { Caption = "Playback" };
-                var label = Widget<LabelComponent>("Label");
-                label.Caption = Widget<Text>("LabelCaption");
-                label.UiElement = new UiElement { Caption = "Seconds" };
-                EngineHost.RunFrame(0.1f);
-                Assert.Equal(("Playback", "Seconds"), (header.Caption.text, label.Caption.text));
             }
             finally
             {

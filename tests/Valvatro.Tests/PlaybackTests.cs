@@ -70,16 +70,15 @@ namespace Valvatro.Tests
             _scene.AddComponent<RootController>().enabled = false;
             _scene.AddComponent<ValvatroService>();
             _scene.AddComponent<WatermarkComponent>();
-            var controller = _scene.AddComponent<ValvatroController>();
-            controller.enabled = false;
-            controller.BackgroundManager = _scene.AddComponent<BackgroundsSwapperComponent>();
+            _scene.AddComponent<BackgroundsSwapperComponent>();
+            _scene.AddComponent<ValvatroController>();
             _scene.AddComponent<AgingPlayerHelper>();
             _scene.AddComponent<AndroidPlayerPathHelper>();
+            _scene.AddComponent<AndroidPlayerBrowsingHelper>();
             _runner = _scene.AddComponent<Runner>();
-            var menus = _scene.AddComponent<MenuManagerComponent>();
-            menus.enabled = false;
-            menus.LastMenuComponent = _scene.AddComponent<BaseMenuComponent>();
-            menus.LastMenuComponent.MenuModel = new Valvatro.Api.Common.Menu { Code = MenuCode.CustomGroupMenu };
+            _scene.AddComponent<MenuManagerComponent>();
+            EngineHost.RunFrame(0.1f);
+            _runner.StartCoroutine(MenuManagerComponent.Instance.LoadMenu(new Valvatro.Api.Common.Menu { Code = MenuCode.CustomGroupMenu, Buttons = new MediaButton[0] }, (MenuType)Enum.Parse(typeof(MenuType), "Main")));
             EngineHost.RunFrame(0.1f);
         }
 
@@ -103,7 +102,9 @@ namespace Valvatro.Tests
             Directory.CreateDirectory(Path.Combine(_folder, "nas"));
             foreach (var file in files)
                 MakeFile(Path.Combine("nas", file));
-            TestWorld.Device.NetworkShares.Add(new Device.DevicePlugin.NetworkShare { Host = "nas", Name = "films", LocalFolder = Path.Combine(_folder, "nas"), UserName = "guest" });
+            var server = new Device.SubnetServer { Name = "nas", User = "guest" };
+            server.Shares["films"] = Path.Combine(_folder, "nas");
+            TestWorld.Device.SubnetServers.Add(server);
             var folder = new Folder { Host = "nas", Path = "\\\\nas\\films", UserName = "guest", VolumeLabel = "films" };
             ((List<Folder>)ValvatroBusiness.Instance.Settings.Folders).Add(folder);
             return folder;
@@ -131,7 +132,7 @@ namespace Valvatro.Tests
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, "condition not reached");
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "condition not reached; log: " + string.Join("\n", UnityEngine.Debug.Messages.TakeLast(6)));
                 EngineHost.RunFrame(0.1f);
                 System.Threading.Thread.Sleep(1);
             }
@@ -153,7 +154,7 @@ namespace Valvatro.Tests
         /// <summary>An error or information notification holding that (translated) text was shown.</summary>
         internal static bool Notified(string text)
         {
-            return UnityEngine.Debug.Messages.Any(m => m.StartsWith("Notification (") && m.Contains(text));
+            return UnityEngine.Debug.Messages.Any(m => m.Contains("Notification (") && m.Contains(text));
         }
 
         private SynopsisVideoLauncherComponent Launch(Media media, GroupPlaylist playlist = null)
@@ -246,7 +247,6 @@ namespace Valvatro.Tests
                 AddShare("Movie.mkv");
                 var media = AddMedia(inLibrary ? "\\\\nas\\films\\Movie.mkv" : "\\\\other\\Movie.mkv");
                 remote.PlayingMediaId = alreadyPlaying ? media.Id : Guid.Empty;
-                ValvatroController.Instance.VirtualRemote = new VirtualRemote();
                 ValvatroBusiness.Instance.PlayType = PlayType.Remote;
                 ValvatroRemoteControlClient.Target = player ? "127.0.0.1" : null;
                 var launcher = Launch(media);

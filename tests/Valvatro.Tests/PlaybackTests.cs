@@ -69,7 +69,7 @@ namespace Valvatro.Tests
             _scene = new GameObject("Scene");
             _scene.AddComponent<RootController>().enabled = false;
             _scene.AddComponent<ValvatroService>();
-            _scene.AddComponent<WatermarkComponent>();
+            new GameObject("Watermark").AddComponent<WatermarkComponent>();
             _scene.AddComponent<BackgroundsSwapperComponent>();
             _scene.AddComponent<ValvatroController>();
             _scene.AddComponent<AgingPlayerHelper>();
@@ -110,10 +110,10 @@ namespace Valvatro.Tests
             return folder;
         }
 
-        private Media AddMedia(string databasePath)
+        private Media AddMedia(string databasePath, int bookmark = 0)
         {
             var media = new Media { Id = Guid.NewGuid(), Path = databasePath };
-            _mediaServer.Library.Media.Add(new LibraryMedia { Id = media.Id, Path = databasePath, BookmarkVideoPosition = 77 });
+            _mediaServer.Library.Media.Add(new LibraryMedia { Id = media.Id, Path = databasePath, BookmarkVideoPosition = bookmark });
             return media;
         }
 
@@ -132,7 +132,7 @@ namespace Valvatro.Tests
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, "condition not reached; log: " + string.Join("\n", UnityEngine.Debug.Messages.TakeLast(6)));
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "condition not reached; log: " + string.Join("\n", UnityEngine.Debug.Messages.TakeLast(12)));
                 EngineHost.RunFrame(0.1f);
                 System.Threading.Thread.Sleep(1);
             }
@@ -175,12 +175,13 @@ namespace Valvatro.Tests
         public void LocalPlay_MountsTheShare_PlaysAndSendsTheBookmark(int stoppedAt, int expectedBookmark)
         {
             AddShare("Movie.mkv");
-            var media = AddMedia("\\\\nas\\films\\Movie.mkv");
+            var media = AddMedia("\\\\nas\\films\\Movie.mkv", 77);
             var local = Path.Combine(_folder, "nas", "Movie.mkv");
             TestWorld.Device.VideoDurations[local] = 3200;
             var launcher = Launch(media);
 
             WaitFor(() => TestWorld.Device.PlayingPath == local);
+            ((AgingPlayerHelper)AbstractPlayerHelper.Instance).Age(stoppedAt);
             TestWorld.Device.StopVideo(stoppedAt);
             WaitFor(() => launcher == null);
 

@@ -64,9 +64,13 @@ namespace Assets.Scripts.Business
             _instance = null;
         }
 
+        /// <summary>
+        /// Tells why the cloud did not answer: no network on the player, or the cloud out of reach.
+        /// </summary>
         public IEnumerator CheckConnection(Action<TimeoutTypes> onResult)
         {
-            throw new NotImplementedException();
+            onResult(Application.internetReachability == NetworkReachability.NotReachable ? TimeoutTypes.NoInternet : TimeoutTypes.NoCloud);
+            yield break;
         }
 
         /// <summary>
@@ -92,9 +96,29 @@ namespace Assets.Scripts.Business
             }
         }
 
+        /// <summary>
+        /// Downloads the picture of a hash from the media server at the given size and hands it on
+        /// as a sprite, or null when there is none. The last flag is passed as false by its only
+        /// caller and asks for nothing more.
+        /// </summary>
         public IEnumerator GetSprite(string hash, PictureTypeEnum pictureType, int width, int height, Action<Sprite> onResult, bool flag)
         {
-            throw new NotImplementedException();
+            Sprite sprite = null;
+            if (!string.IsNullOrEmpty(hash))
+            {
+                var url = $"http://{Configuration.Ip}:{Configuration.Port}/Picture?hash={Uri.EscapeDataString(hash)}" +
+                          $"&type={pictureType}&width={width}&height={height}";
+                byte[] data = null;
+                yield return Controllers.Downloads.ValvatroPictureDownloadManager.Instance.Download(url, result => { data = result; });
+
+                var texture = new Texture2D(2, 2);
+                if (data != null && texture.LoadImage(data))
+                {
+                    sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                }
+            }
+
+            onResult?.Invoke(sprite);
         }
 
         public void SaveConfiguration()
@@ -110,9 +134,12 @@ namespace Assets.Scripts.Business
             Save(SettingsFileName, Settings);
         }
 
+        /// <summary>
+        /// Saves the licence that the cloud granted, so that it is read back at the next start.
+        /// </summary>
         public void SaveDeviceLicence(DeviceLicence licence)
         {
-            throw new NotImplementedException();
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, DeviceLicenceFileName), JsonWriter.Serialize(licence));
         }
 
         private static T Load<T>(string fileName) where T : class
@@ -150,7 +177,27 @@ namespace Assets.Scripts.Business
         /// </summary>
         public ValvatroBehaviourModeEnum CurrentBehaviour { get; set; } = ValvatroBehaviourModeEnum.Integrator;
 
-        public DeviceLicence DeviceLicenceFile { get; set; }
+        private const string DeviceLicenceFileName = "DeviceLicence.json";
+
+        /// <summary>
+        /// The saved licence, or null when none was saved or the file cannot be read.
+        /// </summary>
+        public DeviceLicence DeviceLicenceFile
+        {
+            get
+            {
+                string path = Path.Combine(Application.persistentDataPath, DeviceLicenceFileName);
+                try
+                {
+                    return File.Exists(path) ? JsonReader.Deserialize<DeviceLicence>(File.ReadAllText(path)) : null;
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("Unreadable device licence: " + e.Message);
+                    return null;
+                }
+            }
+        }
 
         public bool IsAdminUser { get; set; }
 
@@ -158,7 +205,17 @@ namespace Assets.Scripts.Business
 
         public bool IsCurrentUserInTrialMode { get; set; }
 
-        public bool IsLicenceValid { get; set; }
+        /// <summary>
+        /// True when a licence was saved for this device and has not expired.
+        /// </summary>
+        public bool IsLicenceValid
+        {
+            get
+            {
+                DeviceLicence licence = DeviceLicenceFile;
+                return licence != null && licence.DeviceId == GetDeviceId() && licence.ExpirationDate.ToUniversalTime() > DateTime.UtcNow;
+            }
+        }
 
         /// <summary>
         /// True when the program runs against the maker's cloud rather than a media server of the

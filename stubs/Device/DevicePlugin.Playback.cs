@@ -1,5 +1,5 @@
-// Stand-in for the player device, playback area: mounts of the subnet servers' shares (each one a
-// local folder), the videos it plays with their bookmarks ("position|duration"), a stop by the user, the
+// Stand-in for the player device, playback area: the network shares it can mount (each one a local
+// folder), the videos it plays with their bookmarks ("position|duration"), a stop by the user, the
 // Blu-ray menu, and the URLs handed to Android. Starting a video hands the screen to the external
 // player, which pauses Unity until the video ends.
 using System;
@@ -12,6 +12,21 @@ namespace Device
 {
     public partial class DevicePlugin
     {
+        /// <summary>
+        /// A share of a server on the network, seen by the player as a local folder.
+        /// </summary>
+        public class NetworkShare
+        {
+            public string Host;
+            public string Name;
+            public string LocalFolder;
+            /// <summary>The account the share accepts ("guest" or null for open access to that name).</summary>
+            public string UserName;
+            public string CryptedPassword;
+        }
+
+        public List<NetworkShare> NetworkShares = new List<NetworkShare>();
+
         /// <summary>Network paths mounted, with the local folder of each.</summary>
         public Dictionary<string, string> Mounts = new Dictionary<string, string>();
 
@@ -36,22 +51,24 @@ namespace Device
         private int _playingEnd;
 
         /// <summary>
-        /// Answers "Mounted|localFolder" for a share of a subnet server that accepts the account, else the
-        /// failure's name.
+        /// Answers "Mounted|localFolder" for a known share with its account, else the failure's name.
         /// </summary>
         public string Mount(string path, string host, string userName, string cryptedPassword)
         {
             var parts = (path ?? string.Empty).Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length < 2 || host == null || !string.Equals(parts[0], host, StringComparison.OrdinalIgnoreCase))
                 return "Failed";
-            var server = FindServer(host);
-            if (server == null)
+            var shares = NetworkShares.Where(s => string.Equals(s.Host, host, StringComparison.OrdinalIgnoreCase)).ToList();
+            if (shares.Count == 0)
                 return "BadHostName";
-            if (!server.Shares.ContainsKey(parts[1]))
+            var share = shares.FirstOrDefault(s => string.Equals(s.Name, parts[1], StringComparison.OrdinalIgnoreCase));
+            if (share == null)
                 return "BadSharedFolder";
-            if (!server.Accepts(userName, cryptedPassword))
+            // The account must be the share's own: a share of "guest" refuses an empty user name.
+            bool guest = share.UserName == null || share.UserName == "guest";
+            if (userName != share.UserName || (!guest && cryptedPassword != share.CryptedPassword))
                 return "BadCredentials";
-            var local = Path.Combine(new[] { server.Shares[parts[1]] }.Concat(parts.Skip(2)).ToArray());
+            var local = Path.Combine(new[] { share.LocalFolder }.Concat(parts.Skip(2)).ToArray());
             if (!Directory.Exists(local))
                 return "Failed";
             Mounts[path] = local;

@@ -102,9 +102,7 @@ namespace Valvatro.Tests
             Directory.CreateDirectory(Path.Combine(_folder, "nas"));
             foreach (var file in files)
                 MakeFile(Path.Combine("nas", file));
-            var server = new Device.SubnetServer { Name = "nas", User = "guest" };
-            server.Shares["films"] = Path.Combine(_folder, "nas");
-            TestWorld.Device.SubnetServers.Add(server);
+            TestWorld.Device.NetworkShares.Add(new Device.DevicePlugin.NetworkShare { Host = "nas", Name = "films", LocalFolder = Path.Combine(_folder, "nas"), UserName = "guest" });
             var folder = new Folder { Host = "nas", Path = "\\\\nas\\films", UserName = "guest", VolumeLabel = "films" };
             ((List<Folder>)ValvatroBusiness.Instance.Settings.Folders).Add(folder);
             return folder;

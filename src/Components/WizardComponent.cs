@@ -1,4 +1,5 @@
 using System.Collections;
+using Assets.Scripts.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,15 +19,8 @@ namespace Assets.Scripts.Components
         {
             var picture = new GameObject("Picture").AddComponent<Image>();
             picture.transform.SetParent(transform, false);
-            var text = new GameObject("Text").AddComponent<Text>();
-            text.transform.SetParent(transform, false);
-
-            var button = new GameObject("Button.Next").AddComponent<Button>();
-            button.transform.SetParent(transform, false);
-            var label = new GameObject("Text").AddComponent<Text>();
-            label.transform.SetParent(button.transform, false);
-            label.text = LocalizationComponent.TranslateText("Button.Next");
-            button.onClick.AddListener(() => _next = true);
+            Text text = GUIHelper.AddText(transform, "Text", null);
+            GUIHelper.AddButton(transform, LocalizationComponent.TranslateText("Button.Next"), () => _next = true);
 
             foreach (WizardEnum step in steps)
             {

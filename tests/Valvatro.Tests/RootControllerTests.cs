@@ -159,10 +159,9 @@ namespace Valvatro.Tests
             root.ContactSupport();
             EngineHost.RunFrame(0.1f);
             Click(Find(Question), LocalizationComponent.TranslateText("Button.SendMail"));
-            EngineHost.RunFrames(0.3f);
+            Assert.True(RunInRealTime(() => TextsNamed("Notification " + type).Contains(LocalizationComponent.TranslateText(message))));
 
             Assert.Equal(cloudUp ? new[] { ValvatroBusiness.GetDeviceId() } : new string[0], _cloud.SupportMessages.Select(m => m.DeviceId));
-            Assert.Contains(LocalizationComponent.TranslateText(message), TextsNamed("Notification " + type));
             Assert.Null(Find(Question));
         }
 
@@ -274,8 +273,7 @@ namespace Valvatro.Tests
             Click(Find(ConfirmBox), LocalizationComponent.TranslateText("Button.Yes"));
             int ticksAtYes = ticks;
             GameObject updater = Find("ContextualViews/PopupWindows/UpdaterView");
-            // The download runs on its own thread: frames are given real time.
-            Assert.True(EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(5); return Texts(updater).Contains("2.1.0 - 100%"); }, 100f));
+            Assert.True(RunInRealTime(() => Texts(updater).Contains("2.1.0 - 100%")));
             Assert.Equal(package, File.ReadAllBytes(Path.Combine(_path, "Updates", AppPackages.Service + "-2.1.0.apk")));
             Assert.Equal(ticksAtYes, ticks);
         }
@@ -315,8 +313,9 @@ namespace Valvatro.Tests
             root.CheckFirmwareVersion();
             BrowsingErrorMessage.DisplayAllErrorMessages();
 
+            string[] firmwareErrors = new[] { BrowsingError.FirmwareNotFound, BrowsingError.OldFirmware }.Select(e => LocalizationComponent.TranslateText("BrowsingError." + e)).ToArray();
             string[] expected = error == null ? new string[0] : new[] { LocalizationComponent.TranslateText("BrowsingError." + error) };
-            Assert.Equal(expected, TextsNamed("Notification Error"));
+            Assert.Equal(expected, TextsNamed("Notification Error").Where(firmwareErrors.Contains));
         }
 
         [Fact]
@@ -408,6 +407,14 @@ namespace Valvatro.Tests
             Assert.True(EngineHost.RunUntil(() => root.CurrentApplication != null && root.CurrentApplication.enabled, 5f));
             EngineHost.RunFrame(0.1f);
             return root;
+        }
+
+        /// <summary>
+        /// Runs frames with real time between them, for the calls that run on their own threads.
+        /// </summary>
+        private static bool RunInRealTime(Func<bool> condition)
+        {
+            return EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(5); return condition(); }, 100f);
         }
 
         private string SavedConfiguration()

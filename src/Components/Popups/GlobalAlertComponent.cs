@@ -1,7 +1,7 @@
 using System.Collections;
 using Assets.Scripts.Business;
+using Assets.Scripts.Helpers;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Assets.Scripts.Components.Popups
 {
@@ -13,16 +13,8 @@ namespace Assets.Scripts.Components.Popups
     {
         public void Prepare(string content, int alertIndex)
         {
-            var text = new GameObject("Content").AddComponent<Text>();
-            text.transform.SetParent(transform, false);
-            text.text = content;
-
-            var button = new GameObject("Button.Ok").AddComponent<Button>();
-            button.transform.SetParent(transform, false);
-            var label = new GameObject("Text").AddComponent<Text>();
-            label.transform.SetParent(button.transform, false);
-            label.text = LocalizationComponent.TranslateText("Button.Ok");
-            button.onClick.AddListener(() => Destroy(gameObject));
+            GUIHelper.AddText(transform, "Content", content);
+            GUIHelper.AddButton(transform, LocalizationComponent.TranslateText("Button.Ok"), () => Destroy(gameObject));
 
             ValvatroBusiness.Instance.Configuration.LastGlobalAlertIndex = alertIndex;
             ValvatroBusiness.Instance.SaveConfiguration();

@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
+using Assets.Scripts.Helpers;
 using Assets.Scripts.Helpers.UpdateHelpers;
 using Valvatro.Api.Common;
 
@@ -21,8 +22,7 @@ namespace Assets.Scripts.Components.Update
 
         public void StartUpdateDownload(VersionInfo version, UpdateHelper updateHelper)
         {
-            _progressText = new GameObject("Progress").AddComponent<Text>();
-            _progressText.transform.SetParent(transform, false);
+            _progressText = GUIHelper.AddText(transform, "Progress", null);
             StartCoroutine(DownloadCoroutine(version, updateHelper));
         }
 

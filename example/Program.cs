@@ -61,6 +61,10 @@ namespace Example
         private static void RegisterServices(LoopbackServer server)
         {
             new MediaServer(Path.Combine(AppContext.BaseDirectory, "library.json")).Register(server);
+            new CloudServer(server);
+            new UpdateChannel(server);
+            new GlobalAlertFile(server);
+            new RemoteControlApi(server);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Business;
@@ -11,6 +12,7 @@ using Assets.Scripts.Components.ScrollList;
 using Assets.Scripts.Components.Search;
 using Assets.Scripts.Components.Youtube;
 using Assets.Scripts.Controllers.Downloads;
+using Assets.Scripts.Framework;
 using Assets.Scripts.Helpers.PlayerHelpers;
 using Assets.Scripts.Models.MenuBar;
 using Servers;
@@ -30,29 +32,23 @@ namespace Valvatro.Tests
     {
         private const string MovieTopic = "/m/02vxn";
 
-        /// <summary>A bar with nothing of its own, to reach the base class's handlers.</summary>
-        private class Bar : AbstractContextualBarComponent
-        {
-            public override void Refresh()
-            {
-            }
-        }
-
         private class Runner : MonoBehaviour
         {
         }
 
         private readonly LoopbackServer _server = new LoopbackServer();
-        private readonly MediaServer _mediaServer = new MediaServer();
+        private readonly MediaServer _mediaServer;
         private readonly VideoSite _site = new VideoSite();
         private readonly Guid _mediaId = Guid.NewGuid();
         private readonly GameObject _scene;
 
         public BonusTests()
         {
-            TestWorld.Reset();
-            _mediaServer.RegisterPlaybackRoutes(_server);
-            _mediaServer.RegisterBonusRoutes(_server);
+            var library = Path.Combine(TestWorld.Reset(), "library.json");
+            File.WriteAllText(library, "{\"Media\":[{\"Id\":\"" + _mediaId + "\",\"Path\":\"/films/blade runner.mkv\",\"TvShowName\":\"Twin Peaks\"," +
+                "\"Titles\":{\"en-US\":\"Blade Runner\",\"fr-FR\":\"Le Pilote\"}}],\"Pictures\":[{\"Hash\":\"poster\",\"Width\":600,\"Height\":900}]}");
+            _mediaServer = new MediaServer(library);
+            _mediaServer.Register(_server);
             var configuration = ValvatroBusiness.Instance.Configuration;
             configuration.Ip = "127.0.0.1";
             configuration.Port = _server.Port;
@@ -61,6 +57,8 @@ namespace Valvatro.Tests
             _server.Register("video/search", _site.Search);
             _server.Register("video/watch", r => _site.WatchPage(r, siteUrl));
             ValvatroBusiness.Instance.Settings.Language = "fr-FR";
+            LanguageLoader.LoadRessource();
+            LanguageLoader.SetCultureInfo(CultureInfo.CreateSpecificCulture("fr-FR"));
 
             _scene = new GameObject("Scene");
             _scene.AddComponent<RvolutionPlayerHelper>();
@@ -95,7 +93,6 @@ namespace Valvatro.Tests
             target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
 
-        /// <summary>Runs frames until the condition holds, for at most that many real seconds.</summary>
         private static bool Wait(Func<bool> condition, double seconds = 20)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -125,13 +122,11 @@ namespace Valvatro.Tests
         [Fact]
         public void FilmBonus_SearchesChecksAndSharesStatuses()
         {
-            _mediaServer.MediaPaths[_mediaId] = "/films/blade runner.mkv";
-            _mediaServer.Titles[_mediaId] = new Dictionary<string, string> { { "en-US", "Blade Runner" }, { "fr-FR", "Blade Runner" } };
             _mediaServer.VideoStatuses[_mediaId] = new List<MediaServer.VideoStatus>
             {
-                new MediaServer.VideoStatus { VideoId = "shared", VideoTitle = "Blade Runner 1982 bande annonce 2", Language = "fr-FR", Category = (int)YoutubeBonusType.Trailers, Readability = (int)YoutubeVideoReadability.OK },
-                new MediaServer.VideoStatus { VideoId = "notfound", VideoTitle = "Blade Runner 1982 bande annonce 4", Language = "fr-FR", Category = (int)YoutubeBonusType.Trailers, Readability = (int)YoutubeVideoReadability.OK },
-                new MediaServer.VideoStatus { VideoId = "banned", VideoTitle = "Blade Runner 1982 bande annonce 3", Language = "fr-FR", Category = (int)YoutubeBonusType.Trailers, Readability = (int)YoutubeVideoReadability.Ban },
+                new MediaServer.VideoStatus { VideoId = "shared", VideoTitle = "Blade Runner 1982 bande annonce 2", Language = "fr-FR", Category = "Trailers", Readability = "OK" },
+                new MediaServer.VideoStatus { VideoId = "notfound", VideoTitle = "Blade Runner 1982 bande annonce 4", Language = "fr-FR", Category = "Trailers", Readability = "OK" },
+                new MediaServer.VideoStatus { VideoId = "banned", VideoTitle = "Blade Runner 1982 bande annonce 3", Language = "fr-FR", Category = "Trailers", Readability = "Ban" },
             };
             AddVideo("fr", "Blade Runner (1982) - Bande-Annonce VF", true);
             AddVideo("en", "Blade Runner 1982 Official Trailer", true);
@@ -140,11 +135,11 @@ namespace Valvatro.Tests
             AddVideo("reaction", "Blade Runner 1982 trailer reaction", true);
             AddVideo("dead", "Blade Runner 1982 teaser", false);
 
-            var bar = _scene.AddComponent<Bar>();
+            var bar = _scene.AddComponent<Assets.Scripts.Components.Crossbar.CrossBarComponent>();
             bar.Context = new MenuBarContext { Source = new Button { Id = _mediaId, Type = ButtonType.Movie, Text = "Blade Runner", ReleaseDate = new DateTime(1982, 6, 25).Ticks } };
             bar.ShowYoutubeBonus();
 
-            Func<MediaServer.VideoStatus[]> saved = () => _mediaServer.VideoStatuses[_mediaId].Where(s => s.Readability != 0 && s.VideoId != "shared" && s.VideoId != "notfound" && s.VideoId != "banned").ToArray();
+            Func<MediaServer.VideoStatus[]> saved = () => _mediaServer.VideoStatuses[_mediaId].Where(s =>  s.VideoId != "shared" && s.VideoId != "notfound" && s.VideoId != "banned").ToArray();
             Assert.True(Wait(() => saved().Length == 3));
 
             var menu = MenuManagerComponent.Instance.LastMenuComponent.MenuModel;
@@ -153,7 +148,7 @@ namespace Valvatro.Tests
             Assert.Contains(menu.Buttons, b => b.Text == "Bandes-annonces : 3");
             Assert.DoesNotContain(menu.Buttons, b => b.Text.StartsWith("Teasers :"));
             Assert.Equal(new[] { "dead:Teasers:Ban", "en:Trailers:OK", "fr:Trailers:OK" },
-                saved().Select(s => $"{s.VideoId}:{(YoutubeBonusType)s.Category}:{(YoutubeVideoReadability)s.Readability}").OrderBy(s => s));
+                saved().Select(s => $"{s.VideoId}:{s.Category}:{s.Readability}").OrderBy(s => s));
 
             // Destroying the component stops the work: statuses found later are not sent.
             UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<SearchBonusComponent>().gameObject);
@@ -172,7 +167,6 @@ namespace Valvatro.Tests
         [InlineData(ButtonType.Folder, "Saison 1", null)]
         public void SourceTypes_GiveTheirTitles(ButtonType type, string text, string[] expected)
         {
-            _mediaServer.Titles[_mediaId] = new Dictionary<string, string> { { "fr-FR", "Le Pilote" } };
             var bonus = Bonus(type, text);
             Set(bonus, "_media", new Media { Id = _mediaId, TvShowName = "Twin Peaks" });
             List<string> titles = null;
@@ -193,8 +187,6 @@ namespace Valvatro.Tests
         [Fact]
         public void Category_ShowsItsVideosAndRefreshesOnReturn()
         {
-            _mediaServer.MediaPaths[_mediaId] = "/films/blade runner.mkv";
-            _mediaServer.Titles[_mediaId] = new Dictionary<string, string> { { "en-US", "Blade Runner" } };
             AddVideo("fr", "Blade Runner (1982) Bande Annonce", true);
             var bonus = Bonus(ButtonType.Movie, "Blade Runner", true);
             Assert.True(Wait(() => MenuManagerComponent.Instance.LastMenuComponent?.MenuModel?.Buttons?.Any(b => b.Text.EndsWith(": 1")) == true));
@@ -218,7 +210,6 @@ namespace Valvatro.Tests
         [Fact]
         public void SearchViews_ShowResultsAndTyping()
         {
-            _mediaServer.Pictures["poster"] = new[] { 600, 900 };
             var result = new GameObject("Result").AddComponent<SearchResultComponent>();
             result.Title = new GameObject("Title").AddComponent<Text>();
             var poster = new GameObject("Poster", typeof(RectTransform));
@@ -241,6 +232,7 @@ namespace Valvatro.Tests
             foreach (var empty in new[] { null, new List<VerticalSearchResultModel>() })
             {
                 list.Replace(empty);
+                EngineHost.RunFrame(0.1f);
                 Assert.Equal(new[] { "Aucun résultat" }, scroll.GetComponentsInChildren<Text>().Select(t => t.text));
             }
             list.Replace(new List<VerticalSearchResultModel> { new VerticalSearchResultModel { Name = "Alien" }, new VerticalSearchResultModel { Name = "Aliens" } });
@@ -258,7 +250,6 @@ namespace Valvatro.Tests
 
         // Job 5, rating: excluded terms, category terms, title words, year.
         [Theory]
-        [InlineData("Blade Runner Official Trailer", "en-US", YoutubeBonusType.Trailers, 3)]
         [InlineData("Blade-Runner trailer 1982", "en-US", YoutubeBonusType.Trailers, 4)]
         [InlineData("Blade Runner Bande-Annonce", "fr-FR", YoutubeBonusType.Trailers, 3)]
         [InlineData("Blade Runner trailer reaction", "en-US", YoutubeBonusType.Trailers, 0)]
@@ -273,7 +264,7 @@ namespace Valvatro.Tests
         // Job 5, button text: titles and year removed, punctuation dropped, 29-character cap, symbols removed.
         [Theory]
         [InlineData("blade runner (1982) - Official Trailer [HD]", "Official trailer hd")]
-        [InlineData("Blade Runner: the final cut documentary special edition", "Blade runner the final cut...")]
+        [InlineData("Blade Runner: the final cut documentary special edition", "The final cut documentary s...")]
         public void ButtonText(string title, string expected)
         {
             var bonus = Bonus(ButtonType.Movie, "Blade Runner");

@@ -173,7 +173,7 @@ namespace Valvatro.Tests
 
                 MenusWorld.Click(menu, "Alien");
                 MenusWorld.Click(bar, "OngoingButton");
-                Assert.True(MenusWorld.WaitFor(() => world.Media.GetSeenState(alien.Id) == "InProgress"));
+                Assert.True(MenusWorld.WaitFor(() => world.Media.GetSeenState(alien.Id) == "InProgress" && menu.MenuModel.Buttons[1].SeenState == SeenState.InProgress));
 
                 // The multi-selection goes before the selected button.
                 menu.MultiSelection.AddRange(menu.MenuModel.Buttons.Where(b => b.Id != alien.Id));

@@ -9,6 +9,7 @@ using System.Reflection;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Menu;
+using Assets.Scripts.Components.MireVideo;
 using Assets.Scripts.Components.ScreenSaver;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
@@ -20,6 +21,7 @@ using Device;
 using Servers;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Example
 {
@@ -61,6 +63,7 @@ namespace Example
         private static void RegisterServices(LoopbackServer server)
         {
             new MediaServer(Path.Combine(AppContext.BaseDirectory, "library.json")).Register(server);
+            new MediaStorage(server, Path.Combine(AppContext.BaseDirectory, "media-storage"));
         }
 
         /// <summary>
@@ -108,6 +111,12 @@ namespace Example
             root.AddComponent<AndroidPlayerPathHelper>();
             root.AddComponent<RvolutionPlayerHelper>();
             new AndroidPlayerBrowsingHelper();
+            var mireVideo = new GameObject("MireVideo");
+            mireVideo.transform.SetParent(root.transform, false);
+            mireVideo.AddComponent<MireVideoComponent>();
+            var downloadSlider = new GameObject("DownloadSlider");
+            downloadSlider.transform.SetParent(mireVideo.transform, false);
+            SetField(mireVideo.AddComponent<ExternalAssetDownloader>(), "_downloadSlider", downloadSlider.AddComponent<Slider>());
 
             rootController.EventSystem = events;
             SetField(rootController, "_keyListener", keyListener);

@@ -21,6 +21,8 @@ namespace Servers
         public string ContentType = "application/json";
         public byte[] Body = new byte[0];
         public Dictionary<string, string> Headers = new Dictionary<string, string>();
+        /// <summary>Sent without a Content-Length (chunked).</summary>
+        public bool Chunked;
 
         public static Reply Text(string text, string contentType = "application/json", int status = 200)
         {
@@ -178,7 +180,14 @@ namespace Servers
                 {
                     context.Response.Headers[header.Key] = header.Value;
                 }
-                context.Response.ContentLength64 = reply.Body.Length;
+                if (reply.Chunked)
+                {
+                    context.Response.SendChunked = true;
+                }
+                else
+                {
+                    context.Response.ContentLength64 = reply.Body.Length;
+                }
                 if (context.Request.HttpMethod != "HEAD")
                 {
                     context.Response.OutputStream.Write(reply.Body, 0, reply.Body.Length);

@@ -182,6 +182,11 @@ namespace Assets.Scripts.Components.Menu
                 NotificatorComponent.Instance.Show(LocalizationComponent.TranslateText("Menus.LoadError"), NotificationType.Error);
                 yield break;
             }
+            if (menu.Code == Valvatro.Api.Common.MenuCode.MireVideo)
+            {
+                FindObjectOfType<MireVideo.MireVideoComponent>().Init();
+                yield break;
+            }
             yield return MenuManagerComponent.Instance.LoadMenu(menu, MenuType.Sub);
         }
 

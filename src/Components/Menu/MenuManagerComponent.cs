@@ -55,6 +55,7 @@ namespace Assets.Scripts.Components.Menu
         public void ShowMireVideoFolderMenu(Valvatro.Api.Common.Menu menu)
         {
             Open(menu, MenuType.MireVideo);
+            FindObjectOfType<MireVideo.MireVideoComponent>()?.Join(LastMenuComponent);
         }
 
         /// <summary>

@@ -36,6 +36,8 @@ namespace Assets.Scripts.Components.MireVideo
             {
                 CancelDownload();
             }
+            _canceled = false;
+            _downloadTerminated = false;
             
             try
             {
@@ -83,10 +85,16 @@ namespace Assets.Scripts.Components.MireVideo
         }
 
         /// <summary>
-        /// Called both on success and after CancelAsync.
+        /// Called both on success and after CancelAsync; CancelDownload has already cleaned up a
+        /// canceled one.
         /// </summary>
         private void OnDownloadCompleated(object sender, AsyncCompletedEventArgs arguments)
         {
+            if (arguments.Cancelled)
+            {
+                return;
+            }
+
             if (arguments.Error != null && !arguments.Cancelled)
             {
                 CancelDownload();

@@ -23,9 +23,9 @@ namespace Assets.Scripts.Components.MireVideo
     /// Builds a tree of test-pattern videos from remote index.xml files and shows it as folder
     /// menus.
     /// </summary>
-    public class MireVideoComponent : MonoBehaviour
+    public partial class MireVideoComponent : MonoBehaviour
     {
-        private static string _prefix = "https://media-storage.example/";
+        private static string _prefix => ValvatroBusiness.Instance.Configuration.MediaStorageUrl;
         
         private string _path;
         private MireVideoElement _rootElement;

@@ -1,5 +1,5 @@
-// Stand-in for the maker's media server, bonus part: the titles of a media per language, the bonus
-// video statuses that the players share, and the pictures of the library at the size asked for.
+// Stand-in for the maker's media server, bonus area: the titles of a media per language, the bonus video
+// statuses that the players share (kept in memory), and the pictures of the library at the size asked for.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,125 +13,101 @@ namespace Servers
     public partial class MediaServer
     {
         /// <summary>
-        /// A bonus video status as the players share it (the API model's enums by value).
+        /// A bonus video status as the players share it.
         /// </summary>
         public class VideoStatus
         {
-            public int Category { get; set; }
-            public string Language { get; set; }
-            public int Readability { get; set; }
-            public string ThumbnailUrl { get; set; }
-            public string VideoId { get; set; }
-            public string VideoTitle { get; set; }
+            public string Category;
+            public string Language;
+            public string Readability;
+            public string ThumbnailUrl;
+            public string VideoId;
+            public string VideoTitle;
         }
 
-        /// <summary>Title of each media per culture name ("en-US").</summary>
-        public Dictionary<Guid, Dictionary<string, string>> Titles = new Dictionary<Guid, Dictionary<string, string>>();
-
-        /// <summary>Bonus video statuses of each media.</summary>
+        /// <summary>Bonus video statuses of each media, as the players shared them.</summary>
         public Dictionary<Guid, List<VideoStatus>> VideoStatuses = new Dictionary<Guid, List<VideoStatus>>();
-
-        /// <summary>Size in pixels of each picture of the library, by hash.</summary>
-        public Dictionary<string, int[]> Pictures = new Dictionary<string, int[]>();
-
-        private static readonly JsonSerializerOptions StatusJson = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
-
-        public void RegisterBonusRoutes(LoopbackServer server)
-        {
-            server.Register("TitleByItemId", TitleByItemIdRoute);
-            server.Register("YoutubeStartSearch", YoutubeStartSearchRoute);
-            server.Register("SaveYoutubeSearch", SaveYoutubeSearchRoute);
-            server.Register("Picture", PictureRoute);
-        }
 
         /// <summary>
         /// GET TitleByItemId?mediaId=ID&amp;culture=NAME: the title of the media in that culture, or none.
         /// </summary>
-        private Reply TitleByItemIdRoute(Request request)
+        [Route("TitleByItemId")]
+        private Reply TitleByItemId(Request request)
         {
             Guid id;
-            Dictionary<string, string> titles;
+            LibraryMedia media = Guid.TryParse(BonusQuery(request, "mediaId"), out id) ? Library.Media.FirstOrDefault(m => m.Id == id) : null;
             string title = null;
-            lock (Titles)
-            {
-                if (Guid.TryParse(BonusQuery(request, "mediaId"), out id) && Titles.TryGetValue(id, out titles))
-                    titles.TryGetValue(BonusQuery(request, "culture") ?? string.Empty, out title);
-            }
-            return Reply.Text(JsonSerializer.Serialize(new { Title = title }));
+            if (media != null)
+                media.Titles.TryGetValue(BonusQuery(request, "culture") ?? string.Empty, out title);
+            return Json(new { Title = title });
         }
 
         /// <summary>
         /// GET YoutubeStartSearch?mediaId=ID&amp;language=NAME: the statuses shared for the media in that language.
         /// </summary>
-        private Reply YoutubeStartSearchRoute(Request request)
+        [Route("YoutubeStartSearch")]
+        private Reply YoutubeStartSearch(Request request)
         {
             Guid id;
             if (!Guid.TryParse(BonusQuery(request, "mediaId"), out id))
-                return Reply.Text("{\"ErrorCode\":\"NotFound\"}");
+                return Result("NotFound");
+            List<VideoStatus> known;
             string language = BonusQuery(request, "language");
-            VideoStatus[] statuses;
-            lock (VideoStatuses)
-            {
-                List<VideoStatus> known;
-                statuses = VideoStatuses.TryGetValue(id, out known)
-                    ? known.Where(s => s.Language == language).ToArray()
-                    : new VideoStatus[0];
-            }
-            return Reply.Text(JsonSerializer.Serialize(new { ErrorCode = "Success", Status = statuses }));
+            VideoStatus[] statuses = VideoStatuses.TryGetValue(id, out known)
+                ? known.Where(s => s.Language == language).ToArray()
+                : new VideoStatus[0];
+            return Json(new { ErrorCode = "Success", Status = statuses });
         }
 
         /// <summary>
-        /// POST SaveYoutubeSearch?mediaId=ID with a JSON array of statuses: each replaces the one of
-        /// the same video, category and language.
+        /// POST SaveYoutubeSearch?mediaId=ID with an array of statuses: each replaces the one of the
+        /// same video, category and language.
         /// </summary>
-        private Reply SaveYoutubeSearchRoute(Request request)
+        [Route("SaveYoutubeSearch")]
+        private Reply SaveYoutubeSearch(Request request)
         {
             Guid id;
             VideoStatus[] statuses;
             try
             {
-                statuses = JsonSerializer.Deserialize<VideoStatus[]>(request.BodyText, StatusJson);
+                statuses = Read<VideoStatus[]>(request);
             }
             catch (JsonException)
             {
                 statuses = null;
             }
             if (!Guid.TryParse(BonusQuery(request, "mediaId"), out id) || statuses == null)
-                return Reply.Text("{\"ErrorCode\":\"Failed\"}", "application/json", 400);
-            lock (VideoStatuses)
+                return Result("Failed");
+            List<VideoStatus> known;
+            if (!VideoStatuses.TryGetValue(id, out known))
+                VideoStatuses[id] = known = new List<VideoStatus>();
+            foreach (VideoStatus status in statuses)
             {
-                List<VideoStatus> known;
-                if (!VideoStatuses.TryGetValue(id, out known))
-                    VideoStatuses[id] = known = new List<VideoStatus>();
-                foreach (VideoStatus status in statuses)
-                {
-                    known.RemoveAll(s => s.VideoId == status.VideoId && s.Category == status.Category && s.Language == status.Language);
-                    known.Add(status);
-                }
+                known.RemoveAll(s => s.VideoId == status.VideoId && s.Category == status.Category && s.Language == status.Language);
+                known.Add(status);
             }
-            return Reply.Text("{\"ErrorCode\":\"Success\"}");
+            return Result("Success");
         }
 
         /// <summary>
-        /// GET Picture?hash=H&amp;width=W&amp;height=H: the picture as a PNG scaled to fit in the size
-        /// asked for (its own size when none is asked), or NotFound.
+        /// GET Picture?hash=H&amp;width=W&amp;height=H: the picture of the library as a PNG scaled to
+        /// fit in the size asked for (its own size when none is asked), or NotFound.
         /// </summary>
-        private Reply PictureRoute(Request request)
+        [Route("Picture")]
+        private Reply Picture(Request request)
         {
-            int[] size;
-            lock (Pictures)
-            {
-                if (!Pictures.TryGetValue(BonusQuery(request, "hash") ?? string.Empty, out size))
-                    return Reply.NotFound();
-            }
+            string hash = BonusQuery(request, "hash");
+            LibraryPicture picture = Library.Pictures.FirstOrDefault(p => p.Hash == hash);
+            if (picture == null)
+                return Reply.NotFound();
             int width, height;
             int.TryParse(BonusQuery(request, "width"), out width);
             int.TryParse(BonusQuery(request, "height"), out height);
             double scale = 1;
             if (width > 0 && height > 0)
-                scale = Math.Min((double)width / size[0], (double)height / size[1]);
-            int outWidth = Math.Max(1, (int)Math.Round(size[0] * scale));
-            int outHeight = Math.Max(1, (int)Math.Round(size[1] * scale));
+                scale = Math.Min((double)width / picture.Width, (double)height / picture.Height);
+            int outWidth = Math.Max(1, (int)Math.Round(picture.Width * scale));
+            int outHeight = Math.Max(1, (int)Math.Round(picture.Height * scale));
             return new Reply { ContentType = "image/png", Body = Png(outWidth, outHeight) };
         }
 
@@ -192,5 +168,20 @@ namespace Servers
             buffer[offset + 2] = (byte)(value >> 8);
             buffer[offset + 3] = (byte)value;
         }
+    }
+
+    /// <summary>
+    /// A picture of the library: its hash and its size in pixels.
+    /// </summary>
+    public partial class LibraryPicture
+    {
+        public string Hash;
+        public int Width;
+        public int Height;
+    }
+
+    public partial class MediaLibrary
+    {
+        public List<LibraryPicture> Pictures = new List<LibraryPicture>();
     }
 }

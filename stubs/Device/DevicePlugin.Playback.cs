@@ -64,6 +64,7 @@ namespace Device
             var share = shares.FirstOrDefault(s => string.Equals(s.Name, parts[1], StringComparison.OrdinalIgnoreCase));
             if (share == null)
                 return "BadSharedFolder";
+            // The account must be the share's own: a share of "guest" refuses an empty user name.
             bool guest = share.UserName == null || share.UserName == "guest";
             if (userName != share.UserName || (!guest && cryptedPassword != share.CryptedPassword))
                 return "BadCredentials";

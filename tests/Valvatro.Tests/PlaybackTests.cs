@@ -69,17 +69,16 @@ namespace Valvatro.Tests
             _scene = new GameObject("Scene");
             _scene.AddComponent<RootController>().enabled = false;
             _scene.AddComponent<ValvatroService>();
-            _scene.AddComponent<WatermarkComponent>();
-            var controller = _scene.AddComponent<ValvatroController>();
-            controller.enabled = false;
-            controller.BackgroundManager = _scene.AddComponent<BackgroundsSwapperComponent>();
+            new GameObject("Watermark").AddComponent<WatermarkComponent>();
+            _scene.AddComponent<BackgroundsSwapperComponent>();
+            _scene.AddComponent<ValvatroController>();
             _scene.AddComponent<AgingPlayerHelper>();
             _scene.AddComponent<AndroidPlayerPathHelper>();
+            _scene.AddComponent<AndroidPlayerBrowsingHelper>();
             _runner = _scene.AddComponent<Runner>();
-            var menus = _scene.AddComponent<MenuManagerComponent>();
-            menus.enabled = false;
-            menus.LastMenuComponent = _scene.AddComponent<BaseMenuComponent>();
-            menus.LastMenuComponent.MenuModel = new Valvatro.Api.Common.Menu { Code = MenuCode.CustomGroupMenu };
+            _scene.AddComponent<MenuManagerComponent>();
+            EngineHost.RunFrame(0.1f);
+            _runner.StartCoroutine(MenuManagerComponent.Instance.LoadMenu(new Valvatro.Api.Common.Menu { Code = MenuCode.CustomGroupMenu, Buttons = new MediaButton[0] }, (MenuType)Enum.Parse(typeof(MenuType), "Main")));
             EngineHost.RunFrame(0.1f);
         }
 
@@ -109,10 +108,10 @@ namespace Valvatro.Tests
             return folder;
         }
 
-        private Media AddMedia(string databasePath)
+        private Media AddMedia(string databasePath, int bookmark = 0)
         {
             var media = new Media { Id = Guid.NewGuid(), Path = databasePath };
-            _mediaServer.Library.Media.Add(new LibraryMedia { Id = media.Id, Path = databasePath, BookmarkVideoPosition = 77 });
+            _mediaServer.Library.Media.Add(new LibraryMedia { Id = media.Id, Path = databasePath, BookmarkVideoPosition = bookmark });
             return media;
         }
 
@@ -131,7 +130,7 @@ namespace Valvatro.Tests
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(clock.Elapsed.TotalSeconds < seconds, "condition not reached");
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "condition not reached; log: " + string.Join("\n", UnityEngine.Debug.Messages.TakeLast(12)));
                 EngineHost.RunFrame(0.1f);
                 System.Threading.Thread.Sleep(1);
             }
@@ -153,7 +152,7 @@ namespace Valvatro.Tests
         /// <summary>An error or information notification holding that (translated) text was shown.</summary>
         internal static bool Notified(string text)
         {
-            return UnityEngine.Debug.Messages.Any(m => m.StartsWith("Notification (") && m.Contains(text));
+            return UnityEngine.Debug.Messages.Any(m => m.Contains("Notification (") && m.Contains(text));
         }
 
         private SynopsisVideoLauncherComponent Launch(Media media, GroupPlaylist playlist = null)
@@ -174,12 +173,13 @@ namespace Valvatro.Tests
         public void LocalPlay_MountsTheShare_PlaysAndSendsTheBookmark(int stoppedAt, int expectedBookmark)
         {
             AddShare("Movie.mkv");
-            var media = AddMedia("\\\\nas\\films\\Movie.mkv");
+            var media = AddMedia("\\\\nas\\films\\Movie.mkv", 77);
             var local = Path.Combine(_folder, "nas", "Movie.mkv");
             TestWorld.Device.VideoDurations[local] = 3200;
             var launcher = Launch(media);
 
             WaitFor(() => TestWorld.Device.PlayingPath == local);
+            ((AgingPlayerHelper)AbstractPlayerHelper.Instance).Age(stoppedAt);
             TestWorld.Device.StopVideo(stoppedAt);
             WaitFor(() => launcher == null);
 
@@ -246,7 +246,6 @@ namespace Valvatro.Tests
                 AddShare("Movie.mkv");
                 var media = AddMedia(inLibrary ? "\\\\nas\\films\\Movie.mkv" : "\\\\other\\Movie.mkv");
                 remote.PlayingMediaId = alreadyPlaying ? media.Id : Guid.Empty;
-                ValvatroController.Instance.VirtualRemote = new VirtualRemote();
                 ValvatroBusiness.Instance.PlayType = PlayType.Remote;
                 ValvatroRemoteControlClient.Target = player ? "127.0.0.1" : null;
                 var launcher = Launch(media);

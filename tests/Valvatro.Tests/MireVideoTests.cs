@@ -87,25 +87,8 @@ namespace Valvatro.Tests
         private BaseMenuComponent OpenTestPatterns()
         {
             MenusWorld.Click(_world.Open(_main), "Test patterns");
-            WaitFor(() => _world.Manager.LastMenuComponent.MenuType == MenuType.MireVideo);
+            PlaybackTests.WaitFor(() => _world.Manager.LastMenuComponent.MenuType == MenuType.MireVideo);
             return _world.Manager.LastMenuComponent;
-        }
-
-        /// <summary>Runs frames until the condition holds, for at most 5 real seconds.</summary>
-        private static void WaitFor(Func<bool> condition)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 5, "condition not reached" + string.Join("\n", UnityEngine.Debug.Messages) + EngineHost.RenderScreen());
-                EngineHost.RunFrame(0.1f);
-                System.Threading.Thread.Sleep(1);
-            }
-        }
-
-        private static bool Notified(string text)
-        {
-            return UnityEngine.Debug.Messages.Any(m => m.Contains("Notification (Error): " + text));
         }
 
         private void Click(string text)
@@ -133,7 +116,7 @@ namespace Valvatro.Tests
             Assert.True(_mire.IsOnMainMenu());
 
             Click(LocalizationComponent.TranslateText("MireVideo.Hdr"));
-            WaitFor(() => _world.Manager.LastMenuComponent != root);
+            PlaybackTests.WaitFor(() => _world.Manager.LastMenuComponent != root);
             Assert.Equal(new[] { "clip.png" }, MenusWorld.Texts(_world.Manager.LastMenuComponent));
             Assert.False(root.gameObject.activeSelf);
             Assert.False(_mire.IsOnMainMenu());
@@ -182,7 +165,7 @@ namespace Valvatro.Tests
         {
             OpenTestPatterns();
             Click("bars.ts");
-            WaitFor(() => TestWorld.Device.PlayingPath != null);
+            PlaybackTests.WaitFor(() => TestWorld.Device.PlayingPath != null);
 
             Assert.Equal(Local("bars.ts"), TestWorld.Device.PlayingPath);
             Assert.Equal(File.ReadAllBytes(Path.Combine(_storage, "mire/bars.ts")), File.ReadAllBytes(Local("bars.ts")));
@@ -194,7 +177,7 @@ namespace Valvatro.Tests
             // Gone from the storage: the copy on the player is played without a download.
             File.Delete(Path.Combine(_storage, "mire/bars.ts"));
             Click("bars.ts");
-            WaitFor(() => TestWorld.Device.Launches.Count == 2);
+            PlaybackTests.WaitFor(() => TestWorld.Device.Launches.Count == 2);
             Assert.Equal(Local("bars.ts"), TestWorld.Device.PlayingPath);
         }
 
@@ -207,7 +190,7 @@ namespace Valvatro.Tests
         {
             bool done = false;
             _downloader.StartCoroutine(Wait(() => done = true));
-            WaitFor(() => done);
+            PlaybackTests.WaitFor(() => done);
         }
 
         private System.Collections.IEnumerator Wait(Action done)
@@ -232,7 +215,7 @@ namespace Valvatro.Tests
             WaitForDownload();
 
             Assert.True(_downloader.IsCanceled());
-            Assert.True(Notified(LocalizationComponent.TranslateText(message)));
+            Assert.True(PlaybackTests.Notified(LocalizationComponent.TranslateText(message)));
             Assert.Empty(Directory.GetFiles(Path.Combine(_data, "MireVideo")));
         }
 

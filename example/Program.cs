@@ -114,7 +114,7 @@ namespace Example
             root.AddComponent<Prefabs>();
             root.AddComponent<AndroidPlayerPathHelper>();
             root.AddComponent<RvolutionPlayerHelper>();
-            new AndroidPlayerBrowsingHelper();
+            root.AddComponent<AndroidPlayerBrowsingHelper>();
             var mireVideo = new GameObject("MireVideo");
             mireVideo.transform.SetParent(root.transform, false);
             mireVideo.AddComponent<MireVideoComponent>();

@@ -136,5 +136,101 @@ namespace Assets.Scripts.Business
         {
             return Request("Tasks/" + taskName, new { }, (ErrorCodeResult r) => onResult(r != null && r.ErrorCode == ErrorCode.EverythingOK));
         }
+
+        /// <summary>
+        /// Takes the buttons out of the group (a menu of the custom group code).
+        /// </summary>
+        public static IEnumerator RemoveFromGroup(Guid groupMenuId, Guid[] buttonIds, Action<ErrorCodeResult> onResult)
+        {
+            return Request("Groups/" + groupMenuId + "/Remove", new { ButtonIds = buttonIds }, onResult);
+        }
+
+        /// <summary>
+        /// Gives the group's buttons the picture of a movie of the group, or of its saga.
+        /// </summary>
+        public static IEnumerator SetGroupPicture(Guid groupMenuId, Guid buttonId, bool fromSaga, Action<ErrorCodeResult> onResult)
+        {
+            return Request("Groups/" + groupMenuId + "/Picture", new { ButtonId = buttonId, FromSaga = fromSaga }, onResult);
+        }
+
+        /// <summary>
+        /// The media of a favourite scene with its timers.
+        /// </summary>
+        public static IEnumerator GetFavouriteScene(Guid sceneId, Action<FavouriteSceneResult> onResult)
+        {
+            return Request("FavouriteScenes/" + sceneId, null, onResult);
+        }
+
+        public static IEnumerator RenameFavouriteScene(Guid sceneId, string name, Action<ErrorCodeResult> onResult)
+        {
+            return Request("FavouriteScenes/" + sceneId + "/Rename", new { Name = name }, onResult);
+        }
+
+        /// <summary>
+        /// Identifies the media of the button again; with a title, names it by hand instead.
+        /// </summary>
+        public static IEnumerator Rescrap(Guid buttonId, string title, Action<ErrorCodeResult> onResult)
+        {
+            return Request("Rescrap/" + buttonId, new { Title = title }, onResult);
+        }
+
+        /// <summary>
+        /// The menu of the media that the server could not identify.
+        /// </summary>
+        public static IEnumerator GetMediaToIdentify(Action<Menu> onResult)
+        {
+            return Request("ToIdentify", null, onResult);
+        }
+
+        /// <summary>
+        /// Puts the menu's buttons (categories, modules) back as the library first had them.
+        /// </summary>
+        public static IEnumerator ResetMenu(Guid menuId, Action<ErrorCodeResult> onResult)
+        {
+            return Request("ResetMenu/" + menuId, new { }, onResult);
+        }
+
+        public static IEnumerator GetModules(Action<ChoicesResult> onResult)
+        {
+            return Request("Modules", null, onResult);
+        }
+
+        public static IEnumerator SetShowcasedModule(Guid buttonId, Action<ErrorCodeResult> onResult)
+        {
+            return Request("Modules", new { ButtonId = buttonId }, onResult);
+        }
+
+        public static IEnumerator GetPictures(Guid buttonId, Action<ChoicesResult> onResult)
+        {
+            return Request("Pictures/" + buttonId, null, onResult);
+        }
+
+        public static IEnumerator SetPicture(Guid buttonId, string picture, Action<ErrorCodeResult> onResult)
+        {
+            return Request("Pictures/" + buttonId, new { Picture = picture }, onResult);
+        }
+
+        public static IEnumerator GetCollections(Action<ChoicesResult> onResult)
+        {
+            return Request("Collections", null, onResult);
+        }
+
+        public static IEnumerator SetCollection(string name, Action<ErrorCodeResult> onResult)
+        {
+            return Request("Collections", new { Name = name }, onResult);
+        }
+
+        public static IEnumerator GetLibraryFigures(Action<LibraryFiguresResult> onResult)
+        {
+            return Request("Stats", null, onResult);
+        }
+
+        /// <summary>
+        /// Every menu and media of the library, for offline use.
+        /// </summary>
+        public static IEnumerator GetLibrary(Action<LibraryResult> onResult)
+        {
+            return Request("Library", null, onResult);
+        }
     }
 }

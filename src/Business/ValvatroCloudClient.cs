@@ -61,6 +61,14 @@ namespace Assets.Scripts.Business
         }
 
         /// <summary>
+        /// The subscription of this device: paid, or trial and until when.
+        /// </summary>
+        public static IEnumerator GetSubscription(Action<SubscriptionResult> onResult)
+        {
+            return Call("Subscription", new { DeviceId = ValvatroBusiness.GetDeviceId() }, onResult);
+        }
+
+        /// <summary>
         /// Sends the request (GET when it is null, else a JSON POST) to the route of the cloud and
         /// waits for the answer without blocking the frames.
         /// </summary>

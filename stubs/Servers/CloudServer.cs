@@ -37,6 +37,7 @@ namespace Servers
             Url = server.BaseUrl + prefix + "/";
             server.Register(prefix + "/IsAlive", r => Available ? IsAlive(r) : Unavailable());
             server.Register(prefix + "/ContactSupport", r => Available ? ContactSupport(r) : Unavailable());
+            server.Register(prefix + "/Subscription", r => Available ? Subscription(r) : Unavailable());
             RegisterLicenceRoutes(server, prefix);
         }
 

@@ -15,6 +15,9 @@ namespace Servers
         {
             Guid id;
             var media = Guid.TryParse(request.Path.Split('/').Last(), out id) ? Library.Media.FirstOrDefault(m => m.Id == id) : null;
+            // A button's id gives the media it shows.
+            var button = media == null ? FindButton(id) : null;
+            media = button == null ? media : Library.Media.FirstOrDefault(m => m.Id == button.MediaId);
             if (media == null)
                 return Result("NotFound");
             return Json(new

@@ -558,8 +558,19 @@ namespace Assets.Scripts.Components
                 NotifyFailure();
                 yield break;
             }
-            RootController.Instance.ReinstanciateValvatroController();
-            ValvatroBusiness.Instance.Collection = name;
+            RootController.Instance.StartCoroutine(RecreateApplicationCoroutine(name));
+        }
+
+        /// <summary>
+        /// Runs on the root: the bar goes with the old application, which is destroyed at the end
+        /// of the frame; the new one starts after it, so that the start enables the new one.
+        /// </summary>
+        private static IEnumerator RecreateApplicationCoroutine(string collection)
+        {
+            RootController.Instance.InstanciateValvatroController();
+            ValvatroBusiness.Instance.Collection = collection;
+            yield return null;
+            RootController.Instance.StartApplication();
         }
 
         public void ToggleAutoUseFourCCChanged(bool value)

@@ -1,0 +1,333 @@
+using System;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Business;
+using Assets.Scripts.Components;
+using Assets.Scripts.Components.Background;
+using Assets.Scripts.Components.Crossbar;
+using Assets.Scripts.Components.Menu;
+using Assets.Scripts.Components.Popups;
+using Assets.Scripts.Components.Service;
+using Assets.Scripts.Components.Synopsis;
+using Assets.Scripts.Controllers.Applications;
+using Assets.Scripts.Helpers.PathHelpers;
+using Assets.Scripts.Helpers.PlayerHelpers;
+using Assets.Scripts.Models.MenuBar;
+using Servers;
+using UnityEngine;
+using Valvatro.Api.Common;
+using Xunit;
+using ApiButton = Valvatro.Api.Common.Button;
+
+namespace Valvatro.Tests
+{
+    /// <summary>
+    /// Issue 5 job 3: a click on a visible entry of the bar does its job through its handler.
+    /// </summary>
+    public class ContextualBarHandlersTests
+    {
+        private static readonly Guid SceneId = Guid.NewGuid();
+        private MenusWorld _world;
+        private CrossBarComponent _bar;
+        private Menu _main;
+        private Menu _group;
+
+        /// <summary>
+        /// A main menu with a group "Sagas" holding Heat (a media to identify on the share, with
+        /// pictures, a saga picture and a scene) and Alien; an administrator's bar.
+        /// </summary>
+        private MenusWorld Create(MenuName mainName = MenuName.Standard)
+        {
+            _group = MenusWorld.Menu(MenuCode.CustomGroupMenu, MenusWorld.Button("Heat"), MenusWorld.Button("Alien"));
+            _main = MenusWorld.Menu(MenuCode.Standard, MenusWorld.Button("Sagas", ButtonType.CustomGroup, _group.Id), MenusWorld.Button("Recent", ButtonType.Folder));
+            _main.Name = mainName;
+            _world = MenusWorld.Create(_main, _group);
+            _bar = _world.AddBar();
+            var scene = _world.Root.gameObject;
+            scene.AddComponent<ValvatroService>();
+            scene.AddComponent<WatermarkComponent>();
+            scene.AddComponent<RvolutionPlayerHelper>();
+            scene.AddComponent<AndroidPlayerPathHelper>();
+            ValvatroController.Instance.BackgroundManager = scene.AddComponent<BackgroundsSwapperComponent>();
+            ValvatroBusiness.Instance.CurrentBehaviour = ValvatroBehaviourModeEnum.Administrator;
+
+            string share = Path.Combine(Path.GetDirectoryName(_world.LibraryPath), "nas");
+            Directory.CreateDirectory(share);
+            TestWorld.Device.NetworkShares.Add(new Device.DevicePlugin.NetworkShare { Host = "nas", Name = "films", LocalFolder = share, UserName = "guest" });
+            ValvatroBusiness.Instance.Settings.Folders = new System.Collections.Generic.List<Folder> { new Folder { Host = "nas", Path = "\\\\nas\\films", UserName = "guest", VolumeLabel = "films" } };
+            foreach (var button in _world.Media.Library.Menus[1].Buttons)
+            {
+                File.WriteAllBytes(Path.Combine(share, button.Text + ".1995.mkv"), new byte[16]);
+                var media = new LibraryMedia { Id = Guid.NewGuid(), Path = "\\\\nas\\films\\" + button.Text + ".1995.mkv", ToIdentify = button.Text == "Heat" };
+                _world.Media.Library.Media.Add(media);
+                button.MediaId = media.Id;
+                button.Icon = button.Text.ToLower() + ".jpg";
+                button.SagaPicture = "saga.jpg";
+                button.Pictures.AddRange(new[] { button.Icon, button.Text.ToLower() + "-2.jpg" });
+            }
+            _world.Media.Library.Media[0].Scenes.Add(new LibraryScene { Id = SceneId, Name = "Opening", BeginInSeconds = 10, EndInSeconds = 20 });
+            return _world;
+        }
+
+        private string LocalPath(string name)
+        {
+            return Path.Combine(Path.GetDirectoryName(_world.LibraryPath), "nas", name + ".1995.mkv");
+        }
+
+        private BaseMenuComponent OpenGroupAndSelect(string text)
+        {
+            var menu = _world.Open(_group, MenuType.Sub);
+            MenusWorld.Click(menu, text);
+            return menu;
+        }
+
+        private static void Answer(string label)
+        {
+            Prefabs.Instance.PopupGrid.GetComponentsInChildren<UnityEngine.UI.Button>()
+                .First(b => b.GetComponentInChildren<UnityEngine.UI.Text>()?.text == LocalizationComponent.TranslateText(label)).onClick.Invoke();
+        }
+
+        private static void Name(string text)
+        {
+            WaitFor(() => UnityEngine.Object.FindObjectOfType<SimpleNamer>() != null);
+            UnityEngine.Object.FindObjectOfType<SimpleNamer>().Input.text = text;
+            Answer("Button.Ok");
+        }
+
+        private static void WaitForNotice(string key)
+        {
+            string text = LocalizationComponent.TranslateText(key);
+            WaitFor(() => UnityEngine.Debug.Messages.Any(m => m.Contains("Notification (") && m.EndsWith(text)));
+        }
+
+        /// <summary>Runs frames while real time passes, until the condition holds (at most 10 s).</summary>
+        private static void WaitFor(Func<bool> condition)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < 10, "condition not reached: " + string.Join(" | ", UnityEngine.Debug.Messages.TakeLast(8)));
+                EngineHost.RunFrame(0.1f);
+                System.Threading.Thread.Sleep(1);
+            }
+        }
+
+        [Theory]
+        [InlineData("MultipleRemoveFromGroup", "Bar.RemovedFromGroup", new[] { "Alien" }, null)]
+        [InlineData("Rescrap", "Bar.Rescraped", new[] { "Heat 1995", "Alien" }, null)]
+        [InlineData("SetThisAsGroupPicture", "Bar.PictureChanged", new[] { "Heat", "Alien" }, "heat.jpg")]
+        [InlineData("SetPictureFromSaga", "Bar.PictureChanged", new[] { "Heat", "Alien" }, "saga.jpg")]
+        public void ServerWork_ChangesTheLibrary_ThenNotifiesAndRefreshesTheMenu(string entry, string notice, string[] texts, string groupIcon)
+        {
+            using (Create())
+            {
+                var menu = OpenGroupAndSelect("Heat");
+                MenusWorld.Click(_bar, entry);
+                WaitForNotice(notice);
+                WaitFor(() => MenusWorld.Texts(menu).SequenceEqual(texts));
+                Assert.Equal(groupIcon, _world.Media.Library.Menus[0].Buttons[0].Icon);
+            }
+        }
+
+        [Fact]
+        public void ScrapErrors_ShowTheMediaToIdentify_AndManualScrapNamesIt()
+        {
+            using (Create())
+            {
+                _world.Open(_main);
+                MenusWorld.Click(_bar, "ScrapErrors");
+                WaitFor(() => _world.Manager.Menus.Count == 2);
+                Assert.Equal(new[] { "Heat.1995.mkv" }, MenusWorld.Texts(_world.Manager.LastMenuComponent));
+
+                MenusWorld.Click(_world.Manager.LastMenuComponent, "Heat.1995.mkv");
+                MenusWorld.Click(_bar, "RescrapToEmpty");
+                Name("Heat (director's cut)");
+                WaitForNotice("Bar.Rescraped");
+                Assert.False(_world.Media.Library.Media[0].ToIdentify);
+                Assert.Equal("Heat (director's cut)", _world.Media.Library.Menus[1].Buttons[0].Text);
+            }
+        }
+
+        [Fact]
+        public void PlaySelected_PlaysTheButtonsMedia()
+        {
+            using (Create())
+            {
+                OpenGroupAndSelect("Alien");
+                MenusWorld.Click(_bar, "PlayMedia");
+                WaitFor(() => TestWorld.Device.PlayingPath == LocalPath("Alien"));
+                TestWorld.Device.StopVideo(100);
+                WaitFor(() => UnityEngine.Object.FindObjectOfType<SynopsisVideoLauncherComponent>() == null);
+            }
+        }
+
+        [Theory]
+        [InlineData(false, false)]
+        [InlineData(true, true)]
+        public void PlayGroup_PlaysTheGroupsMedia_LoopedAndShuffledAsTheTogglesSay(bool loop, bool random)
+        {
+            using (Create())
+            {
+                var main = _world.Open(_main);
+                main.Select(main.MenuModel.Buttons[0]);
+                Toggle("TogglePlayGroupLoop", loop);
+                Toggle("TogglePlayGroupRandom", random);
+                MenusWorld.Click(_bar, "PlayGroup");
+                WaitFor(() => UnityEngine.Object.FindObjectOfType<SynopsisVideoLauncherComponent>() != null);
+
+                var playlist = UnityEngine.Object.FindObjectOfType<SynopsisVideoLauncherComponent>().GroupPlaylist;
+                Assert.Equal(loop, playlist.IsLooping);
+                var texts = playlist.MediasToPlay.Select(b => b.Text).ToArray();
+                Assert.Equal(new[] { "Alien", "Heat" }, texts.OrderBy(t => t));
+                if (!random)
+                {
+                    Assert.Equal(new[] { "Heat", "Alien" }, texts);
+                }
+                WaitFor(() => TestWorld.Device.PlayingPath == LocalPath(texts[0]));
+                TestWorld.Device.StopVideo(100);
+            }
+        }
+
+        private void Toggle(string entry, bool value)
+        {
+            _bar.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == entry).isOn = value;
+        }
+
+        [Fact]
+        public void FavouriteScene_PlaysBetweenItsTimers_AndIsRenamed()
+        {
+            using (Create())
+            {
+                TestWorld.Device.FavouriteScenes = true;
+                var scene = new FavouriteSceneButton { Id = SceneId, Text = "Opening" };
+                _bar.Context = new MenuBarContext { Source = scene };
+                MenusWorld.Click(_bar, "PlayFavouriteScene");
+                WaitFor(() => TestWorld.Device.PlayingPath == LocalPath("Heat"));
+                Assert.Equal(new[] { LocalPath("Heat") + "|10|20" }, TestWorld.Device.Launches);
+                TestWorld.Device.FinishVideo();
+
+                MenusWorld.Click(_bar, "RenameFavouriteScene");
+                Name("Chase");
+                WaitForNotice("Bar.Renamed");
+                Assert.Equal("Chase", _world.Media.Library.Media[0].Scenes[0].Name);
+                Assert.Equal("Chase", scene.Text);
+            }
+        }
+
+        [Fact]
+        public void Pickers_ChangeThePicture_AndTheMenusSortMethod()
+        {
+            using (Create())
+            {
+                var menu = OpenGroupAndSelect("Heat");
+                MenusWorld.Click(_bar, "SetPicture");
+                WaitFor(() => GameObject.Find("Popup") != null);
+                Answer("heat-2");
+                WaitForNotice("Bar.PictureChanged");
+                Assert.Equal("heat-2.jpg", _world.Media.Library.Menus[1].Buttons[0].Icon);
+                WaitFor(() => menu.MenuModel.Buttons[0].Icon == "heat-2.jpg");
+
+                MenusWorld.Click(_bar, "Sort");
+                Answer("Sort.Name");
+                Assert.Equal("Name", menu.SortMethod);
+                Assert.Equal(new[] { "Alien", "Heat" }, MenusWorld.Texts(menu));
+            }
+        }
+
+        [Fact]
+        public void Modules_OneIsShowcased_ThenTheyAreReset()
+        {
+            using (Create(MenuName.ModuleMenu))
+            {
+                var main = _world.Open(_main);
+                MenusWorld.Click(_bar, "SelectShowcasedModule");
+                WaitFor(() => GameObject.Find("Popup") != null);
+                Answer("Recent");
+                WaitFor(() => MenusWorld.Texts(main).SequenceEqual(new[] { "Recent", "Sagas" }));
+                Assert.True(_world.Media.Library.Menus[0].Buttons[0].Showcased);
+
+                MenusWorld.Click(_bar, "ResetModules");
+                WaitFor(() => MenusWorld.Texts(main).SequenceEqual(new[] { "Sagas", "Recent" }));
+                Assert.DoesNotContain(_world.Media.Library.Menus[0].Buttons, b => b.Showcased);
+            }
+        }
+
+        [Fact]
+        public void FiguresAndSubscription_AreShownInTheQuestionPopup_TheSubscriptionAnUnpaidTrial()
+        {
+            using (Create())
+            {
+                var cloud = new CloudServer(_world.Server);
+                ValvatroBusiness.Instance.Configuration.CloudUrl = cloud.Url;
+                ValvatroBusiness.Instance.IsCurrentUserInTrialMode = true;
+                _world.Open(_main);
+
+                MenusWorld.Click(_bar, "ValvatroNasStats");
+                Assert.Contains(LocalizationComponent.TranslateText("Bar.Figure.Movies") + ": 2", PopupContent());
+                Assert.Contains(LocalizationComponent.TranslateText("Bar.Figure.ToIdentify") + ": 1", PopupContent());
+                Answer("Button.Ok");
+                EngineHost.RunFrame(0.1f);
+
+                MenusWorld.Click(_bar, "ShowSubscription");
+                Assert.Equal(LocalizationComponent.TranslateText("Bar.SubscriptionTrial", DateTime.Now.AddDays(CloudServer.TrialDays).ToString("d"), CloudServer.TrialDays), PopupContent());
+            }
+        }
+
+        private static string PopupContent()
+        {
+            WaitFor(() => UnityEngine.Object.FindObjectOfType<SimpleFlexibleQuestionPopupComponent>() != null);
+            return UnityEngine.Object.FindObjectOfType<SimpleFlexibleQuestionPopupComponent>().GetComponentsInChildren<UnityEngine.UI.Text>().Single(t => t.name == "Content").text;
+        }
+
+        [Fact]
+        public void OfflineBackup_SavesTheLibrary_ThenGoesOffline()
+        {
+            using (Create())
+            {
+                _world.Open(_main);
+                MenusWorld.Click(_bar, "OfflineBackup");
+                WaitForNotice("Bar.OfflineBackupDone");
+                string saved = File.ReadAllText(Path.Combine(BusinessPath.ValvatroPersistentDataPath, AbstractContextualBarComponent.OfflineLibraryFileName));
+                Assert.Contains("Heat.1995.mkv", saved);
+                Assert.Contains("Sagas", saved);
+                Assert.DoesNotContain(Assets.Scripts.Business.CrossBarEnums.MenuBarItemsEnum.OfflineBackup, _bar.ShownItems);
+                ValvatroBusiness.Reset();
+                Assert.True(ValvatroBusiness.Instance.Configuration.IsOffline);
+            }
+        }
+
+        [Fact]
+        public void SwitchCollection_StartsTheApplicationAgainOnTheChosenCollection()
+        {
+            using (Create())
+            {
+                ValvatroBusiness.Instance.Configuration.UpdateUrl = new UpdateChannel(_world.Server).Url;
+                ValvatroBusiness.Instance.SaveConfiguration();
+                ValvatroBusiness.Instance.IsCurrentUserAdminOrTester = true;
+                var library = _world.Media.Library;
+                var concerts = new LibraryMenu { Id = Guid.NewGuid(), Buttons = { new LibraryButton { Id = Guid.NewGuid(), Text = "Live" } } };
+                library.Collections.Add(new LibraryCollection { Name = "Films", Menus = library.Menus, Media = library.Media });
+                library.Collections.Add(new LibraryCollection { Name = "Concerts", Menus = { concerts } });
+                _world.Open(_main);
+
+                MenusWorld.Click(_bar, "SwitchCollection");
+                WaitFor(() => GameObject.Find("Popup") != null);
+                Answer("Concerts");
+                WaitFor(() => _world.Manager.LastMenuComponent != null && MenusWorld.Texts(_world.Manager.LastMenuComponent).SequenceEqual(new[] { "Live" }));
+                Assert.Equal("Concerts", ValvatroBusiness.Instance.Collection);
+                Assert.Equal("Concerts", library.Collection);
+            }
+        }
+
+        [Fact]
+        public void RemoteHelper_ShowsTheWizardOfTheRemote()
+        {
+            using (Create())
+            {
+                _world.Open(_main);
+                MenusWorld.Click(_bar, "RemoteHelper");
+                WaitFor(() => UnityEngine.Object.FindObjectOfType<WizardComponent>() != null);
+            }
+        }
+    }
+}

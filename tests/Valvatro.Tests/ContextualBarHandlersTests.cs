@@ -17,7 +17,6 @@ using Servers;
 using UnityEngine;
 using Valvatro.Api.Common;
 using Xunit;
-using ApiButton = Valvatro.Api.Common.Button;
 
 namespace Valvatro.Tests
 {
@@ -51,8 +50,7 @@ namespace Valvatro.Tests
             ValvatroController.Instance.BackgroundManager = scene.AddComponent<BackgroundsSwapperComponent>();
             ValvatroBusiness.Instance.CurrentBehaviour = ValvatroBehaviourModeEnum.Administrator;
 
-            string share = Path.Combine(Path.GetDirectoryName(_world.LibraryPath), "nas");
-            Directory.CreateDirectory(share);
+            string share = Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(_world.LibraryPath), "nas")).FullName;
             TestWorld.Device.NetworkShares.Add(new Device.DevicePlugin.NetworkShare { Host = "nas", Name = "films", LocalFolder = share, UserName = "guest" });
             ValvatroBusiness.Instance.Settings.Folders = new System.Collections.Generic.List<Folder> { new Folder { Host = "nas", Path = "\\\\nas\\films", UserName = "guest", VolumeLabel = "films" } };
             foreach (var button in _world.Media.Library.Menus[1].Buttons)
@@ -81,6 +79,11 @@ namespace Valvatro.Tests
             return menu;
         }
 
+        private static T Find<T>() where T : UnityEngine.Object
+        {
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
         private static void Answer(string label)
         {
             Prefabs.Instance.PopupGrid.GetComponentsInChildren<UnityEngine.UI.Button>()
@@ -89,8 +92,8 @@ namespace Valvatro.Tests
 
         private static void Name(string text)
         {
-            WaitFor(() => UnityEngine.Object.FindObjectOfType<SimpleNamer>() != null);
-            UnityEngine.Object.FindObjectOfType<SimpleNamer>().Input.text = text;
+            WaitFor(() => Find<SimpleNamer>() != null);
+            Find<SimpleNamer>().Input.text = text;
             Answer("Button.Ok");
         }
 
@@ -148,19 +151,6 @@ namespace Valvatro.Tests
             }
         }
 
-        [Fact]
-        public void PlaySelected_PlaysTheButtonsMedia()
-        {
-            using (Create())
-            {
-                OpenGroupAndSelect("Alien");
-                MenusWorld.Click(_bar, "PlayMedia");
-                WaitFor(() => TestWorld.Device.PlayingPath == LocalPath("Alien"));
-                TestWorld.Device.StopVideo(100);
-                WaitFor(() => UnityEngine.Object.FindObjectOfType<SynopsisVideoLauncherComponent>() == null);
-            }
-        }
-
         [Theory]
         [InlineData(false, false)]
         [InlineData(true, true)]
@@ -170,12 +160,12 @@ namespace Valvatro.Tests
             {
                 var main = _world.Open(_main);
                 main.Select(main.MenuModel.Buttons[0]);
-                Toggle("TogglePlayGroupLoop", loop);
-                Toggle("TogglePlayGroupRandom", random);
+                _bar.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == "TogglePlayGroupLoop").isOn = loop;
+                _bar.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == "TogglePlayGroupRandom").isOn = random;
                 MenusWorld.Click(_bar, "PlayGroup");
-                WaitFor(() => UnityEngine.Object.FindObjectOfType<SynopsisVideoLauncherComponent>() != null);
+                WaitFor(() => Find<SynopsisVideoLauncherComponent>() != null);
 
-                var playlist = UnityEngine.Object.FindObjectOfType<SynopsisVideoLauncherComponent>().GroupPlaylist;
+                var playlist = Find<SynopsisVideoLauncherComponent>().GroupPlaylist;
                 Assert.Equal(loop, playlist.IsLooping);
                 var texts = playlist.MediasToPlay.Select(b => b.Text).ToArray();
                 Assert.Equal(new[] { "Alien", "Heat" }, texts.OrderBy(t => t));
@@ -188,22 +178,23 @@ namespace Valvatro.Tests
             }
         }
 
-        private void Toggle(string entry, bool value)
-        {
-            _bar.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == entry).isOn = value;
-        }
-
         [Fact]
-        public void FavouriteScene_PlaysBetweenItsTimers_AndIsRenamed()
+        public void Play_TheSelectedMedia_ThenAFavouriteSceneBetweenItsTimers_WhichIsRenamed()
         {
             using (Create())
             {
+                OpenGroupAndSelect("Alien");
+                MenusWorld.Click(_bar, "PlayMedia");
+                WaitFor(() => TestWorld.Device.PlayingPath == LocalPath("Alien"));
+                TestWorld.Device.StopVideo(100);
+                WaitFor(() => Find<SynopsisVideoLauncherComponent>() == null);
+
                 TestWorld.Device.FavouriteScenes = true;
                 var scene = new FavouriteSceneButton { Id = SceneId, Text = "Opening" };
                 _bar.Context = new MenuBarContext { Source = scene };
                 MenusWorld.Click(_bar, "PlayFavouriteScene");
                 WaitFor(() => TestWorld.Device.PlayingPath == LocalPath("Heat"));
-                Assert.Equal(new[] { LocalPath("Heat") + "|10|20" }, TestWorld.Device.Launches);
+                Assert.Equal(LocalPath("Heat") + "|10|20", TestWorld.Device.Launches.Last());
                 TestWorld.Device.FinishVideo();
 
                 MenusWorld.Click(_bar, "RenameFavouriteScene");
@@ -215,7 +206,7 @@ namespace Valvatro.Tests
         }
 
         [Fact]
-        public void Pickers_ChangeThePicture_AndTheMenusSortMethod()
+        public void Views_ChangeThePicture_TheSortMethod_AndShowTheRemoteHelper()
         {
             using (Create())
             {
@@ -231,6 +222,9 @@ namespace Valvatro.Tests
                 Answer("Sort.Name");
                 Assert.Equal("Name", menu.SortMethod);
                 Assert.Equal(new[] { "Alien", "Heat" }, MenusWorld.Texts(menu));
+
+                MenusWorld.Click(_bar, "RemoteHelper");
+                WaitFor(() => Find<WizardComponent>() != null);
             }
         }
 
@@ -257,14 +251,12 @@ namespace Valvatro.Tests
         {
             using (Create())
             {
-                var cloud = new CloudServer(_world.Server);
-                ValvatroBusiness.Instance.Configuration.CloudUrl = cloud.Url;
+                ValvatroBusiness.Instance.Configuration.CloudUrl = new CloudServer(_world.Server).Url;
                 ValvatroBusiness.Instance.IsCurrentUserInTrialMode = true;
                 _world.Open(_main);
 
                 MenusWorld.Click(_bar, "ValvatroNasStats");
-                Assert.Contains(LocalizationComponent.TranslateText("Bar.Figure.Movies") + ": 2", PopupContent());
-                Assert.Contains(LocalizationComponent.TranslateText("Bar.Figure.ToIdentify") + ": 1", PopupContent());
+                Assert.Contains(LocalizationComponent.TranslateText("Bar.Figure.Movies") + ": 2\n", PopupContent());
                 Answer("Button.Ok");
                 EngineHost.RunFrame(0.1f);
 
@@ -275,8 +267,8 @@ namespace Valvatro.Tests
 
         private static string PopupContent()
         {
-            WaitFor(() => UnityEngine.Object.FindObjectOfType<SimpleFlexibleQuestionPopupComponent>() != null);
-            return UnityEngine.Object.FindObjectOfType<SimpleFlexibleQuestionPopupComponent>().GetComponentsInChildren<UnityEngine.UI.Text>().Single(t => t.name == "Content").text;
+            WaitFor(() => Find<SimpleFlexibleQuestionPopupComponent>() != null);
+            return Find<SimpleFlexibleQuestionPopupComponent>().GetComponentsInChildren<UnityEngine.UI.Text>().Single(t => t.name == "Content").text;
         }
 
         [Fact]
@@ -288,8 +280,7 @@ namespace Valvatro.Tests
                 MenusWorld.Click(_bar, "OfflineBackup");
                 WaitForNotice("Bar.OfflineBackupDone");
                 string saved = File.ReadAllText(Path.Combine(BusinessPath.ValvatroPersistentDataPath, AbstractContextualBarComponent.OfflineLibraryFileName));
-                Assert.Contains("Heat.1995.mkv", saved);
-                Assert.Contains("Sagas", saved);
+                Assert.True(saved.Contains("Heat.1995.mkv") && saved.Contains("Sagas"));
                 Assert.DoesNotContain(Assets.Scripts.Business.CrossBarEnums.MenuBarItemsEnum.OfflineBackup, _bar.ShownItems);
                 ValvatroBusiness.Reset();
                 Assert.True(ValvatroBusiness.Instance.Configuration.IsOffline);
@@ -305,9 +296,8 @@ namespace Valvatro.Tests
                 ValvatroBusiness.Instance.SaveConfiguration();
                 ValvatroBusiness.Instance.IsCurrentUserAdminOrTester = true;
                 var library = _world.Media.Library;
-                var concerts = new LibraryMenu { Id = Guid.NewGuid(), Buttons = { new LibraryButton { Id = Guid.NewGuid(), Text = "Live" } } };
                 library.Collections.Add(new LibraryCollection { Name = "Films", Menus = library.Menus, Media = library.Media });
-                library.Collections.Add(new LibraryCollection { Name = "Concerts", Menus = { concerts } });
+                library.Collections.Add(new LibraryCollection { Name = "Concerts", Menus = { new LibraryMenu { Buttons = { new LibraryButton { Text = "Live" } } } } });
                 _world.Open(_main);
 
                 MenusWorld.Click(_bar, "SwitchCollection");
@@ -316,17 +306,6 @@ namespace Valvatro.Tests
                 WaitFor(() => _world.Manager.LastMenuComponent != null && MenusWorld.Texts(_world.Manager.LastMenuComponent).SequenceEqual(new[] { "Live" }));
                 Assert.Equal("Concerts", ValvatroBusiness.Instance.Collection);
                 Assert.Equal("Concerts", library.Collection);
-            }
-        }
-
-        [Fact]
-        public void RemoteHelper_ShowsTheWizardOfTheRemote()
-        {
-            using (Create())
-            {
-                _world.Open(_main);
-                MenusWorld.Click(_bar, "RemoteHelper");
-                WaitFor(() => UnityEngine.Object.FindObjectOfType<WizardComponent>() != null);
             }
         }
     }

@@ -23,12 +23,6 @@ namespace UnityEngine
         private readonly object _target;
         private readonly string _className;
 
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            _className = className;
-            _target = AndroidJavaClass.LookupOrThrow(className);
-        }
-
         internal AndroidJavaObject(string className, object target)
         {
             _className = className;
@@ -45,62 +39,13 @@ namespace UnityEngine
             Dispatch(methodName, args);
         }
 
-        public ReturnType Call<ReturnType>(string methodName, params object[] args)
-        {
-            return Convert<ReturnType>(Dispatch(methodName, args));
-        }
-
-        public void Call(string methodName, params object[] args)
-        {
-            Dispatch(methodName, args);
-        }
-
-        public FieldType GetStatic<FieldType>(string fieldName)
-        {
-            return Convert<FieldType>(ReadMember(fieldName));
-        }
-
-        public FieldType Get<FieldType>(string fieldName)
-        {
-            return Convert<FieldType>(ReadMember(fieldName));
-        }
-
         public void Dispose()
         {
         }
 
-        private object Target
-        {
-            get
-            {
-                if (_target == null)
-                {
-                    throw new AndroidJavaException("java.lang.ClassNotFoundException: " + _className);
-                }
-                return _target;
-            }
-        }
-
-        private object ReadMember(string name)
-        {
-            object target = Target;
-            Type type = target.GetType();
-            PropertyInfo property = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
-            if (property != null)
-            {
-                return property.GetValue(target);
-            }
-            FieldInfo field = type.GetField(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
-            if (field != null)
-            {
-                return field.GetValue(target);
-            }
-            throw new AndroidJavaException("java.lang.NoSuchFieldError: no field " + name + " in " + _className);
-        }
-
         private object Dispatch(string methodName, object[] args)
         {
-            object target = Target;
+            object target = _target;
             args = args ?? new object[0];
             foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
             {
@@ -143,11 +88,6 @@ namespace UnityEngine
                 result = value;
                 return true;
             }
-            if (value is AndroidJavaObject javaObject && type.IsInstanceOfType(javaObject._target))
-            {
-                result = javaObject._target;
-                return true;
-            }
             try
             {
                 Type plain = Nullable.GetUnderlyingType(type) ?? type;
@@ -179,10 +119,6 @@ namespace UnityEngine
             {
                 return direct;
             }
-            if (typeof(AndroidJavaObject).IsAssignableFrom(typeof(T)))
-            {
-                return (T)(object)new AndroidJavaObject(value.GetType().FullName, value);
-            }
             object converted;
             if (TryConvert(value, typeof(T), out converted))
             {
@@ -210,32 +146,17 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>For the host: forgets the object registered under that name.</summary>
-        public static void Unregister(string javaClassName)
-        {
-            lock (Registry)
-            {
-                Registry.Remove(javaClassName);
-            }
-        }
-
         internal static object LookupOrThrow(string className)
-        {
-            object target = Lookup(className);
-            if (target == null)
-            {
-                throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
-            }
-            return target;
-        }
-
-        internal static object Lookup(string className)
         {
             lock (Registry)
             {
                 object target;
-                return className != null && Registry.TryGetValue(className, out target) ? target : null;
+                if (className != null && Registry.TryGetValue(className, out target) && target != null)
+                {
+                    return target;
+                }
             }
+            throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
         }
 
         internal static void ClearRegistry()

@@ -21,14 +21,11 @@ namespace UnityEngine
             this.height = height;
         }
 
-        internal byte[] Data { get; private set; }
-
         /// <summary>
         /// Takes the image's bytes; like the engine, the texture takes the size of a PNG image.
         /// </summary>
         public bool LoadImage(byte[] data)
         {
-            Data = data;
             if (data != null && data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
             {
                 width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
@@ -42,13 +39,9 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
 
-        public Rect rect { get; private set; }
-
-        public Vector2 pivot { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            Sprite sprite = new Sprite { texture = texture, rect = rect, pivot = pivot };
+            Sprite sprite = new Sprite { texture = texture };
             sprite.name = texture == null ? string.Empty : texture.name;
             return sprite;
         }
@@ -58,16 +51,6 @@ namespace UnityEngine
     {
         private readonly byte[] _bytes;
 
-        public TextAsset()
-            : this(string.Empty)
-        {
-        }
-
-        public TextAsset(string text)
-        {
-            _bytes = Encoding.UTF8.GetBytes(text ?? string.Empty);
-        }
-
         internal TextAsset(byte[] bytes)
         {
             _bytes = bytes;
@@ -76,11 +59,6 @@ namespace UnityEngine
         public string text
         {
             get { return Encoding.UTF8.GetString(_bytes); }
-        }
-
-        public byte[] bytes
-        {
-            get { return _bytes; }
         }
 
         public override string ToString()
@@ -95,16 +73,7 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object
         {
-            return (T)Load(path, typeof(T));
-        }
-
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
-        public static Object Load(string path, Type systemTypeInstance)
-        {
+            Type systemTypeInstance = typeof(T);
             if (string.IsNullOrEmpty(path))
             {
                 return null;
@@ -115,20 +84,16 @@ namespace UnityEngine
                 Texture2D texture = new Texture2D(1, 1) { name = path };
                 Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
                 sprite.name = path;
-                return sprite;
+                return (T)(Object)sprite;
             }
-            if (systemTypeInstance == typeof(Texture2D) || systemTypeInstance == typeof(Texture))
-            {
-                return new Texture2D(1, 1) { name = path };
-            }
-            if (systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object))
+            if (systemTypeInstance == typeof(TextAsset))
             {
                 string file = FindFile(path);
                 if (file == null)
                 {
                     return null;
                 }
-                return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+                return (T)(Object)new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
             }
             return null;
         }
@@ -152,9 +117,7 @@ namespace UnityEngine
 
         public static AsyncOperation UnloadUnusedAssets()
         {
-            AsyncOperation operation = new AsyncOperation();
-            operation.Complete();
-            return operation;
+            return new AsyncOperation { isDone = true };
         }
 
         private static string FindFile(string path)
@@ -173,34 +136,14 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        public static Camera main
-        {
-            get { return FindObjectOfType<Camera>(); }
-        }
-    }
-
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2,
     }
 
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-
-        public int sortingOrder { get; set; }
-
-        public Camera worldCamera { get; set; }
     }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-
-        public bool interactable { get; set; } = true;
-
-        public bool blocksRaycasts { get; set; } = true;
     }
 }

@@ -20,17 +20,15 @@ namespace UnityEngine
             get { return Application.QuitFlag; }
         }
 
-        /// <summary>Runs one frame: Time, Input, Start, Update, coroutine steps, LateUpdate, WaitForEndOfFrame steps, destruction.</summary>
+        /// <summary>Runs one frame: Time, Input, Start, Update, coroutine steps, Start of the components added meanwhile, destruction.</summary>
         public static void RunFrame(float deltaTime)
         {
             Time.Advance(deltaTime);
             Input.BeginFrame();
             RunStarts();
             RunMessage("Update");
-            StepCoroutines(false);
+            StepCoroutines();
             RunStarts();
-            RunMessage("LateUpdate");
-            StepCoroutines(true);
             ProcessDestroy();
             Input.EndFrame();
         }
@@ -61,7 +59,7 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>The key is down (GetKeyDown, GetKey, anyKeyDown) during the next frame.</summary>
+        /// <summary>The key is down (GetKeyDown, anyKeyDown) during the next frame.</summary>
         public static void PressKey(KeyCode key)
         {
             Input.Press(key);
@@ -79,7 +77,7 @@ namespace UnityEngine
             Broadcast("OnApplicationFocus", focused);
         }
 
-        /// <summary>Forgets every object (no message sent) and resets Time, Input, Application, Screen, PlayerPrefs,
+        /// <summary>Forgets every object (no message sent) and resets Time, Input, Application, Screen,
         /// SystemInfo, the Debug log, the AndroidJavaClass registry and EventSystem.current.</summary>
         public static void Reset()
         {
@@ -99,7 +97,6 @@ namespace UnityEngine
             Input.Reset();
             Application.Reset();
             Screen.Reset();
-            PlayerPrefs.DeleteAll();
             SystemInfo.Reset();
             Debug.Reset();
             AndroidJavaClass.ClearRegistry();
@@ -346,7 +343,6 @@ namespace UnityEngine
 
         internal static void MarkForDestroy(Object obj, float delay)
         {
-            obj.IsMarkedForDestroy = true;
             PendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.Now + delay));
         }
 
@@ -462,25 +458,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine coroutine)
-        {
-            if (coroutine != null && ReferenceEquals(coroutine.Owner, owner))
-            {
-                Finish(coroutine);
-            }
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in Coroutines.ToArray())
-            {
-                if (ReferenceEquals(c.Owner, owner) && ReferenceEquals(c.Routine, routine))
-                {
-                    Finish(c);
-                }
-            }
-        }
-
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in Coroutines.ToArray())
@@ -572,17 +549,9 @@ namespace UnityEngine
             }
         }
 
-        private static bool IsReady(Coroutine c, bool endOfFrame)
+        private static bool IsReady(Coroutine c)
         {
             object waiting = c.Waiting;
-            if (waiting is WaitForEndOfFrame)
-            {
-                return endOfFrame;
-            }
-            if (endOfFrame)
-            {
-                return false;
-            }
             if (waiting is Coroutine other)
             {
                 return other.Done;
@@ -602,7 +571,7 @@ namespace UnityEngine
             return true;
         }
 
-        private static void StepCoroutines(bool endOfFrame)
+        private static void StepCoroutines()
         {
             foreach (Coroutine c in Coroutines.ToArray())
             {
@@ -610,7 +579,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (IsReady(c, endOfFrame))
+                if (IsReady(c))
                 {
                     Advance(c);
                 }

@@ -11,21 +11,8 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        protected virtual void Start()
-        {
-        }
-
         protected virtual void OnDisable()
         {
-        }
-
-        protected virtual void OnDestroy()
-        {
-        }
-
-        public virtual bool IsActive()
-        {
-            return isActiveAndEnabled;
         }
     }
 
@@ -39,10 +26,6 @@ namespace UnityEngine.EventSystems
         {
             get { return _selected; }
         }
-
-        public GameObject firstSelectedGameObject { get; set; }
-
-        public bool sendNavigationEvents { get; set; } = true;
 
         public void SetSelectedGameObject(GameObject selected)
         {

@@ -7,13 +7,8 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
     public abstract class UnityEventBase
     {
-        public abstract void RemoveAllListeners();
-
-        public abstract int GetListenerCount();
     }
 
     public class UnityEvent : UnityEventBase
@@ -25,19 +20,9 @@ namespace UnityEngine.Events
             _listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            _listeners.Remove(call);
-        }
-
-        public override void RemoveAllListeners()
+        public void RemoveAllListeners()
         {
             _listeners.Clear();
-        }
-
-        public override int GetListenerCount()
-        {
-            return _listeners.Count;
         }
 
         public void Invoke()
@@ -58,59 +43,11 @@ namespace UnityEngine.Events
             _listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            _listeners.Remove(call);
-        }
-
-        public override void RemoveAllListeners()
-        {
-            _listeners.Clear();
-        }
-
-        public override int GetListenerCount()
-        {
-            return _listeners.Count;
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in _listeners.ToArray())
             {
                 call(arg0);
-            }
-        }
-    }
-
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        private readonly List<UnityAction<T0, T1>> _listeners = new List<UnityAction<T0, T1>>();
-
-        public void AddListener(UnityAction<T0, T1> call)
-        {
-            _listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            _listeners.Remove(call);
-        }
-
-        public override void RemoveAllListeners()
-        {
-            _listeners.Clear();
-        }
-
-        public override int GetListenerCount()
-        {
-            return _listeners.Count;
-        }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (UnityAction<T0, T1> call in _listeners.ToArray())
-            {
-                call(arg0, arg1);
             }
         }
     }

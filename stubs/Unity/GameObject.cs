@@ -12,11 +12,6 @@ namespace UnityEngine
 
         internal bool ActiveSelfFlag = true;
 
-        public GameObject()
-            : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
             : this(name, true)
         {
@@ -70,8 +65,6 @@ namespace UnityEngine
             }
         }
 
-        public string tag { get; set; } = "Untagged";
-
         public void SetActive(bool value)
         {
             if (ActiveSelfFlag == value)
@@ -122,18 +115,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in ComponentList)
-            {
-                if (type.IsInstanceOfType(c) && !c.IsDestroyed)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> result = new List<T>();
@@ -154,19 +135,15 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
+            List<T> all = new List<T>();
+            Collect(this, includeInactive, all);
+            return all.Count > 0 ? all[0] : default(T);
         }
 
         public T[] GetComponentsInChildren<T>()
         {
-            return GetComponentsInChildren<T>(false);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
             List<T> result = new List<T>();
-            Collect(this, includeInactive, result);
+            Collect(this, false, result);
             return result.ToArray();
         }
 
@@ -204,16 +181,6 @@ namespace UnityEngine
                 }
             }
             return default(T);
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> result = new List<T>();
-            for (Transform t = _transform; !ReferenceEquals(t, null); t = t.parent)
-            {
-                result.AddRange(t.gameObject.GetComponents<T>());
-            }
-            return result.ToArray();
         }
 
         public static GameObject Find(string name)

@@ -12,8 +12,6 @@ namespace UnityEngine
 
         internal bool IsDestroyed { get; set; }
 
-        internal bool IsMarkedForDestroy { get; set; }
-
         public string name
         {
             get { return GetObjectName(); }
@@ -45,16 +43,6 @@ namespace UnityEngine
             return this == o;
         }
 
-        public override int GetHashCode()
-        {
-            return base.GetHashCode();
-        }
-
-        public int GetInstanceID()
-        {
-            return base.GetHashCode();
-        }
-
         private static bool IsNull(Object o)
         {
             return ReferenceEquals(o, null) || o.IsDestroyed;
@@ -76,11 +64,6 @@ namespace UnityEngine
             return !(x == y);
         }
 
-        public static implicit operator bool(Object exists)
-        {
-            return !IsNull(exists);
-        }
-
         public static void Destroy(Object obj)
         {
             Destroy(obj, 0f);
@@ -95,19 +78,6 @@ namespace UnityEngine
             EngineHost.MarkForDestroy(obj, Math.Max(0f, t));
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj))
-            {
-                return;
-            }
-            EngineHost.DestroyNow(obj);
-        }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
-        }
-
         public static T FindObjectOfType<T>() where T : Object
         {
             foreach (GameObject go in EngineHost.AllGameObjects())
@@ -115,10 +85,6 @@ namespace UnityEngine
                 if (!go.activeInHierarchy)
                 {
                     continue;
-                }
-                if (go is T asT)
-                {
-                    return asT;
                 }
                 foreach (Component c in go.ComponentList)
                 {
@@ -151,29 +117,9 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Cloner.Clone(original, null);
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Cloner.Clone(original, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent);
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.Clone(original, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Clone(original, parent);
         }
     }
 

@@ -10,33 +10,9 @@ namespace UnityEngine
 
         internal readonly List<Transform> ChildList = new List<Transform>();
 
-        public Vector3 localPosition = Vector3.zero;
-
-        public Vector3 localScale = Vector3.one;
-
-        public Vector3 position
-        {
-            get { return localPosition; }
-            set { localPosition = value; }
-        }
-
         public Transform parent
         {
             get { return _parent; }
-            set { SetParent(value); }
-        }
-
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while (!ReferenceEquals(t._parent, null))
-                {
-                    t = t._parent;
-                }
-                return t;
-            }
         }
 
         public int childCount
@@ -90,8 +66,6 @@ namespace UnityEngine
 
         internal void CopyLayoutFrom(Transform source)
         {
-            localPosition = source.localPosition;
-            localScale = source.localScale;
             if (this is RectTransform target && source is RectTransform rt)
             {
                 target.anchorMin = rt.anchorMin;
@@ -123,34 +97,12 @@ namespace UnityEngine
             _parent.ChildList.Insert(clamped, this);
         }
 
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
         public void DetachChildren()
         {
             foreach (Transform child in ChildList.ToArray())
             {
                 child.SetParent(null);
             }
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; !ReferenceEquals(t, null); t = t._parent)
-            {
-                if (ReferenceEquals(t, parent))
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         public Transform Find(string n)

@@ -19,26 +19,10 @@ namespace UnityEngine.UI
         {
             get { return transform as RectTransform; }
         }
-
-        public virtual bool raycastTarget { get; set; } = true;
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
-    }
-
-    public enum TextAnchor
-    {
-        UpperLeft = 0,
-        UpperCenter = 1,
-        UpperRight = 2,
-        MiddleLeft = 3,
-        MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8,
     }
 
     public class Text : MaskableGraphic
@@ -50,22 +34,10 @@ namespace UnityEngine.UI
             get { return _text; }
             set { _text = value ?? string.Empty; }
         }
-
-        public int fontSize { get; set; } = 14;
-
-        public TextAnchor alignment { get; set; }
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
-            Filled = 3,
-        }
-
         private float _fillAmount = 1f;
 
         public Sprite sprite { get; set; }
@@ -75,15 +47,6 @@ namespace UnityEngine.UI
             get { return _fillAmount; }
             set { _fillAmount = Mathf.Clamp01(value); }
         }
-
-        public bool preserveAspect { get; set; }
-
-        public Type type { get; set; }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
     }
 
     public class AspectRatioFitter : UIBehaviour
@@ -115,8 +78,6 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
-        public bool interactable { get; set; } = true;
-
         public Navigation navigation { get; set; } = new Navigation { mode = Navigation.Mode.Automatic };
 
         public virtual void Select()
@@ -125,11 +86,6 @@ namespace UnityEngine.UI
             {
                 EventSystem.current.SetSelectedGameObject(gameObject);
             }
-        }
-
-        public bool IsInteractable()
-        {
-            return interactable;
         }
     }
 
@@ -191,7 +147,7 @@ namespace UnityEngine.UI
             set
             {
                 _minValue = value;
-                Set(_value, true);
+                Set(_value);
             }
         }
 
@@ -201,7 +157,7 @@ namespace UnityEngine.UI
             set
             {
                 _maxValue = value;
-                Set(_value, true);
+                Set(_value);
             }
         }
 
@@ -211,28 +167,17 @@ namespace UnityEngine.UI
             set
             {
                 _wholeNumbers = value;
-                Set(_value, true);
+                Set(_value);
             }
         }
 
         public float value
         {
             get { return _wholeNumbers ? Mathf.Round(_value) : _value; }
-            set { Set(value, true); }
+            set { Set(value); }
         }
 
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(_minValue, _maxValue) ? 0f : (value - _minValue) / (_maxValue - _minValue); }
-            set { this.value = _minValue + (_maxValue - _minValue) * Mathf.Clamp01(value); }
-        }
-
-        public void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
-        }
-
-        private void Set(float input, bool notify)
+        private void Set(float input)
         {
             float clamped = Mathf.Clamp(input, Math.Min(_minValue, _maxValue), Math.Max(_minValue, _maxValue));
             if (_wholeNumbers)
@@ -244,10 +189,7 @@ namespace UnityEngine.UI
                 return;
             }
             _value = clamped;
-            if (notify)
-            {
-                onValueChanged.Invoke(clamped);
-            }
+            onValueChanged.Invoke(clamped);
         }
     }
 
@@ -256,15 +198,10 @@ namespace UnityEngine.UI
         public enum ContentType
         {
             Standard = 0,
-            Autocorrected = 1,
-            IntegerNumber = 2,
             DecimalNumber = 3,
-            Alphanumeric = 4,
-            Name = 5,
             EmailAddress = 6,
             Password = 7,
             Pin = 8,
-            Custom = 9,
         }
 
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
@@ -273,82 +210,37 @@ namespace UnityEngine.UI
         {
         }
 
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
         private string _text = string.Empty;
 
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
         public OnValidateInput onValidateInput { get; set; }
 
         public ContentType contentType { get; set; }
 
-        public int characterLimit { get; set; }
-
-        public bool isFocused { get; private set; }
-
         public string text
         {
             get { return _text; }
-            set
-            {
-                string next = value ?? string.Empty;
-                if (characterLimit > 0 && next.Length > characterLimit)
-                {
-                    next = next.Substring(0, characterLimit);
-                }
-                if (next == _text)
-                {
-                    return;
-                }
-                _text = next;
-                onValueChanged.Invoke(_text);
-            }
+            set { _text = value ?? string.Empty; }
         }
 
-        public void SetTextWithoutNotify(string input)
-        {
-            _text = input ?? string.Empty;
-        }
-
-        public void ActivateInputField()
-        {
-            isFocused = true;
-            Select();
-        }
-
-        public void DeactivateInputField()
-        {
-            isFocused = false;
-        }
-
-        /// <summary>For the host: types the characters one by one (onValidateInput, then onValueChanged per kept character).</summary>
+        /// <summary>For the host: types the characters one by one, each passed through onValidateInput (or the content type).</summary>
         public void SimulateTyping(string typed)
         {
             foreach (char c in typed ?? string.Empty)
             {
-                if (characterLimit > 0 && _text.Length >= characterLimit)
-                {
-                    break;
-                }
                 char added = onValidateInput != null ? onValidateInput(_text, _text.Length, c) : Validate(c);
                 if (added == '\0')
                 {
                     continue;
                 }
                 _text += added;
-                onValueChanged.Invoke(_text);
             }
         }
 
         /// <summary>For the host: ends the edit (the user pressed return or left the field): fires onEndEdit.</summary>
         public void SimulateEndEdit()
         {
-            isFocused = false;
             onEndEdit.Invoke(_text);
         }
 
@@ -356,13 +248,10 @@ namespace UnityEngine.UI
         {
             switch (contentType)
             {
-                case ContentType.IntegerNumber:
                 case ContentType.Pin:
                     return char.IsDigit(c) || (c == '-' && _text.Length == 0) ? c : '\0';
                 case ContentType.DecimalNumber:
                     return char.IsDigit(c) || (c == '-' && _text.Length == 0) || ((c == '.' || c == ',') && !_text.Contains(".") && !_text.Contains(",")) ? c : '\0';
-                case ContentType.Alphanumeric:
-                    return char.IsLetterOrDigit(c) ? c : '\0';
                 default:
                     return c;
             }

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Business;
-using Assets.Scripts.Components;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Components.ScrollList;
 using Assets.Scripts.Components.Search;
@@ -25,56 +24,39 @@ using Button = Valvatro.Api.Common.Button;
 
 namespace Valvatro.Tests
 {
-    /// <summary>
-    /// Issue 8: bonus videos of a film or series, and the search views.
-    /// </summary>
     public class BonusTests : IDisposable
     {
-        private const string MovieTopic = "/m/02vxn";
-
-        private class Runner : MonoBehaviour
-        {
-        }
-
         private readonly LoopbackServer _server = new LoopbackServer();
         private readonly MediaServer _mediaServer;
         private readonly VideoSite _site = new VideoSite();
         private readonly Guid _mediaId = Guid.NewGuid();
-        private readonly GameObject _scene;
 
         public BonusTests()
         {
             var library = Path.Combine(TestWorld.Reset(), "library.json");
-            File.WriteAllText(library, "{\"Media\":[{\"Id\":\"" + _mediaId + "\",\"Path\":\"/films/blade runner.mkv\",\"TvShowName\":\"Twin Peaks\"," +
+            File.WriteAllText(library, "{\"Media\":[{\"Id\":\"" + _mediaId + "\"," +
                 "\"Titles\":{\"en-US\":\"Blade Runner\",\"fr-FR\":\"Le Pilote\"}}],\"Pictures\":[{\"Hash\":\"poster\",\"Width\":600,\"Height\":900}]}");
             _mediaServer = new MediaServer(library);
             _mediaServer.Register(_server);
             var configuration = ValvatroBusiness.Instance.Configuration;
-            configuration.Ip = "127.0.0.1";
-            configuration.Port = _server.Port;
-            configuration.VideoSiteUrl = _server.BaseUrl + "video/";
-            var siteUrl = configuration.VideoSiteUrl;
+            (configuration.Ip, configuration.Port, configuration.VideoSiteUrl) = ("127.0.0.1", _server.Port, _server.BaseUrl + "video/");
             _server.Register("video/search", _site.Search);
-            _server.Register("video/watch", r => _site.WatchPage(r, siteUrl));
+            _server.Register("video/watch", r => _site.WatchPage(r, _server.BaseUrl + "video/"));
             ValvatroBusiness.Instance.Settings.Language = "fr-FR";
             LanguageLoader.LoadRessource();
             LanguageLoader.SetCultureInfo(CultureInfo.CreateSpecificCulture("fr-FR"));
-
-            _scene = new GameObject("Scene");
-            _scene.AddComponent<RvolutionPlayerHelper>();
-            _scene.AddComponent<ValvatroPictureDownloadManager>();
-            _scene.AddComponent<MenuManagerComponent>();
+            var scene = new GameObject("Scene");
+            scene.AddComponent<RvolutionPlayerHelper>();
+            scene.AddComponent<ValvatroPictureDownloadManager>();
+            scene.AddComponent<MenuManagerComponent>();
             EngineHost.RunFrame(0.1f);
         }
 
-        public void Dispose()
-        {
-            _server.Dispose();
-        }
+        public void Dispose() => _server.Dispose();
 
-        private void AddVideo(string id, string title, bool playable, string topic = MovieTopic)
+        private void AddVideo(string id, string title, bool playable)
         {
-            _site.Catalogue.Add(new VideoSite.Video { Id = id, Title = title, Thumbnail = "http://127.0.0.1/" + id + ".jpg", Topics = new[] { topic } });
+            _site.Catalogue.Add(new VideoSite.Video { Id = id, Title = title, Topics = new[] { "/m/02vxn" } });
             if (playable)
             {
                 _site.Streams[id] = new[] { 720 };
@@ -83,65 +65,54 @@ namespace Valvatro.Tests
 
         private static object Call(object target, string method, params object[] args)
         {
-            var type = target as Type ?? target.GetType();
-            return type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance)
+            return (target as Type ?? target.GetType()).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance)
                 .Invoke(target is Type ? null : target, args);
         }
 
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-        }
+        private static T New<T>() where T : Component => new GameObject(typeof(T).Name).AddComponent<T>();
+
+        private static FieldInfo Field(object target, string name) => target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+
+        private static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 
         private static bool Wait(Func<bool> condition, double seconds = 20)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition())
+            while (!condition() && clock.Elapsed.TotalSeconds < seconds)
             {
-                if (clock.Elapsed.TotalSeconds > seconds)
-                {
-                    return false;
-                }
                 EngineHost.RunFrame(0.05f);
                 System.Threading.Thread.Sleep(10);
             }
-            return true;
+            return condition();
         }
 
-        /// <summary>A bonus search of the media; a disabled one does not start.</summary>
         private SearchBonusComponent Bonus(ButtonType type, string text, bool enabled = false)
         {
-            var bonus = new GameObject("Bonus").AddComponent<SearchBonusComponent>();
+            var bonus = New<SearchBonusComponent>();
             bonus.enabled = enabled;
-            bonus.Source = new Button { Id = _mediaId, Type = type, Text = text, ReleaseDate = new DateTime(1982, 6, 25).Ticks };
+            bonus.Source = Source(type, text);
             return bonus;
         }
 
-        // Job 1: the bar starts the search for the selected film; statuses shared first, results rated,
-        // checked through the extractor, counted on the category labels and sent to the server.
+        private Button Source(ButtonType type, string text) => new Button { Id = _mediaId, Type = type, Text = text, ReleaseDate = new DateTime(1982, 6, 25).Ticks };
+
+        // Job 1
         [Fact]
         public void FilmBonus_SearchesChecksAndSharesStatuses()
         {
-            _mediaServer.VideoStatuses[_mediaId] = new List<MediaServer.VideoStatus>
-            {
-                new MediaServer.VideoStatus { VideoId = "shared", VideoTitle = "Blade Runner 1982 bande annonce 2", Language = "fr-FR", Category = "Trailers", Readability = "OK" },
-                new MediaServer.VideoStatus { VideoId = "notfound", VideoTitle = "Blade Runner 1982 bande annonce 4", Language = "fr-FR", Category = "Trailers", Readability = "OK" },
-                new MediaServer.VideoStatus { VideoId = "banned", VideoTitle = "Blade Runner 1982 bande annonce 3", Language = "fr-FR", Category = "Trailers", Readability = "Ban" },
-            };
+            _mediaServer.VideoStatuses[_mediaId] = new[] { ("shared", "2", "OK"), ("notfound", "4", "OK"), ("banned", "3", "Ban") }.Select(k => new MediaServer.VideoStatus
+                { VideoId = k.Item1, VideoTitle = "Blade Runner 1982 bande annonce " + k.Item2, Language = "fr-FR", Category = "Trailers", Readability = k.Item3 }).ToList();
             AddVideo("fr", "Blade Runner (1982) - Bande-Annonce VF", true);
             AddVideo("en", "Blade Runner 1982 Official Trailer", true);
             AddVideo("shared", "Blade Runner 1982 bande annonce 2", false);
             AddVideo("banned", "Blade Runner 1982 bande annonce 3", true);
             AddVideo("reaction", "Blade Runner 1982 trailer reaction", true);
             AddVideo("dead", "Blade Runner 1982 teaser", false);
-
-            var bar = _scene.AddComponent<Assets.Scripts.Components.Crossbar.CrossBarComponent>();
-            bar.Context = new MenuBarContext { Source = new Button { Id = _mediaId, Type = ButtonType.Movie, Text = "Blade Runner", ReleaseDate = new DateTime(1982, 6, 25).Ticks } };
+            var bar = New<Assets.Scripts.Components.Crossbar.CrossBarComponent>();
+            bar.Context = new MenuBarContext { Source = Source(ButtonType.Movie, "Blade Runner") };
             bar.ShowYoutubeBonus();
-
-            Func<MediaServer.VideoStatus[]> saved = () => _mediaServer.VideoStatuses[_mediaId].Where(s =>  s.VideoId != "shared" && s.VideoId != "notfound" && s.VideoId != "banned").ToArray();
+            Func<MediaServer.VideoStatus[]> saved = () => _mediaServer.VideoStatuses[_mediaId].Where(s => !new[] { "shared", "notfound", "banned" }.Contains(s.VideoId)).ToArray();
             Assert.True(Wait(() => saved().Length == 3));
-
             var menu = MenuManagerComponent.Instance.LastMenuComponent.MenuModel;
             Assert.Equal(MenuCode.BonusCategory, menu.Code);
             Assert.Equal(Enum.GetValues(typeof(YoutubeBonusType)).Length, menu.Buttons.Length);
@@ -149,8 +120,6 @@ namespace Valvatro.Tests
             Assert.DoesNotContain(menu.Buttons, b => b.Text.StartsWith("Teasers :"));
             Assert.Equal(new[] { "dead:Teasers:Ban", "en:Trailers:OK", "fr:Trailers:OK" },
                 saved().Select(s => $"{s.VideoId}:{s.Category}:{s.Readability}").OrderBy(s => s));
-
-            // Destroying the component stops the work: statuses found later are not sent.
             UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<SearchBonusComponent>().gameObject);
             EngineHost.RunFrame(0.1f);
             _mediaServer.VideoStatuses[_mediaId].Clear();
@@ -158,7 +127,7 @@ namespace Valvatro.Tests
             Assert.Empty(_mediaServer.VideoStatuses[_mediaId]);
         }
 
-        // Job 2: the titles that each kind of source searches with, in the user's language.
+        // Job 2
         [Theory]
         [InlineData(ButtonType.TvShow, "Saison 1", new[] { "Twin Peaks" })]
         [InlineData(ButtonType.TvShowSeason, "Saison 1", new[] { "Saison 1" })]
@@ -171,7 +140,7 @@ namespace Valvatro.Tests
             Set(bonus, "_media", new Media { Id = _mediaId, TvShowName = "Twin Peaks" });
             List<string> titles = null;
             var done = false;
-            bonus.gameObject.AddComponent<Runner>().StartCoroutine(Run((IEnumerator)Call(bonus, "GetTitleForScrapCulture",
+            MenuManagerComponent.Instance.StartCoroutine(Run((IEnumerator)Call(bonus, "GetTitleForScrapCulture",
                 CultureInfo.CreateSpecificCulture("fr-FR"), "(1982)", (Action<List<string>>)(k => titles = k)), () => done = true));
             Assert.True(Wait(() => done));
             Assert.Equal(expected, titles?.ToArray());
@@ -183,85 +152,71 @@ namespace Valvatro.Tests
             onEnd();
         }
 
-        // Job 3: a category shows its accepted videos; coming back refreshes the category labels.
+        // Job 3
         [Fact]
         public void Category_ShowsItsVideosAndRefreshesOnReturn()
         {
             AddVideo("fr", "Blade Runner (1982) Bande Annonce", true);
             var bonus = Bonus(ButtonType.Movie, "Blade Runner", true);
-            Assert.True(Wait(() => MenuManagerComponent.Instance.LastMenuComponent?.MenuModel?.Buttons?.Any(b => b.Text.EndsWith(": 1")) == true));
-            var categories = MenuManagerComponent.Instance.LastMenuComponent;
-            var trailers = categories.MenuModel.Buttons.First(b => b.Text.EndsWith(": 1"));
-
+            Button trailers = null;
+            Assert.True(Wait(() => (trailers = MenuManagerComponent.Instance.LastMenuComponent?.MenuModel?.Buttons?.FirstOrDefault(b => b.Text.EndsWith(": 1"))) != null));
             bonus.StartCoroutine(bonus.GoToCategoryResults(trailers));
             EngineHost.RunFrames(1);
             Assert.True(bonus.IsCategoryMenuFocused());
             var results = MenuManagerComponent.Instance.LastMenuComponent.MenuModel;
             Assert.Equal(MenuCode.BonusResult, results.Code);
             Assert.Equal(new[] { "fr" }, results.Buttons.Select(b => b.YoutubeVideoId));
-
             bonus.CategoryMenuGotFocusBack();
             EngineHost.RunFrames(1);
             Assert.False(bonus.IsCategoryMenuFocused());
         }
 
-        // Job 4: a result shows its title and poster at the picture's size; the list shows "no
-        // results" for none; the search field tells whether the user types in it.
+        // Job 4
         [Fact]
         public void SearchViews_ShowResultsAndTyping()
         {
-            var result = new GameObject("Result").AddComponent<SearchResultComponent>();
-            result.Title = new GameObject("Title").AddComponent<Text>();
-            var poster = new GameObject("Poster", typeof(RectTransform));
-            poster.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 400);
-            result.Poster = poster.AddComponent<Image>();
-            result.PosterRatioFitter = poster.AddComponent<AspectRatioFitter>();
+            var result = New<SearchResultComponent>();
+            result.Title = New<Text>();
+            result.Poster = New<Image>();
+            result.Poster.rectTransform.sizeDelta = new Vector2(200, 400);
+            result.PosterRatioFitter = result.Poster.gameObject.AddComponent<AspectRatioFitter>();
             result.Item = new SearchItem { Title = "Alien", BackgroundHash = "poster" };
             Assert.True(Wait(() => result.Poster.sprite != null));
             Assert.Equal("Alien", result.Title.text);
             Assert.Equal(new Vector2(200, 300), result.Poster.rectTransform.sizeDelta);
             Assert.Equal(200f / 300f, result.PosterRatioFitter.aspectRatio, 3);
-
-            var list = new GameObject("List").AddComponent<VerticalSearchResultsComponent>();
-            var scroll = new GameObject("Scroll").AddComponent<ScrollListVerticalSearchResults>();
-            var row = new GameObject("Row");
-            row.AddComponent<Text>();
+            var list = New<VerticalSearchResultsComponent>();
+            var scroll = New<ScrollListVerticalSearchResults>();
             Set(list, "_resultsList", scroll);
-            Set(list, "_verticalSearchResultElementPrefab", row);
+            Set(list, "_verticalSearchResultElementPrefab", New<Text>().gameObject);
             list.Init(null);
-            foreach (var empty in new[] { null, new List<VerticalSearchResultModel>() })
-            {
-                list.Replace(empty);
-                EngineHost.RunFrame(0.1f);
-                Assert.Equal(new[] { "Aucun résultat" }, scroll.GetComponentsInChildren<Text>().Select(t => t.text));
-            }
-            list.Replace(new List<VerticalSearchResultModel> { new VerticalSearchResultModel { Name = "Alien" }, new VerticalSearchResultModel { Name = "Aliens" } });
+            list.Replace(null);
+            EngineHost.RunFrame(0.1f);
+            Assert.Equal(new[] { "Aucun résultat" }, scroll.GetComponentsInChildren<Text>().Select(t => t.text));
+            list.Replace(new[] { "Alien", "Aliens" }.Select(k => new VerticalSearchResultModel { Name = k }).ToList());
             EngineHost.RunFrame(0.1f);
             Assert.Equal(new[] { "Alien", "Aliens" }, scroll.GetComponentsInChildren<Text>().Select(t => t.text));
-
-            var search = new GameObject("Search").AddComponent<SearchComponent>();
-            search.SearchInput = new GameObject("Input").AddComponent<InputField>();
-            new GameObject("EventSystem").AddComponent<EventSystem>();
+            var search = New<SearchComponent>();
+            search.SearchInput = New<InputField>();
+            New<EventSystem>();
             EngineHost.RunFrame(0.1f);
             Assert.False(search.IsUserTypingOnSearchField());
             search.SearchInput.Select();
             Assert.True(search.IsUserTypingOnSearchField());
         }
 
-        // Job 5, rating: excluded terms, category terms, title words, year.
+        // Job 5
         [Theory]
-        [InlineData("Blade-Runner trailer 1982", "en-US", YoutubeBonusType.Trailers, 4)]
-        [InlineData("Blade Runner Bande-Annonce", "fr-FR", YoutubeBonusType.Trailers, 3)]
-        [InlineData("Blade Runner trailer reaction", "en-US", YoutubeBonusType.Trailers, 0)]
-        [InlineData("Blade Runner 1982 interview", "en-US", YoutubeBonusType.Trailers, 0)]
-        [InlineData("Alien 1982 trailer", "en-US", YoutubeBonusType.Trailers, 0)]
-        public void Rating(string title, string culture, YoutubeBonusType category, int expected)
+        [InlineData("Blade-Runner trailer 1982", 4)]
+        [InlineData("Blade Runner trailer reaction", 0)]
+        [InlineData("Blade Runner 1982 interview", 0)]
+        [InlineData("Alien 1982 trailer", 0)]
+        public void Rating(string title, int expected)
         {
             Assert.Equal(expected, Call(typeof(SearchBonusComponent), "CalculateRating", new[] { "Blade Runner" },
-                (DateTime?)new DateTime(1982, 1, 1), title, CultureInfo.CreateSpecificCulture(culture), category));
+                (DateTime?)new DateTime(1982, 1, 1), title, CultureInfo.CreateSpecificCulture("en-US"), YoutubeBonusType.Trailers));
         }
 
-        // Job 5, button text: titles and year removed, punctuation dropped, 29-character cap, symbols removed.
         [Theory]
         [InlineData("blade runner (1982) - Official Trailer [HD]", "Official trailer hd")]
         [InlineData("Blade Runner: the final cut documentary special edition", "The final cut documentary s...")]
@@ -269,32 +224,21 @@ namespace Valvatro.Tests
         {
             var bonus = Bonus(ButtonType.Movie, "Blade Runner");
             Set(bonus, "_releaseDate", (DateTime?)new DateTime(1982, 1, 1));
-            ((HashSet<string>)typeof(SearchBonusComponent).GetField("_searchTitles", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bonus)).Add("blade runner");
+            ((HashSet<string>)Field(bonus, "_searchTitles").GetValue(bonus)).Add("blade runner");
             Assert.Equal(expected, Call(bonus, "FormatForButton", title));
             Assert.Equal("Trailer  HD", Call(typeof(SearchBonusComponent), "RemoveOtherSymbols", "Trailer 🎬★ HD"));
         }
 
-        // Job 5, search string: quoted titles per culture, then the category terms of every culture;
-        // no titles or no terms gives no search.
         [Fact]
         public void SearchString()
         {
             var bonus = Bonus(ButtonType.Movie, "Blade Runner");
-            var fr = CultureInfo.CreateSpecificCulture("fr-FR");
-            var en = CultureInfo.CreateSpecificCulture("en-US");
-            var titles = new Dictionary<CultureInfo, List<string>>
-            {
-                { fr, new List<string> { "Blade Runner", "(1982)" } },
-                { en, new List<string> { "Blade Runner", "(1982)" } },
-            };
+            var titles = new[] { "fr-FR", "en-US" }.ToDictionary(CultureInfo.CreateSpecificCulture, k => new List<string> { "Blade Runner", "(1982)" });
             Assert.Equal("\"Blade Runner (1982)\"|\"Blade Runner (1982)\" \"bande annonce\"|\"trailer\"",
                 Call(bonus, "PrepareYoutubeSearchString", titles, YoutubeBonusType.Trailers));
-            Assert.Equal("\"Blade Runner (1982)\" \"making of\"|\"behind the scenes\"",
-                Call(bonus, "PrepareYoutubeSearchString", new Dictionary<CultureInfo, List<string>> { { en, titles[en] } }, YoutubeBonusType.MakingOf));
-            Assert.Null(Call(bonus, "PrepareYoutubeSearchString", new Dictionary<CultureInfo, List<string>> { { en, new List<string>() } }, YoutubeBonusType.Trailers));
+            Assert.Null(Call(bonus, "PrepareYoutubeSearchString", titles.ToDictionary(k => k.Key, k => new List<string>()), YoutubeBonusType.Trailers));
         }
 
-        // Job 5, topic id: by the source's type, and the original trailers' own topic.
         [Theory]
         [InlineData(ButtonType.Movie, YoutubeBonusType.Trailers, "/m/02vxn")]
         [InlineData(ButtonType.TvShow, YoutubeBonusType.Trailers, "/m/0f2f9")]

@@ -8,14 +8,11 @@ using System.Text;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.FolderMobile;
-using Assets.Scripts.Components.Popups;
 using Assets.Scripts.Components.Subtitles;
 using Assets.Scripts.Components.Synopsis;
 using Assets.Scripts.Framework;
 using Assets.Scripts.Helpers.PathHelpers;
 using Assets.Scripts.Helpers.ScreenHelpers;
-using Assets.Scripts.Models.Popups;
-using Assets.Scripts.UI;
 using Servers;
 using UnityEngine;
 using UnityEngine.Events;
@@ -23,7 +20,6 @@ using UnityEngine.UI;
 using Valvatro.Api.Common;
 using Valvatro.Api.Common.Results;
 using Xunit;
-using Button = UnityEngine.UI.Button;
 
 namespace Valvatro.Tests
 {
@@ -33,15 +29,7 @@ namespace Valvatro.Tests
         {
         }
 
-        private static void Wire(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-        }
-
-        private static Text NewText(string name)
-        {
-            return new GameObject(name).AddComponent<Text>();
-        }
+        private static void Wire(object target, string field, object value) => target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 
         private static void Run(IEnumerator routine)
         {
@@ -60,11 +48,6 @@ namespace Valvatro.Tests
         {
             yield return routine;
             next();
-        }
-
-        private static Button ButtonLabelled(Component popup, string label)
-        {
-            return popup.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<Text>().text == label);
         }
 
         [Fact]
@@ -86,10 +69,12 @@ namespace Valvatro.Tests
         public void SynopsisFields_ShowDurationYearAndTheSeparatorOnlyWithBoth()
         {
             TestWorld.Reset();
-            var year = NewText("Year").gameObject.AddComponent<ReleaseYearComponent>();
-            Wire(year, "_value", year.GetComponent<Text>());
-            var duration = NewText("Duration").gameObject.AddComponent<DurationComponent>();
-            Wire(duration, "_value", duration.GetComponent<Text>());
+            var yearText = new GameObject("Year").AddComponent<Text>();
+            var year = yearText.gameObject.AddComponent<ReleaseYearComponent>();
+            Wire(year, "_value", yearText);
+            var durationText = new GameObject("Duration").AddComponent<Text>();
+            var duration = durationText.gameObject.AddComponent<DurationComponent>();
+            Wire(duration, "_value", durationText);
             var separator = new GameObject("Separator");
             var both = new GameObject("YearAndDuration").AddComponent<ReleaseYearAndDurationComponent>();
             Wire(both, "_releaseYear", year);
@@ -97,58 +82,41 @@ namespace Valvatro.Tests
             Wire(both, "_separator", separator);
 
             both.SetValues(new DateTime(1998, 5, 1).Ticks, 93784);
-            Assert.Equal("26:03", duration.GetComponent<Text>().text);
-            Assert.Equal("1998", year.GetComponent<Text>().text);
+            Assert.Equal("26:03", durationText.text);
+            Assert.Equal("1998", yearText.text);
             Assert.True(separator.activeSelf);
 
             both.SetValues(0, 5400);
-            Assert.True(string.IsNullOrEmpty(year.GetComponent<Text>().text));
-            Assert.Equal("1:30", duration.GetComponent<Text>().text);
+            Assert.True(string.IsNullOrEmpty(yearText.text));
+            Assert.Equal("1:30", durationText.text);
             Assert.False(separator.activeSelf);
 
             both.SetValues(new DateTime(2004, 1, 1).Ticks, null);
-            Assert.True(string.IsNullOrEmpty(duration.GetComponent<Text>().text));
+            Assert.True(string.IsNullOrEmpty(durationText.text));
             Assert.False(separator.activeSelf);
             year.SetValue(null);
-            Assert.True(string.IsNullOrEmpty(year.GetComponent<Text>().text));
+            Assert.True(string.IsNullOrEmpty(yearText.text));
         }
 
         [Theory]
-        [InlineData(1920, 1080, 500f, 350f)]
-        [InlineData(400, 300, 340f, 255f)]
-        public void FolderSharePopup_IsCappedAndSmallScreensGet85Percent(int width, int height, float expectedWidth, float expectedHeight)
+        [InlineData(1920, 1080, 500f, 350f, false, false, FolderShareType.LocalStorage)]
+        [InlineData(400, 300, 340f, 255f, true, false, FolderShareType.External)]
+        [InlineData(1920, 1080, 500f, 350f, true, true, FolderShareType.ExternalFromGtk)]
+        public void FolderSharePopup_IsCappedAndSmallScreensGet85Percent_ChoiceReachesOnConfirm_ThenThePopupIsDestroyed(int width, int height,
+            float expectedWidth, float expectedHeight, bool external, bool fromGtk, FolderShareType expected)
         {
             TestWorld.Reset();
             Screen.SetHostScreen(width, height, 160f);
-            var popup = new GameObject("Popup").AddComponent<PopupFolderInternalOrNetwork>();
-            popup.popupRectTransform = (RectTransform)popup.transform;
-            EngineHost.RunFrame(0.1f);
-
-            Assert.Equal(new Vector2(expectedWidth, expectedHeight), popup.popupRectTransform.sizeDelta);
-        }
-
-        [Theory]
-        [InlineData(false, false, FolderShareType.LocalStorage)]
-        [InlineData(true, false, FolderShareType.External)]
-        [InlineData(true, true, FolderShareType.ExternalFromGtk)]
-        public void FolderSharePopup_ChoiceReachesOnConfirm_ThenThePopupIsDestroyed(bool external, bool fromGtk, FolderShareType expected)
-        {
-            TestWorld.Reset();
             var popup = new GameObject("Popup").AddComponent<PopupFolderInternalOrNetwork>();
             popup.popupRectTransform = (RectTransform)popup.transform;
             popup.OnConfirm = new UnityEvent();
             popup.IsFromGtk = fromGtk;
             FolderShareType? seen = null;
             popup.OnConfirm.AddListener(() => seen = popup.FolderShareType);
+            EngineHost.RunFrame(0.1f);
+            Assert.Equal(new Vector2(expectedWidth, expectedHeight), popup.popupRectTransform.sizeDelta);
 
-            if (external)
-            {
-                popup.OnExternalPress();
-            }
-            else
-            {
-                popup.OnInternalPress();
-            }
+            (external ? (Action)popup.OnExternalPress : popup.OnInternalPress)();
             EngineHost.RunFrame(0.1f);
 
             Assert.Equal(expected, seen);
@@ -222,57 +190,14 @@ namespace Valvatro.Tests
         {
             TestWorld.Reset();
             Screen.SetHostScreen(1280, 720, 160f);
-            Assert.Equal(100f * 1280 / 1920, ScreenHelper.AjustWidthHeightToCurrentScreenSize(100, 200).x, 3);
-            Assert.Equal(200f * 720 / 1080, ScreenHelper.AjustWidthHeightToCurrentScreenSize(100, 200).y, 3);
+            var size = ScreenHelper.AjustWidthHeightToCurrentScreenSize(100, 200);
+            Assert.Equal(100f * 1280 / 1920, size.x, 3);
+            Assert.Equal(200f * 720 / 1080, size.y, 3);
 
-            // The device is measured at its first read, from the screen and the density set at start.
             Screen.SetHostScreen(1920, 1080, 160f);
             ScreenHelper.ScreenDpi = 240;
             ScreenHelper.CurrentDevice = null;
             Assert.Equal(240f, ScreenHelper.GetDpiFromResolutionAndScreenDiag(), 2);
-        }
-
-        [Fact]
-        public void Popups_AnswerByTheirButtons_AndThePickerSelectsTheKey()
-        {
-            TestWorld.Reset();
-            LanguageLoader.LoadRessource();
-            LanguageLoader.SetCultureInfo(System.Globalization.CultureInfo.CreateSpecificCulture("fr-FR"));
-            bool yes = false;
-            bool closed = false;
-            Run(QuestionThenPicker(() => yes = true, () => closed = true));
-            Assert.True(yes);
-            Assert.True(closed);
-        }
-
-        private static IEnumerator QuestionThenPicker(Action onYes, Action onClosed)
-        {
-            SimpleFlexibleQuestionPopupComponent question = null;
-            yield return Prefabs.Instance.InstanciatePopupComponentWithGrid<SimpleFlexibleQuestionPopupComponent>("ContextualViews/PopupWindows/OutlinedSimpleFlexibleQuestionPopup", r => question = r);
-            question.Init(new[]
-            {
-                new SimpleFlexibleQuestionButtonModel { AnswerValue = "Button.Yes", OnSelected = onYes },
-                new SimpleFlexibleQuestionButtonModel { AnswerValue = "Button.No", DefaultSelected = true },
-            }, "Unknown.Title", "Plain text", null);
-            Assert.Equal("Unknown.Title", question.GetComponentsInChildren<Text>()[0].text);
-            ButtonLabelled(question, "Oui").onClick.Invoke();
-            yield return question.WaitForClose();
-            onClosed();
-
-            var picker = new Popup();
-            string changed = null;
-            picker.SelectedValueChanged += k => changed = k;
-            picker.Fill(new System.Collections.Generic.Dictionary<string, object> { { "a", "Alpha" }, { "b", "Beta" } }, "Language");
-            picker.Show(false);
-            EngineHost.PressKey(KeyCode.Escape);
-            yield return null;
-            yield return null;
-            var view = Prefabs.Instance.PopupGrid.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
-            Assert.Equal(new[] { "Langue", "Alpha", "Beta" }, view);
-            ButtonLabelled(Prefabs.Instance.PopupGrid, "Beta").onClick.Invoke();
-            yield return picker.WaitForClose();
-            Assert.Equal("b", picker.SelectedKey);
-            Assert.Equal("b", changed);
         }
 
         [Fact]

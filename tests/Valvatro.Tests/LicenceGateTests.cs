@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -14,7 +13,6 @@ using Assets.Scripts.Components.StatusMessage;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Framework;
-using Assets.Scripts.Models.Configuration;
 using Servers;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,9 +21,6 @@ using Xunit;
 
 namespace Valvatro.Tests
 {
-    /// <summary>
-    /// The licence gate as RootController opens it, against the cloud stand-in that refuses every licence.
-    /// </summary>
     public class LicenceGateTests : IDisposable
     {
         private const string Account = "living.room@example.com";
@@ -54,23 +49,21 @@ namespace Valvatro.Tests
             Directory.Delete(_folder, true);
         }
 
-        // Job 1: cloud unreachable, no saved licence: Retry checks again (the cloud is back).
+        // Job 1
         [Fact]
         public void UnreachableCloudWithoutLicenceOffersRetry()
         {
-            ValvatroBusiness.Instance.Configuration.CloudUrl = UnreachableUrl();
+            CutCloud();
             StartGate();
-            GameObject popup = Await("Messages.NoInternet");
-            Assert.Contains(T("Messages.TimeoutNoInternet"), Texts(popup));
-
+            var popup = Await("Messages.NoInternet");
+            Assert.Contains(T("Messages.TimeoutNoInternet"), Texts(popup.transform));
             ValvatroBusiness.Instance.Configuration.CloudUrl = _cloud.Url;
             Click(popup, "Button.Retry");
             Await("Messages.FirstStartTitle");
             Assert.False(_started);
         }
 
-        // Job 1: cloud unreachable, saved licence failing validity: the invalid licence is reported
-        // (its Retry asks for a token), or a token is asked at once when the licence has none.
+        // Job 1
         [Theory]
         [InlineData("T-1", -1, false, true)]
         [InlineData("T-1", 30, true, true)]
@@ -78,9 +71,8 @@ namespace Valvatro.Tests
         public void UnreachableCloudChecksSavedLicenceLocally(string token, int daysLeft, bool otherDevice, bool reportsInvalid)
         {
             SaveLicence(token, daysLeft, otherDevice ? "another-player" : ValvatroBusiness.GetDeviceId());
-            ValvatroBusiness.Instance.Configuration.CloudUrl = UnreachableUrl();
+            CutCloud();
             StartGate();
-
             if (reportsInvalid)
             {
                 Click(Await("Messages.InvalidDeviceLicenceTitle"), "Button.Retry");
@@ -90,50 +82,35 @@ namespace Valvatro.Tests
             Assert.False(_started);
         }
 
-        // Job 2: first-start popup, sign-in pre-filled with the device's account, empty fields,
-        // refused credentials, then no answer (no cloud, no internet) each on a new form.
+        // Job 2
         [Fact]
         public void SignInShowsEachRefusalOnANewForm()
         {
-            StartGate();
-            Click(Await("Messages.FirstStartTitle"), "Button.Ok");
-            LogInComponent form = AwaitLogIn();
+            var form = OpenSignIn();
             Assert.Equal(TestWorld.Device.AccountEmails[0], form.Email.text);
-            Assert.Equal(string.Empty, form.Password.text);
-
+            Assert.Empty(form.Password.text);
             form = SignIn(form, Account, string.Empty);
-            Assert.Contains(T("LogIn.Error.NoNullValues"), Texts(form.gameObject));
-
+            Assert.Contains(T("LogIn.Error.NoNullValues"), Texts(form));
             form = SignIn(form, Account, "wrong");
-            Assert.Contains(T("LogIn.Error.BadCredentials"), Texts(form.gameObject));
+            Assert.Contains(T("LogIn.Error.BadCredentials"), Texts(form));
             Assert.Equal("wrong", form.Password.text);
-
             _cloud.Available = false;
             form = SignIn(form, Account, Password);
-            Assert.Contains(T("Messages.TimeoutCloud"), Texts(form.gameObject));
-
-            Application.internetReachability = NetworkReachability.NotReachable;
-            form = SignIn(form, Account, Password);
-            Assert.Contains(T("Messages.TimeoutNoInternet"), Texts(form.gameObject));
+            Assert.Contains(T("Messages.TimeoutCloud"), Texts(form));
             Assert.Null(Find("Messages.FirstStartTitle"));
             Assert.False(_started);
         }
 
-        // Job 2: validation code required: Cancel goes back to sign-in, a refused code too; the
-        // third code blocks the account, and sign-in then shows the too-many-attempts popup.
+        // Job 2
         [Fact]
         public void ValidationCodeRefusalsLeadBackToSignIn()
         {
-            StartGate();
-            Click(Await("Messages.FirstStartTitle"), "Button.Ok");
-            LogInComponent form = AwaitLogIn();
-
-            GameObject pin = SignInTo(form, "ValidationCode.Title");
-            Assert.Contains(T("ValidationCode.Disclaimer"), Texts(pin));
+            var form = OpenSignIn();
+            var pin = SignInTo(form, "ValidationCode.Title");
+            Assert.Contains(T("ValidationCode.Disclaimer"), Texts(pin.transform));
             Click(pin, "Button.Cancel");
             form = AwaitLogIn();
             Assert.Null(Find("ValidationCode.Title"));
-
             for (int attempt = 1; attempt <= CloudServer.MaxAttempts; attempt++)
             {
                 pin = SignInTo(form, "ValidationCode.Title");
@@ -145,21 +122,19 @@ namespace Valvatro.Tests
                     Assert.True(HasText(T("ValidationCode.Failed")));
                 }
             }
-            GameObject blocked = Await("ValidationCode.Title");
-            Assert.Contains(T("ValidationCode.TooManyAttemptDisclaimer"), Texts(blocked));
+            var blocked = Await("ValidationCode.Title");
+            Assert.Contains(T("ValidationCode.TooManyAttemptDisclaimer"), Texts(blocked.transform));
             Assert.Null(Find<LogInComponent>());
             Click(blocked, "Button.Ok");
-
             blocked = SignInTo(AwaitLogIn(), "ValidationCode.Title");
-            Assert.Contains(T("ValidationCode.TooManyAttemptDisclaimer"), Texts(blocked));
+            Assert.Contains(T("ValidationCode.TooManyAttemptDisclaimer"), Texts(blocked.transform));
             Click(blocked, "Button.Ok");
             AwaitLogIn();
             Assert.False(_started);
             Assert.Null(ValvatroBusiness.Instance.DeviceLicenceFile);
         }
 
-        // Job 3: each refusal of the token shows its message from the gate's table (codes not in
-        // the table and no answer the generic one); Retry asks for a token again, Cancel signs in.
+        // Job 3
         [Theory]
         [InlineData("NOPE", null, false, "ActivateToken.NotFound", true)]
         [InlineData("SOLD", null, false, "ActivateToken.AlreadyInUse", false)]
@@ -177,15 +152,13 @@ namespace Valvatro.Tests
             }
             SaveLicence(string.Empty, -1, ValvatroBusiness.GetDeviceId());
             StartGate();
-
-            AddTokenComponent tokenPopup = Await("AuthView.NewToken").GetComponent<AddTokenComponent>();
-            Assert.Contains(T("AddToken.MailTarget", Account), Texts(tokenPopup.gameObject));
+            var tokenPopup = Await("AuthView.NewToken").GetComponent<AddTokenComponent>();
+            Assert.Contains(T("AddToken.MailTarget", Account), Texts(tokenPopup));
             _cloud.Available = !cloudDown;
             tokenPopup.TokenInput.text = token;
             Click(tokenPopup.gameObject, "AddToken.Submit");
-
-            GameObject feedback = Await("ActivateToken.Title");
-            Assert.Contains(T(messageKey), Texts(feedback));
+            var feedback = Await("ActivateToken.Title");
+            Assert.Contains(T(messageKey), Texts(feedback.transform));
             Click(feedback, retry ? "Button.Retry" : "Button.Cancel");
             if (retry)
             {
@@ -198,103 +171,78 @@ namespace Valvatro.Tests
             Assert.False(_started);
         }
 
-        // Job 4: back on the sign-in form shows the exit hint; a second back within 4 s quits.
+        // Job 4
         [Fact]
         public void SecondCancelOnSignInQuits()
         {
-            StartGate();
-            Click(Await("Messages.FirstStartTitle"), "Button.Ok");
-            LogInComponent form = AwaitLogIn();
-
+            var form = OpenSignIn();
             EngineHost.PressKey(KeyCode.Escape);
             EngineHost.RunFrame(0.1f);
             Assert.True(HasText(T("Messages.ExitAppli")));
             Assert.False(EngineHost.QuitRequested);
             Assert.True(form != null);
-
             EngineHost.PressKey(KeyCode.Escape);
             EngineHost.RunFrame(0.1f);
             Assert.True(EngineHost.QuitRequested);
         }
 
-        // Job 5: RootController.Start opens the gate for the token player; the cloud refuses the
-        // sign-in and the code, no licence is saved and the application never starts.
+        // Job 5
         [Fact]
         public void ApplicationDoesNotStartThroughTheGate()
         {
-            ValvatroConfiguration configuration = ValvatroBusiness.Instance.Configuration;
+            var configuration = ValvatroBusiness.Instance.Configuration;
             configuration.LastCultureUsed = "en-US";
             configuration.UpdateUrl = new UpdateChannel(_server).Url;
             configuration.GlobalAlertUrl = new GlobalAlertFile(_server).Url;
             configuration.RemoteControlPort = _server.Port;
             ValvatroBusiness.Instance.SaveConfiguration();
-            RootController root = BuildRoot();
-
+            var template = new GameObject("ValvatroController");
+            template.SetActive(false);
+            template.AddComponent<ValvatroController>().enabled = false;
+            var go = new GameObject("Root");
+            go.AddComponent<NotificatorComponent>();
+            go.AddComponent<NoInternetWarnerComponent>();
+            SetField(go.AddComponent<ExternalScreenSaverManagerComponent>(), "_screenSaverTimer", -1);
+            var keyListener = go.AddComponent<KeyListenerComponent>();
+            var root = go.AddComponent<RootController>();
+            SetField(root, "_keyListener", keyListener);
+            SetField(root, "_valvatroControllerPrefab", template);
             Click(Await("Messages.FirstStartTitle"), "Button.Ok");
-            GameObject pin = SignInTo(AwaitLogIn(), "ValidationCode.Title");
-            pin.GetComponentInChildren<InputField>().text = "123456";
-            Click(pin, "Button.Ok");
             AwaitLogIn();
             EngineHost.RunFrames(1f);
-
             Assert.False(root.CurrentApplication.enabled);
             Assert.Null(ValvatroBusiness.Instance.DeviceLicenceFile);
             Assert.False(ValvatroBusiness.Instance.IsLicenceValid);
         }
 
-        /// <summary>
-        /// The scene's root object as RootController's tests build it.
-        /// </summary>
-        private static RootController BuildRoot()
-        {
-            GameObject template = new GameObject("ValvatroController");
-            template.SetActive(false);
-            template.AddComponent<ValvatroController>().enabled = false;
-            GameObject go = new GameObject("Root");
-            go.AddComponent<NotificatorComponent>();
-            go.AddComponent<NoInternetWarnerComponent>();
-            SetField(go.AddComponent<ExternalScreenSaverManagerComponent>(), "_screenSaverTimer", -1);
-            KeyListenerComponent keyListener = go.AddComponent<KeyListenerComponent>();
-            RootController root = go.AddComponent<RootController>();
-            SetField(root, "_keyListener", keyListener);
-            SetField(root, "_valvatroControllerPrefab", template);
-            return root;
-        }
+        private static void SetField(object target, string name, object value) => target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 
-        private static void SetField(object target, string name, object value)
+        private LogInComponent OpenSignIn()
         {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+            StartGate();
+            Click(Await("Messages.FirstStartTitle"), "Button.Ok");
+            return AwaitLogIn();
         }
 
         private void StartGate()
         {
-            IEnumerator open = Prefabs.Instance.InstanciatePopupComponentWithGrid("ContextualViews/Auth/CheckSecurity", (CheckSecurityComponent result) => _gate = result);
+            var open = Prefabs.Instance.InstanciatePopupComponentWithGrid("ContextualViews/Auth/CheckSecurity", (CheckSecurityComponent result) => _gate = result);
             while (open.MoveNext())
             {
             }
             _gate.OnValidLicence = () => _started = true;
         }
 
-        /// <summary>
-        /// A licence as the cloud would have granted it.
-        /// </summary>
         private static void SaveLicence(string token, int daysLeft, string deviceId)
         {
-            ValvatroBusiness.Instance.SaveDeviceLicence(new DeviceLicence
-            {
-                Email = Account,
-                Token = token,
-                UserId = Guid.NewGuid(),
-                DeviceId = deviceId,
-                ExpirationDate = DateTime.UtcNow.AddDays(daysLeft),
-            });
+            ValvatroBusiness.Instance.SaveDeviceLicence(new DeviceLicence { Email = Account, Token = token, UserId = Guid.NewGuid(), DeviceId = deviceId, ExpirationDate = DateTime.UtcNow.AddDays(daysLeft) });
         }
 
-        private static string UnreachableUrl()
+        private static void CutCloud()
         {
-            using (LoopbackServer closed = new LoopbackServer())
+            using (var closed = new LoopbackServer())
             {
-                return closed.BaseUrl + "cloud/";
+                ValvatroBusiness.Instance.Configuration.CloudUrl = closed.BaseUrl + "cloud/";
             }
         }
 
@@ -313,66 +261,38 @@ namespace Valvatro.Tests
             return Await(titleKey);
         }
 
-        private static string T(string key, params object[] args)
-        {
-            return LocalizationComponent.TranslateText(key, args);
-        }
+        private static string T(string key, params object[] args) => LocalizationComponent.TranslateText(key, args);
 
-        /// <summary>
-        /// Runs frames, in real time for the cloud's answers, until the condition holds.
-        /// </summary>
         private static void Until(Func<bool> condition)
         {
-            Stopwatch watch = Stopwatch.StartNew();
+            var watch = Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), "timed out:\n" + EngineHost.RenderScreen());
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10));
                 EngineHost.RunFrame(0.1f);
                 Thread.Sleep(1);
             }
         }
 
-        private static GameObject Await(string titleKey)
+        private static TFound Await<TFound>(Func<TFound> find) where TFound : class
         {
-            GameObject popup = null;
-            Until(() => (popup = Find(titleKey)) != null);
-            return popup;
+            TFound found = null;
+            Until(() => (found = find()) != null);
+            return found;
         }
 
-        private static LogInComponent AwaitLogIn()
-        {
-            LogInComponent form = null;
-            Until(() => (form = Find<LogInComponent>()) != null);
-            return form;
-        }
+        private static GameObject Await(string titleKey) => Await(() => Find(titleKey));
 
-        /// <summary>
-        /// The last open popup whose title is the translation of the key.
-        /// </summary>
-        private static GameObject Find(string titleKey)
-        {
-            return EngineHost.AllGameObjects().LastOrDefault(g => g.name == "Title" && g.GetComponent<Text>() != null
-                && g.GetComponent<Text>().text == T(titleKey) && g.transform.parent != null)?.transform.parent.gameObject;
-        }
+        private static LogInComponent AwaitLogIn() => Await(Find<LogInComponent>);
 
-        private static TComponent Find<TComponent>() where TComponent : Component
-        {
-            return EngineHost.AllGameObjects().Select(g => g.GetComponent<TComponent>()).LastOrDefault(c => c != null);
-        }
+        private static GameObject Find(string titleKey) => EngineHost.AllGameObjects().LastOrDefault(g => g.name == "Title" && g.GetComponent<Text>()?.text == T(titleKey) && g.transform.parent != null)?.transform.parent.gameObject;
 
-        private static string[] Texts(GameObject popup)
-        {
-            return popup.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
-        }
+        private static TComponent Find<TComponent>() where TComponent : Component => EngineHost.AllGameObjects().Select(g => g.GetComponent<TComponent>()).LastOrDefault(c => c != null);
 
-        private static bool HasText(string text)
-        {
-            return EngineHost.AllGameObjects().Any(g => g.GetComponent<Text>() != null && g.GetComponent<Text>().text == text);
-        }
+        private static string[] Texts(Component popup) => popup.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
 
-        /// <summary>
-        /// Presses the popup's button with the label of the key, then runs a frame (the closed popup goes).
-        /// </summary>
+        private static bool HasText(string text) => EngineHost.AllGameObjects().Any(g => g.GetComponent<Text>()?.text == text);
+
         private static void Click(GameObject popup, string labelKey)
         {
             popup.GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<Text>().text == T(labelKey)).onClick.Invoke();

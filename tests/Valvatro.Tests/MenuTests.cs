@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Business;
+using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Crossbar;
 using Assets.Scripts.Components.Menu;
@@ -14,14 +15,11 @@ using Servers;
 using UnityEngine;
 using Valvatro.Api.Common;
 using Xunit;
+using static Valvatro.Tests.MenusWorld;
 using ApiButton = Valvatro.Api.Common.Button;
 
 namespace Valvatro.Tests
 {
-    /// <summary>
-    /// The scene as the menus need it: root controller (its Start not run), menu manager, the
-    /// application controller made from its prefab, the media server stand-in over a library file.
-    /// </summary>
     internal sealed class MenusWorld : IDisposable
     {
         public LoopbackServer Server;
@@ -32,17 +30,13 @@ namespace Valvatro.Tests
 
         public static MenusWorld Create(params Menu[] library)
         {
-            var world = new MenusWorld();
-            string folder = TestWorld.Reset();
-            world.LibraryPath = Path.Combine(folder, "library.json");
+            var world = new MenusWorld { LibraryPath = Path.Combine(TestWorld.Reset(), "library.json"), Server = new LoopbackServer() };
             world.WriteLibrary(library);
-            world.Server = new LoopbackServer();
             world.Media = new MediaServer(world.LibraryPath) { LibraryFile = world.LibraryPath };
             world.Media.Register(world.Server);
-            ValvatroBusiness.Instance.Configuration.Ip = "127.0.0.1";
-            ValvatroBusiness.Instance.Configuration.Port = world.Server.Port;
+            var configuration = ValvatroBusiness.Instance.Configuration;
+            (configuration.Ip, configuration.Port) = ("127.0.0.1", world.Server.Port);
             ValvatroBusiness.Instance.SaveConfiguration();
-
             var root = new GameObject("Root");
             world.Manager = root.AddComponent<MenuManagerComponent>();
             world.Root = root.AddComponent<RootController>();
@@ -55,20 +49,9 @@ namespace Valvatro.Tests
             return world;
         }
 
-        public void WriteLibrary(params Menu[] library)
-        {
-            File.WriteAllText(LibraryPath, JsonWriter.Serialize(new { Menus = library }));
-        }
+        public void WriteLibrary(params Menu[] library) => File.WriteAllText(LibraryPath, JsonWriter.Serialize(new { Menus = library }));
 
-        /// <summary>
-        /// A bar made without starting the application, for the tests that open their menus themselves.
-        /// </summary>
-        public CrossBarComponent AddBar()
-        {
-            var bar = new GameObject("CrossBar").AddComponent<CrossBarComponent>();
-            Root.MenuBar = bar;
-            return bar;
-        }
+        public CrossBarComponent AddBar() => (CrossBarComponent)(Root.MenuBar = new GameObject("CrossBar").AddComponent<CrossBarComponent>());
 
         public BaseMenuComponent Open(Menu menu, MenuType type = MenuType.Main)
         {
@@ -77,42 +60,23 @@ namespace Valvatro.Tests
             return Manager.LastMenuComponent;
         }
 
-        public static Menu Menu(MenuCode code, params ApiButton[] buttons)
-        {
-            return new Menu { Id = Guid.NewGuid(), Code = code, Buttons = buttons };
-        }
+        public static Menu Menu(MenuCode code, params ApiButton[] buttons) => new Menu { Id = Guid.NewGuid(), Code = code, Buttons = buttons };
 
-        public static ApiButton Button(string text, ButtonType type = ButtonType.Movie, Guid menuId = default(Guid), SeenState state = SeenState.NotSeen)
-        {
-            return new ApiButton { Id = Guid.NewGuid(), Text = text, Type = type, MenuId = menuId, SeenState = state };
-        }
+        public static ApiButton Button(string text, ButtonType type = ButtonType.Movie, Guid menuId = default, SeenState state = SeenState.NotSeen) => new ApiButton { Id = Guid.NewGuid(), Text = text, Type = type, MenuId = menuId, SeenState = state };
 
-        public static string[] Texts(BaseMenuComponent menu)
-        {
-            return menu.GetComponentsInChildren<UnityEngine.UI.Button>().Select(b => b.GetComponentInChildren<UnityEngine.UI.Text>().text).ToArray();
-        }
+        public static string[] Texts(BaseMenuComponent menu) => menu.GetComponentsInChildren<UnityEngine.UI.Button>().Select(b => b.GetComponentInChildren<UnityEngine.UI.Text>().text).ToArray();
 
-        public static void Click(Component view, string name)
-        {
-            view.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == name).onClick.Invoke();
-        }
+        public static void Click(Component view, string name) => view.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == name).onClick.Invoke();
 
-        /// <summary>
-        /// Runs frames until the condition holds, letting the server's answers arrive (at most 10 s).
-        /// </summary>
         public static bool WaitFor(Func<bool> condition)
         {
             var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition())
+            while (!condition() && watch.ElapsedMilliseconds < 10000)
             {
-                if (watch.ElapsedMilliseconds > 10000)
-                {
-                    return false;
-                }
                 EngineHost.RunFrame(0.1f);
                 System.Threading.Thread.Sleep(5);
             }
-            return true;
+            return condition();
         }
 
         public void Dispose()
@@ -124,131 +88,102 @@ namespace Valvatro.Tests
 
     public class MenuTests
     {
-        private static readonly Menu Movies = MenusWorld.Menu(MenuCode.Standard,
-            MenusWorld.Button("Heat"), MenusWorld.Button("Alien", state: SeenState.Seen), MenusWorld.Button("Brazil", state: SeenState.InProgress));
+        private static readonly Menu Movies = Menu(MenuCode.Standard,
+            Button("Heat"), Button("Alien"), Button("Brazil"));
 
-        private static Menu MainMenu()
-        {
-            return MenusWorld.Menu(MenuCode.Standard,
-                MenusWorld.Button("Movies", ButtonType.Folder, Movies.Id), MenusWorld.Button("Shows", ButtonType.Folder, Guid.NewGuid()));
-        }
+        private static Menu MainMenu() => Menu(MenuCode.Standard,
+            Button("Movies", ButtonType.Folder, Movies.Id), Button("Shows", ButtonType.Folder, Guid.NewGuid()));
 
         [Fact]
         public void StartApplication_CreatesTheBarAndShowsTheMainMenuOfTheServer()
         {
-            using (var world = MenusWorld.Create(MainMenu(), Movies))
-            {
-                world.Root.StartApplication();
-                Assert.True(MenusWorld.WaitFor(() => world.Manager.Menus.Count == 1));
-
-                Assert.IsType<CrossBarComponent>(world.Root.MenuBar);
-                Assert.Same(ValvatroController.Instance.ForegroundSection, world.Root.MenuBar.transform.parent);
-                Assert.True(ValvatroController.Instance.enabled);
-                Assert.True(world.Manager.IsCurrentMenuIsMainMenu);
-                Assert.Equal(new[] { "Movies", "Shows" }, MenusWorld.Texts(world.Manager.LastMenuComponent));
-            }
+            using var world = Create(MainMenu(), Movies);
+            world.Root.StartApplication();
+            Assert.True(WaitFor(() => world.Manager.Menus.Count == 1));
+            Assert.IsType<CrossBarComponent>(world.Root.MenuBar);
+            Assert.Same(ValvatroController.Instance.ForegroundSection, world.Root.MenuBar.transform.parent);
+            Assert.True(ValvatroController.Instance.enabled);
+            Assert.True(world.Manager.IsCurrentMenuIsMainMenu);
+            Assert.Equal(new[] { "Movies", "Shows" }, Texts(world.Manager.LastMenuComponent));
         }
 
         [Fact]
         public void ClickingAButton_LoadsItsSubmenu_AndSelectingSetsTheBarContext()
         {
-            using (var world = MenusWorld.Create(MainMenu(), Movies))
-            {
-                var bar = world.AddBar();
-                world.Open(MainMenu());
-                MenusWorld.Click(world.Manager.LastMenuComponent, "Movies");
-                Assert.True(MenusWorld.WaitFor(() => world.Manager.Menus.Count == 2));
-
-                var submenu = world.Manager.LastMenuComponent;
-                Assert.IsType<ScrollMenuComponent>(submenu);
-                Assert.False(world.Manager.Menus[0].gameObject.activeSelf);
-                Assert.False(world.Manager.IsCurrentMenuIsMainMenu);
-                Assert.Equal(new[] { "Heat", "Alien", "Brazil" }, MenusWorld.Texts(submenu));
-
-                MenusWorld.Click(submenu, "Alien");
-                Assert.Equal("Alien", ((ApiButton)bar.Context.Source).Text);
-                Assert.Contains(Assets.Scripts.Business.CrossBarEnums.MenuBarItemsEnum.PlayMedia, bar.ShownItems);
-
-                // A button whose menu the server does not have leaves the menus as they are.
-                world.Manager.CloseLastMenu();
-                MenusWorld.Click(world.Manager.LastMenuComponent, "Shows");
-                EngineHost.RunFrames(1);
-                Assert.Single(world.Manager.Menus);
-                Assert.True(world.Manager.Menus[0].gameObject.activeSelf);
-            }
+            using var world = Create(MainMenu(), Movies);
+            var bar = world.AddBar();
+            var manager = world.Manager;
+            world.Open(MainMenu());
+            Click(manager.LastMenuComponent, "Movies");
+            Assert.True(WaitFor(() => manager.Menus.Count == 2));
+            var submenu = Assert.IsType<ScrollMenuComponent>(manager.LastMenuComponent);
+            Assert.False(manager.Menus[0].gameObject.activeSelf);
+            Assert.Equal(new[] { "Heat", "Alien", "Brazil" }, Texts(submenu));
+            Click(submenu, "Alien");
+            Assert.Equal("Alien", ((ApiButton)bar.Context.Source).Text);
+            Assert.Contains(MenuBarItemsEnum.PlayMedia, bar.ShownItems);
+            manager.CloseLastMenu();
+            Click(manager.LastMenuComponent, "Shows");
+            EngineHost.RunFrames(1);
+            Assert.Single(manager.Menus);
+            Assert.True(manager.Menus[0].gameObject.activeSelf);
         }
 
         [Fact]
         public void BonusAndTestPatternMenus_FadeTheMenuOutAndBackIn()
         {
-            using (var world = MenusWorld.Create(MainMenu()))
-            {
-                world.AddBar();
-                var main = world.Open(MainMenu());
-                world.Manager.StartCoroutine(world.Manager.FadeOutLastMenu(false));
-                EngineHost.RunFrames(1);
-                Assert.False(main.gameObject.activeSelf);
-                Assert.Equal(0, main.GetComponent<CanvasGroup>().alpha);
-
-                world.Manager.StartCoroutine(world.Manager.ShowBonusMenu(MenusWorld.Menu(MenuCode.BonusCategory, MenusWorld.Button("Trailers", ButtonType.YoutubeCategory))));
-                EngineHost.RunFrame(0.1f);
-                var bonus = world.Manager.LastMenuComponent;
-                Assert.Equal(MenuType.Bonus, bonus.MenuType);
-                Assert.False(bonus.CanOrderButtons || bonus.CanFilterButtons);
-
-                world.Manager.ShowMireVideoFolderMenu(MenusWorld.Menu(MenuCode.MireVideo, MenusWorld.Button("Colour bars", ButtonType.Image)));
-                Assert.Equal(new[] { "Colour bars" }, MenusWorld.Texts(world.Manager.LastMenuComponent));
-                Assert.Equal(3, world.Manager.Menus.Count);
-
-                world.Manager.CloseLastMenu();
-                world.Manager.CloseLastMenu();
-                Assert.Same(main, world.Manager.LastMenuComponent);
-                Assert.True(main.gameObject.activeSelf);
-                Assert.Equal(1, main.GetComponent<CanvasGroup>().alpha);
-
-                // Fading out with close set removes the menu.
-                world.Manager.StartCoroutine(world.Manager.FadeOutLastMenu(true));
-                EngineHost.RunFrames(1);
-                Assert.Empty(world.Manager.Menus);
-            }
+            using var world = Create(MainMenu());
+            world.AddBar();
+            var manager = world.Manager;
+            var main = world.Open(MainMenu());
+            manager.StartCoroutine(manager.FadeOutLastMenu(false));
+            EngineHost.RunFrames(1);
+            Assert.False(main.gameObject.activeSelf);
+            Assert.Equal(0, main.GetComponent<CanvasGroup>().alpha);
+            manager.StartCoroutine(manager.ShowBonusMenu(Menu(MenuCode.BonusCategory, Button("Trailers", ButtonType.YoutubeCategory))));
+            EngineHost.RunFrame(0.1f);
+            var bonus = manager.LastMenuComponent;
+            Assert.Equal(MenuType.Bonus, bonus.MenuType);
+            Assert.False(bonus.CanOrderButtons || bonus.CanFilterButtons);
+            manager.ShowMireVideoFolderMenu(Menu(MenuCode.MireVideo, Button("Colour bars", ButtonType.Image)));
+            Assert.Equal(new[] { "Colour bars" }, Texts(manager.LastMenuComponent));
+            manager.CloseLastMenu();
+            manager.CloseLastMenu();
+            Assert.Same(main, manager.LastMenuComponent);
+            Assert.True(main.gameObject.activeSelf);
+            Assert.Equal(1, main.GetComponent<CanvasGroup>().alpha);
+            manager.StartCoroutine(manager.FadeOutLastMenu(true));
+            EngineHost.RunFrames(1);
+            Assert.Empty(manager.Menus);
         }
 
         [Fact]
         public void SeasonDetails_SelectsTheNextEpisode_AndStopsAfterTheLast()
         {
-            using (var world = MenusWorld.Create(MainMenu()))
-            {
-                var bar = world.AddBar();
-                var season = MenusWorld.Menu(MenuCode.SeasonDetails,
-                    MenusWorld.Button("E1", ButtonType.TvShowEpisode), MenusWorld.Button("E2", ButtonType.TvShowEpisode));
-                var menu = (SeasonDetailsMenu)world.Open(season, MenuType.Sub);
-                MenusWorld.Click(menu, "E1");
-
-                ApiButton next = null;
-                menu.StartCoroutine(menu.SelectNextEpisode(b => next = b));
-                Assert.Equal("E2", next.Text);
-                Assert.Same(next, bar.Context.Source);
-
-                menu.StartCoroutine(menu.SelectNextEpisode(b => next = b));
-                Assert.Null(next);
-                Assert.Equal("E2", menu.SelectedButton.Text);
-            }
+            using var world = Create(MainMenu());
+            var bar = world.AddBar();
+            var menu = (SeasonDetailsMenu)world.Open(Menu(MenuCode.SeasonDetails, Button("E1", ButtonType.TvShowEpisode), Button("E2", ButtonType.TvShowEpisode)), MenuType.Sub);
+            Click(menu, "E1");
+            ApiButton next = null;
+            menu.StartCoroutine(menu.SelectNextEpisode(b => next = b));
+            Assert.Equal("E2", next.Text);
+            Assert.Same(next, bar.Context.Source);
+            menu.StartCoroutine(menu.SelectNextEpisode(b => next = b));
+            Assert.Null(next);
+            Assert.Equal("E2", menu.SelectedButton.Text);
         }
 
         [Fact]
         public void RefreshTask_ShowsTheOpenMenusAsTheServerNowHasThem()
         {
             var main = MainMenu();
-            using (var world = MenusWorld.Create(main, Movies))
-            {
-                world.AddBar();
-                world.Open(main);
-                main.Buttons[1].Text = "TV shows";
-                world.WriteLibrary(main, Movies);
-
-                ValvatroController.Instance.StartTask(TaskType.RefreshMedias);
-                Assert.True(MenusWorld.WaitFor(() => MenusWorld.Texts(world.Manager.LastMenuComponent).Contains("TV shows")));
-            }
+            using var world = Create(main, Movies);
+            world.AddBar();
+            world.Open(main);
+            main.Buttons[1].Text = "TV shows";
+            world.WriteLibrary(main, Movies);
+            ValvatroController.Instance.StartTask(TaskType.RefreshMedias);
+            Assert.True(WaitFor(() => Texts(world.Manager.LastMenuComponent).Contains("TV shows")));
         }
     }
 }

@@ -25,6 +25,12 @@ namespace Valvatro.Tests
             Application.persistentDataPath = path;
             Device = DevicePlugin.Install();
             ValvatroBusiness.Reset();
+
+            // No test reaches an outside address: a test points the services it needs at its loopback stand-ins.
+            var configuration = ValvatroBusiness.Instance.Configuration;
+            configuration.CloudUrl = configuration.UpdateUrl = configuration.VideoSiteUrl = configuration.MediaStorageUrl = "http://127.0.0.1:9/";
+            configuration.GlobalAlertUrl = "http://127.0.0.1:9/GlobalAlert";
+            ValvatroBusiness.Instance.SaveConfiguration();
             return path;
         }
     }

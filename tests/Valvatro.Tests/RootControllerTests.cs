@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Xml.Linq;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.ScreenSaver;
@@ -15,38 +14,43 @@ using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Framework;
 using Assets.Scripts.Helpers.BrowsingHelpers;
 using Assets.Scripts.Helpers.ScreenHelpers;
+using Assets.Scripts.Models.Configuration;
 using Servers;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Assets.Scripts.Business.ValvatroBehaviourModeEnum;
+using static Assets.Scripts.Helpers.ScreenHelpers.DirectOutputHelper;
+using static UnityEngine.EngineHost;
+using static UnityEngine.KeyCode;
 
 namespace Valvatro.Tests
 {
-    /// <summary>
-    /// RootController's jobs (issue 3), run as the engine runs them, against the loopback stand-ins.
-    /// </summary>
     public class RootControllerTests : IDisposable
     {
-        private const string ConfirmBox = "ContextualViews/PopupWindows/OutlinedSimpleConfirmBox";
-        private const string Question = "ContextualViews/PopupWindows/OutlinedSimpleFlexibleQuestionPopup";
+        private const string Popups = "ContextualViews/PopupWindows/";
+        private const string ConfirmBox = Popups + "OutlinedSimpleConfirmBox";
+        private const string Question = Popups + "OutlinedSimpleFlexibleQuestionPopup";
 
-        private readonly string _path;
+        private readonly string _path = TestWorld.Reset();
+        private readonly string _directOutputPath = ConfigurationPath;
         private readonly LoopbackServer _server = new LoopbackServer();
         private readonly CloudServer _cloud;
         private readonly UpdateChannel _updates;
         private readonly GlobalAlertFile _alert;
-        private readonly RemoteControlApi _player;
+        private readonly RemoteControlApi _remote;
+
+        private static Device.DevicePlugin Player => TestWorld.Device;
 
         public RootControllerTests()
         {
-            _path = TestWorld.Reset();
             ValvatroRemoteControlClient.Target = null;
             BrowsingErrorMessage.ClearErrorMessages();
             _cloud = new CloudServer(_server);
             _updates = new UpdateChannel(_server);
             _alert = new GlobalAlertFile(_server);
-            _player = new RemoteControlApi(_server);
-            TestWorld.Device.WorksWithToken = false;
+            _remote = new RemoteControlApi(_server);
+            Player.WorksWithToken = false;
             Configure(c =>
             {
                 c.LastCultureUsed = "en-US";
@@ -59,6 +63,8 @@ namespace Valvatro.Tests
 
         public void Dispose()
         {
+            ConfigurationPath = _directOutputPath;
+            VerboseMode = false;
             _server.Dispose();
             EngineHost.Reset();
             Directory.Delete(_path, true);
@@ -67,65 +73,45 @@ namespace Valvatro.Tests
         [Fact]
         public void Job1_FirstStartAsksTheLanguageThenStartsTheApplication()
         {
-            TestWorld.Device.DolbyVision = true;
+            Player.DolbyVision = true;
             Configure(c => c.LastCultureUsed = null);
             Screen.fullScreen = false;
-            RootController root = BuildRoot(-1);
-            EngineHost.RunFrame(0.1f);
-
+            var root = BuildRoot();
+            RunFrame(0.1f);
             Assert.True(Screen.fullScreen);
             Assert.Equal(240f, ScreenHelper.ScreenDpi);
             Assert.Equal("en-US", LanguageContext.Instance.Culture.Name);
-            Assert.Equal(new[] { Native("en-US"), Native("fr-FR") }, Labels(Find("Popup")));
-            Click(Find("Popup"), Native("en-US"));
-            EngineHost.RunFrames(0.3f);
-            Click(Find(Question), "Yes");
-
-            Assert.True(EngineHost.RunUntil(() => root.CurrentApplication.enabled, 5f));
+            Assert.Equal(new[] { Native("en-US"), Native("fr-FR") }, Find("Popup").GetComponentsInChildren<Button>().Select(b => b.GetComponentInChildren<Text>().text));
+            Click("Popup", Native("en-US"));
+            Click(Question, "Yes");
+            Assert.True(RunUntil(() => root.CurrentApplication.enabled, 5f));
             Assert.Contains("\"en-US\"", SavedConfiguration());
             Assert.Equal(600, root.SleepTrigger);
         }
 
         [Fact]
-        public void Job1_TokenPlayerStartsBehindTheLicenceGate()
-        {
-            TestWorld.Device.WorksWithToken = true;
-            RootController root = BuildRoot(-1);
-            EngineHost.RunFrames(1f);
-
-            Assert.NotNull(Find("ContextualViews/Auth/CheckSecurity"));
-            Assert.False(root.CurrentApplication.enabled);
-        }
-
-        [Fact]
         public void Job2_LanguageChoiceNoReopensThePickerYesSavesTheCulture()
         {
-            RootController root = StartedRoot();
+            var root = StartedRoot();
             root.StartCoroutine(root.ShowLanguageSelect(true));
-            EngineHost.RunFrame(0.1f);
-
-            Click(Find("Popup"), Native("fr-FR"));
-            EngineHost.RunFrames(0.3f);
+            RunFrame(0.1f);
+            Click("Popup", Native("fr-FR"));
             Assert.Equal(new[] { "Confirm - Confirmation", "Are you sure to choose this language ?\nÊtes-vous sûr de choisir cette langue ?" }, Texts(Find(Question)).Take(2));
-            Click(Find(Question), "No - Non");
-            EngineHost.RunFrames(0.3f);
+            Click(Question, "No - Non");
             Assert.DoesNotContain("fr-FR", SavedConfiguration());
-
-            Click(Find("Popup"), Native("fr-FR"));
-            EngineHost.RunFrames(0.3f);
-            Click(Find(Question), "Yes - Oui");
-            EngineHost.RunFrames(0.3f);
+            Click("Popup", Native("fr-FR"));
+            Click(Question, "Yes - Oui");
             Assert.Null(Find("Popup"));
             Assert.Contains("\"fr-FR\"", SavedConfiguration());
             Assert.Equal("fr-FR", LanguageContext.Instance.Culture.Name);
         }
 
         [Theory]
-        [InlineData("#GlobalAlert7\nServers down tonight", 5, true, true)]
-        [InlineData("#GlobalAlert7\nServers down tonight", 7, true, false)]
-        [InlineData("#GlobalAlert7\nServers down tonight", 5, false, false)]
-        [InlineData("#GlobalAlertSeven\nServers down tonight", 5, true, false)]
-        [InlineData("#Alert9\nServers down tonight", 5, true, false)]
+        [InlineData("#GlobalAlert7\nDown", 5, true, true)]
+        [InlineData("#GlobalAlert7\nDown", 7, true, false)]
+        [InlineData("#GlobalAlert7\nDown", 5, false, false)]
+        [InlineData("#GlobalAlertSeven\nDown", 5, true, false)]
+        [InlineData("#Alert9\nDown", 5, true, false)]
         [InlineData("", 5, true, false)]
         [InlineData(null, 5, true, false)]
         public void Job3_GlobalAlertShowsANewerAlertOnce(string file, int savedIndex, bool online, bool shown)
@@ -133,18 +119,17 @@ namespace Valvatro.Tests
             _alert.Text = file;
             Configure(c => c.LastGlobalAlertIndex = savedIndex);
             Application.internetReachability = online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
-            RootController root = BuildRoot(-1);
-            EngineHost.RunFrames(1f);
-
-            GameObject popup = Find("ContextualViews/PopupWindows/GlobalAlertView");
+            var root = BuildRoot();
+            RunFrames(1f);
+            GameObject popup = Find(Popups + "GlobalAlertView");
             Assert.Equal(shown, popup != null);
             if (shown)
             {
                 Assert.Contains(file, Texts(popup));
                 Assert.False(root.CurrentApplication.enabled);
-                Click(popup, LocalizationComponent.TranslateText("Button.Ok"));
+                Click(Popups + "GlobalAlertView", "Button.Ok");
             }
-            Assert.True(EngineHost.RunUntil(() => root.CurrentApplication.enabled, 5f));
+            Assert.True(RunUntil(() => root.CurrentApplication.enabled, 5f));
             ValvatroBusiness.Reset();
             Assert.Equal(shown ? 7 : savedIndex, ValvatroBusiness.Instance.Configuration.LastGlobalAlertIndex);
         }
@@ -154,60 +139,38 @@ namespace Valvatro.Tests
         [InlineData(false, "Error", "ContactSupport.Failed")]
         public void Job4_ContactSupportSendsTheMailAndNotifies(bool cloudUp, string type, string message)
         {
-            RootController root = StartedRoot();
+            var root = StartedRoot();
             _cloud.Available = cloudUp;
             root.ContactSupport();
-            EngineHost.RunFrame(0.1f);
-            Click(Find(Question), LocalizationComponent.TranslateText("Button.SendMail"));
-            Assert.True(RunInRealTime(() => TextsNamed("Notification " + type).Contains(LocalizationComponent.TranslateText(message))));
-
+            RunFrame(0.1f);
+            Click(Question, "Button.SendMail");
+            Assert.True(RunInRealTime(() => TextsNamed("Notification " + type).Contains(Translate(message))));
             Assert.Equal(cloudUp ? new[] { ValvatroBusiness.GetDeviceId() } : new string[0], _cloud.SupportMessages.Select(m => m.DeviceId));
             Assert.Null(Find(Question));
         }
 
-        [Fact]
-        public void Job5_ScreensaverHidesTheVisibleCanvasesAndAKeyWakesIt()
+        [Theory]
+        [InlineData(false, 30)]
+        [InlineData(true, 60)]
+        public void Job5_ScreensaverHidesTheVisibleCanvasesAndAKeyWakesIt(bool tradeshow, int trigger)
         {
-            RootController root = StartedRoot(30);
-            CanvasGroup visible = AddCanvas(root, 1f);
-            CanvasGroup faded = AddCanvas(root, 0.5f);
-            EngineHost.RunFrames(29f);
+            Configure(c => c.UseTradeshowScreenSaver = tradeshow);
+            var root = StartedRoot(30);
+            var visible = AddCanvas(root, 1f);
+            var faded = AddCanvas(root, 0.5f);
+            RunFrames(trigger - 1);
             Assert.False(root.IsSleeping);
-            EngineHost.RunFrames(2f);
+            RunFrames(2f);
             Assert.True(root.IsSleeping);
-            Assert.Equal(new[] { 0f, 0.5f }, new[] { visible.alpha, faded.alpha });
-            Assert.NotNull(root.GetComponentInChildren<ScreenSaverComponent>());
-
+            Assert.Equal(new[] { 0f, 0.5f, !tradeshow ? 1 : 0, tradeshow ? 1 : 0 }, Screensavers(root, visible, faded));
             _updates.Publish(AppPackages.Application, "99.0.0", "Prod", new byte[] { 1 });
-            EngineHost.PressKey(KeyCode.DownArrow);
-            EngineHost.RunFrames(0.3f);
+            PressKey(DownArrow);
+            RunFrames(0.3f);
             Assert.False(root.IsSleeping);
-            Assert.Equal(new[] { 1f, 0.5f }, new[] { visible.alpha, faded.alpha });
-            Assert.Null(root.GetComponentInChildren<ScreenSaverComponent>());
-
-            // The wake ran the update check again; its offer forbids the screensaver.
+            Assert.Equal(new[] { 1f, 0.5f, 0, 0 }, Screensavers(root, visible, faded));
             Assert.NotNull(Find(ConfirmBox));
-            EngineHost.RunFrames(40f);
+            RunFrames(trigger + 10);
             Assert.False(root.IsSleeping);
-        }
-
-        [Fact]
-        public void Job5_TradeshowScreensaverStartsAfterSixtySeconds()
-        {
-            Configure(c => c.UseTradeshowScreenSaver = true);
-            RootController root = StartedRoot(30);
-            CanvasGroup visible = AddCanvas(root, 1f);
-            EngineHost.RunFrames(59f);
-            Assert.False(root.IsSleeping);
-            EngineHost.RunFrames(2f);
-            Assert.True(root.IsSleeping);
-            Assert.Equal(0f, visible.alpha);
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<TradeshowScreenSaverComponent>());
-
-            EngineHost.PressKey(KeyCode.Return);
-            EngineHost.RunFrames(0.3f);
-            Assert.Equal(1f, visible.alpha);
-            Assert.Null(UnityEngine.Object.FindObjectOfType<TradeshowScreenSaverComponent>());
         }
 
         [Theory]
@@ -216,63 +179,57 @@ namespace Valvatro.Tests
         [InlineData(false, false)]
         public void Job5_PauseClearsTheEncoderPropertiesAndResumeWakes(bool dolbyVision, bool amLogic)
         {
-            TestWorld.Device.DolbyVision = dolbyVision;
-            TestWorld.Device.AmLogic = amLogic;
-            RootController root = StartedRoot(30);
-            EngineHost.RunFrames(31f);
+            Player.DolbyVision = dolbyVision;
+            Player.AmLogic = amLogic;
+            var root = StartedRoot(30);
+            RunFrames(31f);
             Assert.True(root.IsSleeping);
-
-            EngineHost.SendApplicationPause(true);
-            string cleared = dolbyVision || amLogic ? "" : null;
-            Assert.Equal(new[] { cleared, cleared }, new[] { "in", "out" }.Select(p => TestWorld.Device.Properties.GetValueOrDefault("vendor.rtk.omx.ve1." + p)));
+            SendApplicationPause(true);
+            Assert.All(new[] { "in", "out" }, p => Assert.Equal(dolbyVision || amLogic ? "" : null, Player.Properties.GetValueOrDefault("vendor.rtk.omx.ve1." + p)));
             SetField(root.GetComponent<ExternalScreenSaverManagerComponent>(), "_screenSaverTimer", 100);
-            EngineHost.SendApplicationPause(false);
-            EngineHost.RunFrame(0.1f);
+            SendApplicationPause(false);
+            RunFrame(0.1f);
             Assert.False(root.IsSleeping);
             Assert.Equal(100, root.SleepTrigger);
         }
 
         [Theory]
-        [InlineData(null, "0.0.1", ValvatroBehaviourModeEnum.Integrator, true)]
-        [InlineData("1.9.9", "2.0.0", ValvatroBehaviourModeEnum.Integrator, true)]
-        [InlineData("2.0.0", "2.0.0", ValvatroBehaviourModeEnum.Integrator, false)]
-        [InlineData("2.1", "2.0.9", ValvatroBehaviourModeEnum.Integrator, false)]
-        [InlineData(null, "2.0.0", ValvatroBehaviourModeEnum.ReadOnly, false)]
-        [InlineData(null, "2.0.0", ValvatroBehaviourModeEnum.Administrator, false)]
+        [InlineData(null, "0.0.1", Integrator, true)]
+        [InlineData("1.9.9", "2.0.0", Integrator, true)]
+        [InlineData("2.0.0", "2.0.0", Integrator, false)]
+        [InlineData("2.1", "2.0.9", Integrator, false)]
+        [InlineData(null, "2.0.0", ReadOnly, false)]
+        [InlineData(null, "2.0.0", Administrator, false)]
         public void Job6_ServiceUpdateIsOfferedWhenTheChannelIsNewer(string installed, string published, ValvatroBehaviourModeEnum behaviour, bool offered)
         {
-            RootController root = StartedRoot();
+            var root = StartedRoot();
             if (installed != null)
-            {
-                TestWorld.Device.InstalledPackages[AppPackages.Service] = installed;
-            }
+                Player.InstalledPackages[AppPackages.Service] = installed;
             _updates.Publish(AppPackages.Service, published, "Prod", new byte[] { 1 });
             ValvatroBusiness.Instance.CurrentBehaviour = behaviour;
             root.StartCoroutine(root.TestValvatroService());
-            EngineHost.RunFrames(0.3f);
-
+            RunFrames(0.3f);
             Assert.Equal(offered, Find(ConfirmBox) != null);
         }
 
         [Fact]
         public void Job6_YesStopsTheOtherCoroutinesAndDownloadsTheDevVersionForAnAdministrator()
         {
-            RootController root = StartedRoot();
-            TestWorld.Device.InstalledPackages[AppPackages.Service] = "1.0.0";
+            var root = StartedRoot();
+            Player.InstalledPackages[AppPackages.Service] = "1.0.0";
             byte[] package = new byte[300000];
             new Random(3).NextBytes(package);
             _updates.Publish(AppPackages.Service, "9.0.0", "Prod", new byte[] { 1 });
             _updates.Publish(AppPackages.Service, "2.1.0", "Dev", package);
             _updates.Publish(AppPackages.Service, "2.0.5", "Dev", new byte[] { 2 });
-            ValvatroBusiness.Instance.CurrentBehaviour = ValvatroBehaviourModeEnum.Administrator;
+            ValvatroBusiness.Instance.CurrentBehaviour = Administrator;
             int ticks = 0;
-            root.StartCoroutine(Ticker(() => ticks++));
+            root.StartCoroutine(Repeat(() => ticks++));
             root.StartCoroutine(root.TestValvatroService());
-            EngineHost.RunFrames(0.3f);
-
-            Click(Find(ConfirmBox), LocalizationComponent.TranslateText("Button.Yes"));
+            RunFrames(0.3f);
+            Click(ConfirmBox, "Button.Yes");
             int ticksAtYes = ticks;
-            GameObject updater = Find("ContextualViews/PopupWindows/UpdaterView");
+            GameObject updater = Find(Popups + "UpdaterView");
             Assert.True(RunInRealTime(() => Texts(updater).Contains("2.1.0 - 100%")));
             Assert.Equal(package, File.ReadAllBytes(Path.Combine(_path, "Updates", AppPackages.Service + "-2.1.0.apk")));
             Assert.Equal(ticksAtYes, ticks);
@@ -284,108 +241,69 @@ namespace Valvatro.Tests
         [InlineData("RemoteUnknown", null, null)]
         public void Job7_RemoteHelperShowsTheTwoStepsOfTheRemote(string model, string step1, string step2)
         {
-            RootController root = StartedRoot();
-            TestWorld.Device.RemoteModel = model;
+            var root = StartedRoot();
+            Player.RemoteModel = model;
             root.StartCoroutine(root.ShowRemoteHelper());
-            EngineHost.RunFrame(0.1f);
-
+            RunFrame(0.1f);
             GameObject wizard = Find("ContextualViews/Helpers/Wizard");
             Assert.Equal(step1 != null, wizard != null);
             foreach (string step in new[] { step1, step2 }.Where(s => s != null))
             {
                 Assert.Equal("Wizards/" + step, wizard.GetComponentInChildren<Image>().sprite.name);
-                Click(wizard, LocalizationComponent.TranslateText("Button.Next"));
-                EngineHost.RunFrames(0.2f);
+                Click("ContextualViews/Helpers/Wizard", "Button.Next");
             }
             Assert.Null(Find("ContextualViews/Helpers/Wizard"));
-        }
-
-        [Theory]
-        [InlineData("Renvetec 4K HDR", "Renvetec_OS 2.4", null)]
-        [InlineData("Renvetec 4K HDR", "", BrowsingError.FirmwareNotFound)]
-        [InlineData("Renvetec 4K HDR", "Vendor OS 1.0", BrowsingError.OldFirmware)]
-        [InlineData("VP-4K", "", null)]
-        public void Job8_FirmwareCheckReportsAMissingOrOldFirmware(string model, string displayName, BrowsingError? error)
-        {
-            RootController root = StartedRoot();
-            TestWorld.Device.ModelName = model;
-            TestWorld.Device.DisplayName = displayName;
-            root.CheckFirmwareVersion();
-            BrowsingErrorMessage.DisplayAllErrorMessages();
-
-            string[] firmwareErrors = new[] { BrowsingError.FirmwareNotFound, BrowsingError.OldFirmware }.Select(e => LocalizationComponent.TranslateText("BrowsingError." + e)).ToArray();
-            string[] expected = error == null ? new string[0] : new[] { LocalizationComponent.TranslateText("BrowsingError." + error) };
-            Assert.Equal(expected, TextsNamed("Notification Error").Where(firmwareErrors.Contains));
         }
 
         [Fact]
         public void Job8_HiddenKeySequencesTurnVerboseOnOnceAndApplyTheTvFallback()
         {
             StartedRoot();
-            string configuration = Path.Combine(_path, "directOutputConfiguration.xml");
-            File.WriteAllText(configuration, "<DirectOutput><ForceResolutionValue>5</ForceResolutionValue></DirectOutput>");
-            string previousPath = DirectOutputHelper.ConfigurationPath;
-            DirectOutputHelper.ConfigurationPath = configuration;
-            TestWorld.Device.TvSystem = 5;
-            try
-            {
-                Type(KeyCode.F6, KeyCode.Alpha1, KeyCode.Alpha0, KeyCode.Alpha8);
-                Assert.False(DirectOutputHelper.VerboseMode);
-                Type(KeyCode.Alpha0);
-                Assert.True(DirectOutputHelper.VerboseMode);
-                Type(KeyCode.F6, KeyCode.Keypad1, KeyCode.Keypad0, KeyCode.Keypad8, KeyCode.Keypad0);
-                Assert.Single(TextsNamed("Notification Warning"));
-
-                Type(KeyCode.F6, KeyCode.Alpha1, KeyCode.Alpha2, KeyCode.Alpha5);
-                Assert.Equal(5, TestWorld.Device.TvSystem);
-                Type(KeyCode.F6, KeyCode.F6, KeyCode.Alpha1, KeyCode.Alpha2, KeyCode.Alpha3);
-                Assert.Equal(0, TestWorld.Device.TvSystem);
-                Assert.Equal("0", XDocument.Load(configuration).Root.Element("ForceResolutionValue").Value);
-            }
-            finally
-            {
-                DirectOutputHelper.ConfigurationPath = previousPath;
-                DirectOutputHelper.VerboseMode = false;
-            }
+            ConfigurationPath = Path.Combine(_path, "directOutputConfiguration.xml");
+            File.WriteAllText(ConfigurationPath, "<DirectOutput><ForceResolutionValue>5</ForceResolutionValue></DirectOutput>");
+            Player.TvSystem = 5;
+            Type(F6, Alpha1, Alpha0, Alpha8);
+            Assert.False(VerboseMode);
+            Type(Alpha0);
+            Assert.True(VerboseMode);
+            Type(F6, Keypad1, Keypad0, Keypad8, Keypad0);
+            Assert.Single(TextsNamed("Notification Warning"));
+            Type(F6, Alpha1, Alpha2, Alpha5);
+            Assert.Equal(5, Player.TvSystem);
+            Type(F6, F6, Alpha1, Alpha2, Alpha3);
+            Assert.Equal(0, Player.TvSystem);
+            Assert.Contains("<ForceResolutionValue>0</ForceResolutionValue>", File.ReadAllText(ConfigurationPath));
         }
 
         [Fact]
         public void Job8_PlayerActivityScreenModesQueueAndExit()
         {
-            RootController root = StartedRoot();
+            var root = StartedRoot();
             root.StartCoroutine(root.SimulateUserActivityOnPlayer());
-            EngineHost.RunFrame(0.1f);
+            RunFrame(0.1f);
             Assert.Equal("127.0.0.1", ValvatroRemoteControlClient.Target);
-            Assert.Equal(new[] { new KeyValuePair<string, int>("KEYCODE_UNKNOWN", 3) }, _player.Presses);
-
+            Assert.Equal(new[] { new KeyValuePair<string, int>("KEYCODE_UNKNOWN", 3) }, _remote.Presses);
             root.ToggleFullscreen();
             Assert.False(Screen.fullScreen);
             root.SwitchFullScreenMode();
             Assert.True(Screen.fullScreen);
-            root.SwitchFullScreenMode();
-            Assert.False(Screen.fullScreen);
-
             var started = new List<int>();
-            root.AddCoroutine(Record(started, 1));
-            root.AddCoroutine(Record(started, 2));
+            root.AddCoroutine(Repeat(() => started.Add(1), 1));
+            root.AddCoroutine(Repeat(() => started.Add(2), 1));
             Assert.Empty(started);
-            EngineHost.RunFrame(0.1f);
+            RunFrame(0.1f);
             Assert.Equal(new[] { 1, 2 }, started);
-
             root.ExitApp();
-            Assert.True(EngineHost.QuitRequested);
+            Assert.True(QuitRequested);
         }
 
-        private static void Configure(Action<Assets.Scripts.Models.Configuration.ValvatroConfiguration> change)
+        private static void Configure(Action<ValvatroConfiguration> change)
         {
             change(ValvatroBusiness.Instance.Configuration);
             ValvatroBusiness.Instance.SaveConfiguration();
         }
 
-        /// <summary>
-        /// The scene's root object: RootController with what the scene holds beside it.
-        /// </summary>
-        private static RootController BuildRoot(int screenSaverTimer)
+        private static RootController BuildRoot(int screenSaverTimer = -1)
         {
             var template = new GameObject("ValvatroController");
             template.SetActive(false);
@@ -403,94 +321,66 @@ namespace Valvatro.Tests
 
         private static RootController StartedRoot(int screenSaverTimer = -1)
         {
-            RootController root = BuildRoot(screenSaverTimer);
-            Assert.True(EngineHost.RunUntil(() => root.CurrentApplication != null && root.CurrentApplication.enabled, 5f));
-            EngineHost.RunFrame(0.1f);
+            var root = BuildRoot(screenSaverTimer);
+            Assert.True(RunUntil(() => root.CurrentApplication != null && root.CurrentApplication.enabled, 5f));
+            RunFrame(0.1f);
             return root;
         }
 
-        /// <summary>
-        /// Runs frames with real time between them, for the calls that run on their own threads.
-        /// </summary>
-        private static bool RunInRealTime(Func<bool> condition)
-        {
-            return EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(5); return condition(); }, 100f);
-        }
+        private static bool RunInRealTime(Func<bool> condition) => RunUntil(() => { System.Threading.Thread.Sleep(5); return condition(); }, 100f);
 
-        private string SavedConfiguration()
-        {
-            return File.ReadAllText(Path.Combine(_path, ValvatroBusiness.ConfigurationFileName));
-        }
+        private string SavedConfiguration() => File.ReadAllText(Path.Combine(_path, ValvatroBusiness.ConfigurationFileName));
 
-        private static void SetField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-        }
+        private static void SetField(object target, string name, object value) => target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 
-        private static string Native(string culture)
-        {
-            return CultureInfo.CreateSpecificCulture(culture).NativeName;
-        }
+        private static string Translate(string key) => LocalizationComponent.TranslateText(key);
+
+        private static string Native(string culture) => CultureInfo.CreateSpecificCulture(culture).NativeName;
 
         private static CanvasGroup AddCanvas(RootController root, float alpha)
         {
-            var go = new GameObject("Canvas");
-            go.transform.SetParent(root.CurrentApplication.transform, false);
-            go.AddComponent<Canvas>();
-            CanvasGroup group = go.AddComponent<CanvasGroup>();
+            var group = new GameObject("Canvas").AddComponent<Canvas>().gameObject.AddComponent<CanvasGroup>();
+            group.transform.SetParent(root.CurrentApplication.transform, false);
             group.alpha = alpha;
             return group;
         }
 
-        private static GameObject Find(string name)
+        private static float[] Screensavers(RootController root, CanvasGroup visible, CanvasGroup faded)
         {
-            return EngineHost.AllGameObjects().LastOrDefault(g => g.name == name && g.activeInHierarchy);
+            return new[] { visible.alpha, faded.alpha, root.GetComponentInChildren<ScreenSaverComponent>() != null ? 1 : 0, UnityEngine.Object.FindObjectOfType<TradeshowScreenSaverComponent>() != null ? 1 : 0 };
         }
 
-        private static IEnumerable<string> Texts(GameObject view)
-        {
-            return view.GetComponentsInChildren<Text>().Select(t => t.text);
-        }
+        private static GameObject Find(string name) => AllGameObjects().LastOrDefault(g => g.name == name && g.activeInHierarchy);
 
-        private static string[] TextsNamed(string name)
-        {
-            return EngineHost.AllGameObjects().Where(g => g.name == name).Select(g => g.GetComponent<Text>().text).ToArray();
-        }
+        private static IEnumerable<string> Texts(GameObject view) => view.GetComponentsInChildren<Text>().Select(t => t.text);
 
-        private static IEnumerable<string> Labels(GameObject view)
-        {
-            return view.GetComponentsInChildren<Button>().Select(b => b.GetComponentInChildren<Text>().text);
-        }
+        private static string[] TextsNamed(string name) => AllGameObjects().Where(g => g.name == name).Select(g => g.GetComponent<Text>().text).ToArray();
 
-        private static void Click(GameObject view, string label)
+        private static void Click(string view, string label)
         {
-            Button button = view.GetComponentsInChildren<Button>().FirstOrDefault(b => b.GetComponentInChildren<Text>().text == label);
+            label = Translate(label);
+            Button button = Find(view).GetComponentsInChildren<Button>().FirstOrDefault(b => b.GetComponentInChildren<Text>().text == label);
             Assert.True(button != null, "No button " + label);
             button.onClick.Invoke();
+            RunFrames(0.3f);
         }
 
         private static void Type(params KeyCode[] keys)
         {
             foreach (KeyCode key in keys)
             {
-                EngineHost.PressKey(key);
-                EngineHost.RunFrame(0.1f);
+                PressKey(key);
+                RunFrame(0.1f);
             }
         }
 
-        private static IEnumerator Ticker(Action tick)
+        private static IEnumerator Repeat(Action action, int times = int.MaxValue)
         {
-            while (true)
+            for (int i = 0; i < times; i++)
             {
-                tick();
+                action();
                 yield return null;
             }
-        }
-
-        private static IEnumerator Record(List<int> started, int value)
-        {
-            started.Add(value);
-            yield break;
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Valvatro.Tests
         public MireVideoTests()
         {
             var patterns = MenusWorld.Menu(MenuCode.MireVideo);
-            _main = MenusWorld.Menu(MenuCode.Standard, MenusWorld.Button("Test patterns", ButtonType.Folder, patterns.Id));
+            _main = MenusWorld.Menu(MenuCode.Standard, MenusWorld.Button("Mire", ButtonType.Folder, patterns.Id));
             _world = MenusWorld.Create(_main, patterns);
             _data = Application.persistentDataPath;
             Directory.CreateDirectory(Stored("hdr"));
@@ -71,11 +71,13 @@ namespace Valvatro.Tests
 
         private string Stored(string name) => Path.Combine(_data, "storage", "mire", name);
 
+        private static string Ramp => LocalizationComponent.TranslateText("MireVideo.GreyRamp");
+
         private string Local(string name) => Path.Combine(_data, "MireVideo", name);
 
         private BaseMenuComponent OpenTestPatterns()
         {
-            MenusWorld.Click(_world.Open(_main), "Test patterns");
+            MenusWorld.Click(_world.Open(_main), "Mire");
             WaitFor(() => Last.MenuType == MenuType.MireVideo);
             return Last;
         }
@@ -92,7 +94,7 @@ namespace Valvatro.Tests
         public void Catalogue_RootAndSubFolderMenus_BackToTheMainMenu()
         {
             var root = OpenTestPatterns();
-            Assert.Equal(new[] { "HDR", "bars.ts", "Grey ramp" }, MenusWorld.Texts(root));
+            Assert.Equal(new[] { "HDR", "bars.ts", Ramp }, MenusWorld.Texts(root));
             Assert.Equal(new[] { ButtonType.Folder, ButtonType.List, ButtonType.Image }, root.MenuModel.Buttons.Select(b => b.Type));
             Assert.Equal("component/MireVideo/folder.png", root.MenuModel.Buttons[0].Icon);
             Assert.True(_mire.IsOnMainMenu());
@@ -121,7 +123,7 @@ namespace Valvatro.Tests
             var root = OpenTestPatterns();
             EngineHost.SendApplicationFocus(true);
             Assert.Equal(0, Player.TvSystem);
-            Click("Grey ramp");
+            Click(Ramp);
             Assert.Equal(_mediaStorage.Url + "mire/ramp.png", Player.ShownImage);
             var canvas = root.GetComponent<CanvasGroup>();
             canvas.alpha = 0;

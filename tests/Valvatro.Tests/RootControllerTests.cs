@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -61,6 +62,7 @@ namespace Valvatro.Tests
         {
             ConfigurationPath = _directOutputPath;
             VerboseMode = false;
+            LanguageContext.Instance.Culture = new CultureInfo("en-US");
             _server.Dispose();
             Directory.Delete(_path, true);
         }
@@ -78,7 +80,7 @@ namespace Valvatro.Tests
             Assert.Equal("en-US", LanguageContext.Instance.Culture.Name);
             Click("Popup", Native("en-US"));
             Click(Question, "Yes");
-            Assert.True(RunUntil(() => root.CurrentApplication.enabled, 5f));
+            Assert.True(RunUntil(() => root.CurrentApplication.enabled, 5));
             Assert.Contains("\"en-US\"", SavedConfiguration());
             Assert.Equal(600, root.SleepTrigger);
         }
@@ -100,10 +102,10 @@ namespace Valvatro.Tests
         }
 
         [Theory]
-        [InlineData("#GlobalAlert7\nDown", 5, true, true)]
-        [InlineData("#GlobalAlert7\nDown", 7, true, false)]
-        [InlineData("#GlobalAlert7\nDown", 5, false, false)]
-        [InlineData("#Alert9\nDown", 5, true, false)]
+        [InlineData("#GlobalAlert7\nUp", 5, true, true)]
+        [InlineData("#GlobalAlert7\nUp", 7, true, false)]
+        [InlineData("#GlobalAlert7\nUp", 5, false, false)]
+        [InlineData("#Alert9\nUp", 5, true, false)]
         [InlineData("", 5, true, false)]
         [InlineData(null, 5, true, false)]
         public void Job3_GlobalAlertShowsANewerAlertOnce(string file, int savedIndex, bool online, bool shown)
@@ -113,7 +115,7 @@ namespace Valvatro.Tests
             if (!online)
                 Application.internetReachability = NetworkReachability.NotReachable;
             var root = BuildRoot();
-            RunFrames(1f);
+            RunFrames(1);
             var popup = Find(Popups + "GlobalAlertView");
             Assert.Equal(shown, popup != null);
             if (shown)
@@ -122,7 +124,7 @@ namespace Valvatro.Tests
                 Assert.False(root.CurrentApplication.enabled);
                 Click(Popups + "GlobalAlertView", "Button.Ok");
             }
-            Assert.True(RunUntil(() => root.CurrentApplication.enabled, 5f));
+            Assert.True(RunUntil(() => root.CurrentApplication.enabled, 5));
             ValvatroBusiness.Reset();
             Assert.Equal(shown ? 7 : savedIndex, ValvatroBusiness.Instance.Configuration.LastGlobalAlertIndex);
         }
@@ -159,14 +161,14 @@ namespace Valvatro.Tests
             float[] State() => new[] { root.IsSleeping ? 1 : 0, canvases[0].alpha, canvases[1].alpha, root.GetComponentInChildren<ScreenSaverComponent>() != null ? 1 : 0, root.GetComponentInChildren<TradeshowScreenSaverComponent>() != null ? 1 : 0 };
             RunFrames(tradeshow ? 59 : 29);
             Assert.False(root.IsSleeping);
-            RunFrames(2f);
+            RunFrames(2);
             Assert.Equal(new[] { 1, 0f, 0.5f, !tradeshow ? 1 : 0, tradeshow ? 1 : 0 }, State());
             _updates.Publish(AppPackages.Application, "99.0.0", "Prod", new byte[] { 1 });
             PressKey(DownArrow);
             RunFrames(0.3f);
             Assert.Equal(new[] { 0, 1f, 0.5f, 0, 0 }, State());
             Assert.NotNull(Find(ConfirmBox));
-            RunFrames(70f);
+            RunFrames(70);
             Assert.False(root.IsSleeping);
             SendApplicationPause(true);
             Assert.All(new[] { "in", "out" }, p => Assert.Equal(dolbyVision ? "" : null, Player.Properties.GetValueOrDefault("vendor.rtk.omx.ve1." + p)));
@@ -281,7 +283,7 @@ namespace Valvatro.Tests
         private static RootController StartedRoot(int screenSaverTimer = -1)
         {
             var root = BuildRoot(screenSaverTimer);
-            Assert.True(RunUntil(() => root.CurrentApplication?.enabled == true, 5f));
+            Assert.True(RunUntil(() => root.CurrentApplication?.enabled == true, 5));
             RunFrame(0.1f);
             return root;
         }
@@ -289,7 +291,7 @@ namespace Valvatro.Tests
         private static bool RunInRealTime(Func<bool> condition) => RunUntil(() => { System.Threading.Thread.Sleep(5); return condition(); }, 100f);
         private string SavedConfiguration() => File.ReadAllText(Path.Combine(_path, ValvatroBusiness.ConfigurationFileName));
         private static void SetField(object target, string name, object value) => target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-        private static string Native(string culture) => System.Globalization.CultureInfo.CreateSpecificCulture(culture).NativeName;
+        private static string Native(string culture) => new CultureInfo(culture).NativeName;
         private static GameObject Find(string name) => AllGameObjects().LastOrDefault(g => g.name == name && g.activeInHierarchy);
         private static IEnumerable<string> Texts(GameObject view) => view.GetComponentsInChildren<Text>().Select(t => t.text);
         private static string[] TextsNamed(string name) => AllGameObjects().Where(g => g.name == name).Select(g => g.GetComponent<Text>().text).ToArray();

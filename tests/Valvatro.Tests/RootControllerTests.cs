@@ -91,6 +91,7 @@ namespace Valvatro.Tests
             var root = StartedRoot();
             root.StartCoroutine(root.ShowLanguageSelect(true));
             RunFrame(0.1f);
+            Assert.Equal(new[] { Native("en-US"), Native("fr-FR") }, Texts(Find("Popup")).Skip(1));
             Click("Popup", Native("fr-FR"));
             Assert.Equal(new[] { "Confirm - Confirmation", "Are you sure to choose this language ?\nÊtes-vous sûr de choisir cette langue ?" }, Texts(Find(Question)).Take(2));
             Click(Question, "No - Non");

@@ -627,16 +627,7 @@ namespace Assets.Scripts.Components
             }
             onDone?.Invoke();
             NotificatorComponent.Instance.Show(doneKey, NotificationType.Information);
-            foreach (BaseMenuComponent menu in MenuManagerComponent.Instance.Menus.ToList())
-            {
-                Valvatro.Api.Common.Menu fresh = null;
-                yield return ValvatroClient.GetMenu(menu.MenuModel.Id, m => fresh = m);
-                if (fresh != null && menu != null)
-                {
-                    menu.MenuModel = fresh;
-                    menu.RefreshButtons();
-                }
-            }
+            yield return ValvatroController.Instance.RefreshMenusCoroutine();
             Refresh();
         }
 

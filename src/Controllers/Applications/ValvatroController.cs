@@ -143,6 +143,14 @@ namespace Assets.Scripts.Controllers.Applications
                 NotificatorComponent.Instance.Show(LocalizationComponent.TranslateText("Menus.TaskError"), NotificationType.Error);
                 yield break;
             }
+            yield return RefreshMenusCoroutine();
+        }
+
+        /// <summary>
+        /// Shows the open menus again as the media server now gives them.
+        /// </summary>
+        public IEnumerator RefreshMenusCoroutine()
+        {
             foreach (BaseMenuComponent menu in MenuManagerComponent.Instance.Menus.ToList())
             {
                 Menu fresh = null;

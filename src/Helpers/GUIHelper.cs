@@ -18,13 +18,21 @@ namespace Assets.Scripts.Helpers
         }
 
         /// <summary>
-        /// A child object holding a Text, for the views that build their own widgets.
+        /// An empty child object, for the views that build their own widgets.
         /// </summary>
-        public static Text AddText(Transform parent, string name, string value)
+        public static GameObject AddChild(Transform parent, string name)
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent, false);
-            Text text = go.AddComponent<Text>();
+            return go;
+        }
+
+        /// <summary>
+        /// A child object holding a Text.
+        /// </summary>
+        public static Text AddText(Transform parent, string name, string value)
+        {
+            Text text = AddChild(parent, name).AddComponent<Text>();
             text.text = value;
             return text;
         }
@@ -34,10 +42,13 @@ namespace Assets.Scripts.Helpers
         /// </summary>
         public static Button AddButton(Transform parent, string label, UnityAction onClick)
         {
-            var go = new GameObject("Button");
-            go.transform.SetParent(parent, false);
-            Button button = go.AddComponent<Button>();
-            AddText(go.transform, "Label", label);
+            return AddButton(parent, "Button", label, onClick);
+        }
+
+        public static Button AddButton(Transform parent, string name, string label, UnityAction onClick)
+        {
+            Button button = AddChild(parent, name).AddComponent<Button>();
+            AddText(button.transform, "Label", label);
             button.onClick.AddListener(onClick);
             return button;
         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.UI;
+using Assets.Scripts.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -28,15 +28,15 @@ namespace Assets.Scripts.Components.EditMedia
         public void Prepare(string titleKey, string[] choices, bool canReorder)
         {
             _canReorder = canReorder;
-            UiWidgets.AddText(transform, "Title", LocalizationComponent.TranslateText(titleKey));
-            _list = UiWidgets.AddChild(transform, "Choices").transform;
+            GUIHelper.AddText(transform, "Title", LocalizationComponent.TranslateText(titleKey));
+            _list = GUIHelper.AddChild(transform, "Choices").transform;
             foreach (var choice in choices)
             {
                 AddNewEditableChoice(choice);
             }
-            UiWidgets.AddButton(transform, "New", LocalizationComponent.TranslateText("EditableChoices.New"), () => _onClickNew?.Invoke());
-            UiWidgets.AddButton(transform, "Validate", LocalizationComponent.TranslateText("EditableChoices.Validate"), () => Close(GetChoicesAsDataEntries()));
-            UiWidgets.AddButton(transform, "Cancel", LocalizationComponent.TranslateText("EditableChoices.Cancel"), () => Close(null));
+            GUIHelper.AddButton(transform, "New", LocalizationComponent.TranslateText("EditableChoices.New"), () => _onClickNew?.Invoke());
+            GUIHelper.AddButton(transform, "Validate", LocalizationComponent.TranslateText("EditableChoices.Validate"), () => Close(GetChoicesAsDataEntries()));
+            GUIHelper.AddButton(transform, "Cancel", LocalizationComponent.TranslateText("EditableChoices.Cancel"), () => Close(null));
         }
 
         public void SetClickNewEditableChoice(Action onClick)
@@ -66,12 +66,12 @@ namespace Assets.Scripts.Components.EditMedia
             }
 
             var model = new EditableChoiceModel { Value = choice };
-            model.Row = UiWidgets.AddButton(_list, "Choice", choice, () => _onClickEdit?.Invoke(model));
+            model.Row = GUIHelper.AddButton(_list, "Choice", choice, () => _onClickEdit?.Invoke(model));
             if (_canReorder)
             {
-                UiWidgets.AddButton(model.Row.transform, "Up", "^", () => MoveUp(model));
+                GUIHelper.AddButton(model.Row.transform, "Up", "^", () => MoveUp(model));
             }
-            UiWidgets.AddButton(model.Row.transform, "Remove", "x", () => Remove(model));
+            GUIHelper.AddButton(model.Row.transform, "Remove", "x", () => Remove(model));
             _choices.Add(model);
         }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.Linq;
-using Assets.Scripts.UI;
+using Assets.Scripts.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -28,7 +28,7 @@ namespace Assets.Scripts.Components.EditMedia
         {
             if (_title == null)
             {
-                _title = UiWidgets.AddText(transform, "Title", title);
+                _title = GUIHelper.AddText(transform, "Title", title);
             }
             _title.text = title;
         }
@@ -45,13 +45,13 @@ namespace Assets.Scripts.Components.EditMedia
                 {
                     continue;
                 }
-                UiWidgets.AddButton(transform, code, CultureInfo.GetCultureInfo(code.ToLowerInvariant()).NativeName, () =>
+                GUIHelper.AddButton(transform, code, CultureInfo.GetCultureInfo(code.ToLowerInvariant()).NativeName, () =>
                 {
                     OnLanguageSelected?.Invoke(code);
                     Destroy(gameObject);
                 });
             }
-            UiWidgets.AddButton(transform, "Cancel", LocalizationComponent.TranslateText("EditableChoices.Cancel"), () => Destroy(gameObject));
+            GUIHelper.AddButton(transform, "Cancel", LocalizationComponent.TranslateText("EditableChoices.Cancel"), () => Destroy(gameObject));
         }
 
         public IEnumerator WaitForClose()

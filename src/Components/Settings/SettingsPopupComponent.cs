@@ -1,7 +1,7 @@
 using Assets.Scripts.Components.EditMedia;
 using Assets.Scripts.Components.Elements;
 using Assets.Scripts.Components.Settings.Models;
-using Assets.Scripts.UI;
+using Assets.Scripts.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -26,9 +26,9 @@ namespace Assets.Scripts.Components.Settings
             {
                 LanguageSelectAsset = LanguageSelectAsset ?? new LanguageSelectAsset()
             };
-            UiWidgets.AddText(transform, "Title", LocalizationComponent.TranslateText("SettingsPopup.Title"));
-            _rows = UiWidgets.AddChild(transform, "Rows").transform;
-            UiWidgets.AddButton(transform, "Close", LocalizationComponent.TranslateText("SettingsPopup.Close"), () => Destroy(gameObject));
+            GUIHelper.AddText(transform, "Title", LocalizationComponent.TranslateText("SettingsPopup.Title"));
+            _rows = GUIHelper.AddChild(transform, "Rows").transform;
+            GUIHelper.AddButton(transform, "Close", LocalizationComponent.TranslateText("SettingsPopup.Close"), () => Destroy(gameObject));
             Build();
         }
 
@@ -55,15 +55,15 @@ namespace Assets.Scripts.Components.Settings
             switch (item)
             {
                 case SettingsTitleModel title:
-                    var header = UiWidgets.AddChild(_rows, "Header").AddComponent<HeaderComponent>();
-                    header.Caption = UiWidgets.AddText(header.transform, "Caption", "");
+                    var header = GUIHelper.AddChild(_rows, "Header").AddComponent<HeaderComponent>();
+                    header.Caption = GUIHelper.AddText(header.transform, "Caption", "");
                     header.UiElement = new UiElement { Type = UiElementTypes.Header, Caption = LocalizationComponent.TranslateText(title.TitleKey) };
                     break;
 
                 case SettingsToggleModel toggle:
-                    var toggleElement = UiWidgets.AddChild(_rows, "Toggle").AddComponent<ToggleComponent>();
+                    var toggleElement = GUIHelper.AddChild(_rows, "Toggle").AddComponent<ToggleComponent>();
                     toggleElement.Toggle = toggleElement.gameObject.AddComponent<Toggle>();
-                    toggleElement.Caption = UiWidgets.AddText(toggleElement.transform, "Caption", "");
+                    toggleElement.Caption = GUIHelper.AddText(toggleElement.transform, "Caption", "");
                     toggleElement.UiElement = new ToggleUiElement
                     {
                         Type = UiElementTypes.Toggle,
@@ -75,9 +75,9 @@ namespace Assets.Scripts.Components.Settings
                     break;
 
                 case SettingsButtonModel button:
-                    var buttonElement = UiWidgets.AddChild(_rows, "Button").AddComponent<ButtonElementComponent>();
+                    var buttonElement = GUIHelper.AddChild(_rows, "Button").AddComponent<ButtonElementComponent>();
                     buttonElement.Button = buttonElement.gameObject.AddComponent<Button>();
-                    buttonElement.Caption = UiWidgets.AddText(buttonElement.transform, "Caption", "");
+                    buttonElement.Caption = GUIHelper.AddText(buttonElement.transform, "Caption", "");
                     buttonElement.UiElement = new UiElement
                     {
                         Type = UiElementTypes.Button,
@@ -93,7 +93,7 @@ namespace Assets.Scripts.Components.Settings
                     break;
 
                 case SettingsSpaceModel _:
-                    UiWidgets.AddChild(_rows, "Gap");
+                    GUIHelper.AddChild(_rows, "Gap");
                     break;
             }
         }

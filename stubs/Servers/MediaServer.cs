@@ -45,6 +45,7 @@ namespace Servers
         public MediaServer(string libraryFile)
         {
             Library = JsonSerializer.Deserialize<MediaLibrary>(File.ReadAllText(libraryFile), JsonOptions) ?? new MediaLibrary();
+            LibraryFile = libraryFile;
             foreach (MethodInfo method in GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 RouteAttribute route = method.GetCustomAttribute<RouteAttribute>();

@@ -32,7 +32,7 @@ namespace Valvatro.Tests
         {
             var world = new MenusWorld { LibraryPath = Path.Combine(TestWorld.Reset(), "library.json"), Server = new LoopbackServer() };
             world.WriteLibrary(library);
-            world.Media = new MediaServer(world.LibraryPath) { LibraryFile = world.LibraryPath };
+            world.Media = new MediaServer(world.LibraryPath);
             world.Media.Register(world.Server);
             var configuration = ValvatroBusiness.Instance.Configuration;
             (configuration.Ip, configuration.Port) = ("127.0.0.1", world.Server.Port);

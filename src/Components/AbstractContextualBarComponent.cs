@@ -693,7 +693,7 @@ namespace Assets.Scripts.Components
 
         private void RefreshCurrentMenu()
         {
-            BaseMenuComponent menu = MenuManagerComponent.Instance == null ? null : MenuManagerComponent.Instance.LastMenuComponent;
+            BaseMenuComponent menu = LastMenu;
             if (menu != null)
             {
                 menu.RefreshButtons();
@@ -714,7 +714,7 @@ namespace Assets.Scripts.Components
         /// </summary>
         private IEnumerator ChangeSeenStateOfSelectionCoroutine(SeenState seenState)
         {
-            BaseMenuComponent menu = MenuManagerComponent.Instance == null ? null : MenuManagerComponent.Instance.LastMenuComponent;
+            BaseMenuComponent menu = LastMenu;
             List<Button> buttons = menu != null && menu.MultiSelection.Count > 0
                 ? menu.MultiSelection.ToList()
                 : new List<Button> { Context.Source as Button };

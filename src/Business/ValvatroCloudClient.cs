@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
-using System.Net.Http;
 using System.Text;
-using System.Text.Json;
-using System.Text.Json.Serialization;
-using System.Threading.Tasks;
+using Assets.Scripts.Helpers;
+using JsonFx.Json;
 using UnityEngine;
 using Valvatro.Api.Common.Results;
 
@@ -16,16 +14,7 @@ namespace Assets.Scripts.Business
     /// </summary>
     public static class ValvatroCloudClient
     {
-        private static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
-
-        /// <summary>
-        /// The cloud writes error codes by name.
-        /// </summary>
-        private static readonly JsonSerializerOptions Json = new JsonSerializerOptions
-        {
-            PropertyNameCaseInsensitive = true,
-            Converters = { new JsonStringEnumConverter() },
-        };
+        private const int TimeoutMilliseconds = 15000;
 
         public static IEnumerator ActivateToken(Guid authKey, string token, string deviceId, Action<ErrorCodeResult> onResult)
         {
@@ -69,41 +58,25 @@ namespace Assets.Scripts.Business
         }
 
         /// <summary>
-        /// Sends the request (GET when it is null, else a JSON POST) to the route of the cloud and
-        /// waits for the answer without blocking the frames.
+        /// Sends the request (GET when it is null, else a JSON POST) to the route of the cloud on a
+        /// thread while the caller's coroutine yields.
         /// </summary>
         private static IEnumerator Call<T>(string route, object request, Action<T> onResult) where T : class
         {
             string url = ValvatroBusiness.Instance.Configuration.CloudUrl.TrimEnd('/') + "/" + route;
-            Task<HttpResponseMessage> send = request == null
-                ? Http.GetAsync(url)
-                : Http.PostAsync(url, new StringContent(JsonSerializer.Serialize(request, Json), Encoding.UTF8, "application/json"));
-            while (!send.IsCompleted)
-            {
-                yield return null;
-            }
-
+            byte[] body = request == null ? null : Encoding.UTF8.GetBytes(JsonWriter.Serialize(request));
             T result = null;
-            if (send.Status == TaskStatus.RanToCompletion && send.Result.IsSuccessStatusCode)
+            yield return new ThreadedMethod(() =>
             {
-                Task<string> read = send.Result.Content.ReadAsStringAsync();
-                while (!read.IsCompleted)
-                {
-                    yield return null;
-                }
                 try
                 {
-                    result = JsonSerializer.Deserialize<T>(read.Result, Json);
+                    result = JsonReader.Deserialize<T>(new WebRequestHelper().GetStringUtf8(url, body: body, timeOut: TimeoutMilliseconds));
                 }
                 catch (Exception e)
                 {
-                    Debug.LogWarning("Cloud " + route + ": unreadable answer: " + e.Message);
+                    Debug.LogWarning("Cloud " + route + ": " + e.Message);
                 }
-            }
-            else
-            {
-                Debug.LogWarning("Cloud " + route + ": " + (send.Exception != null ? send.Exception.GetBaseException().Message : send.Status == TaskStatus.RanToCompletion ? send.Result.StatusCode.ToString() : "no answer"));
-            }
+            }).WaitThreadOver();
             onResult?.Invoke(result);
         }
     }

@@ -18,9 +18,10 @@ namespace Assets.Scripts.Business
 
         /// <summary>
         /// Calls the route on a thread while the caller's coroutine yields: a GET, or a POST of the
-        /// body as JSON. onResult gets the answer read as T, or null when the call failed.
+        /// body as JSON. onResult gets the answer read as T (from JSON unless read is given), or null
+        /// when the call failed.
         /// </summary>
-        private static IEnumerator Request<T>(string route, object body, Action<T> onResult) where T : class
+        private static IEnumerator Request<T>(string route, object body, Action<T> onResult, Func<string, T> read = null) where T : class
         {
             var configuration = ValvatroBusiness.Instance.Configuration;
             string url = string.Format("http://{0}:{1}/{2}", configuration.Ip, configuration.Port, route);
@@ -35,7 +36,7 @@ namespace Assets.Scripts.Business
             {
                 try
                 {
-                    result = JsonReader.Deserialize<T>(new WebRequestHelper().GetStringUtf8(url, headers, data, TimeoutMilliseconds));
+                    result = (read ?? JsonReader.Deserialize<T>)(new WebRequestHelper().GetStringUtf8(url, headers, data, TimeoutMilliseconds));
                 }
                 catch (Exception e)
                 {
@@ -53,6 +54,14 @@ namespace Assets.Scripts.Business
         public static IEnumerator GetFolderRequest(string path, string user, string host, string workgroup, string cryptedPassword, Action<FoldersResult> onResult)
         {
             yield return Request("GetFolder", new { Path = path, User = user, Host = host, Workgroup = workgroup, CryptedPassword = cryptedPassword }, onResult);
+        }
+
+        /// <summary>
+        /// The collection as CSV.
+        /// </summary>
+        public static IEnumerator GetCollectionCsv(string collection, Action<string> onResult)
+        {
+            return Request("Collection/Csv?collection=" + Uri.EscapeDataString(collection ?? string.Empty), null, onResult, csv => csv);
         }
 
         /// <summary>

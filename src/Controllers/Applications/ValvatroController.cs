@@ -106,9 +106,7 @@ namespace Assets.Scripts.Controllers.Applications
         private IEnumerator SendCollectionCsvCoroutine()
         {
             string csv = null;
-            var url = MediaServerUrl("Collection/Csv") + "?collection=" + System.Uri.EscapeDataString(Business.ValvatroBusiness.Instance.Collection ?? "");
-            var request = new Helpers.ThreadedMethod(() => csv = new Helpers.WebRequestHelper().GetStringUtf8(url, null, null, 30000));
-            yield return request.WaitThreadOver();
+            yield return ValvatroClient.GetCollectionCsv(Business.ValvatroBusiness.Instance.Collection, k => csv = k);
             if (string.IsNullOrEmpty(csv))
             {
                 Components.NotificatorComponent.Instance.Show(Components.LocalizationComponent.TranslateText("SettingsTabOptions.CollectionCsvFailed"), Components.NotificationType.Error);
@@ -117,12 +115,6 @@ namespace Assets.Scripts.Controllers.Applications
             var path = System.IO.Path.Combine(Business.BusinessPath.ValvatroPersistentDataPath, "Collection.csv");
             System.IO.File.WriteAllText(path, csv);
             Components.NotificatorComponent.Instance.Show(Components.LocalizationComponent.TranslateText("SettingsTabOptions.CollectionCsvSaved", path), Components.NotificationType.Information);
-        }
-
-        private static string MediaServerUrl(string route)
-        {
-            var configuration = Business.ValvatroBusiness.Instance.Configuration;
-            return "http://" + configuration.Ip + ":" + configuration.Port + "/" + route;
         }
 
         /// <summary>

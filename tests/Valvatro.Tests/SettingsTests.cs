@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Business;
@@ -104,6 +105,19 @@ namespace Valvatro.Tests
             }
             Click(choices, "Validate");
             Assert.Equal("FR", settings.SubtitlesLanguageOrder);
+            using var server = new Servers.LoopbackServer();
+            var library = Path.Combine(BusinessPath.ValvatroPersistentDataPath, "library.json");
+            File.WriteAllText(library, "{\"Media\":[{\"Id\":\"" + Guid.NewGuid() + "\",\"Path\":\"a.mkv\",\"Titles\":{\"en-US\":\"Heat\"}}]}");
+            new Servers.MediaServer(library).Register(server);
+            ValvatroBusiness.Instance.Configuration.Port = server.Port;
+            buttons[2].OnClick();
+            var csv = Path.Combine(BusinessPath.ValvatroPersistentDataPath, "Collection.csv");
+            for (var i = 0; i < 500 && !File.Exists(csv); i++)
+            {
+                EngineHost.RunFrame(0.1f);
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.Contains(";Heat;", File.ReadAllText(csv));
         }
 
         // Job 2

@@ -31,6 +31,7 @@ namespace Valvatro.Tests
         private const string ConfirmBox = Popups + "OutlinedSimpleConfirmBox";
         private const string Question = Popups + "OutlinedSimpleFlexibleQuestionPopup";
         private const string Wizard = "ContextualViews/Helpers/Wizard";
+        private const string Gate = "ContextualViews/Auth/CheckSecurity";
 
         private readonly string _path = TestWorld.Reset();
         private readonly string _directOutputPath = ConfigurationPath;
@@ -47,7 +48,6 @@ namespace Valvatro.Tests
             _cloud = new CloudServer(_server);
             _updates = new UpdateChannel(_server);
             _alert = new GlobalAlertFile(_server);
-            Player.WorksWithToken = false;
             Configure(c =>
             {
                 c.LastCultureUsed = "en-US";
@@ -68,7 +68,7 @@ namespace Valvatro.Tests
         }
 
         [Fact]
-        public void Job1_FirstStartAsksTheLanguageThenStartsTheApplication()
+        public void Job1_FirstStartAsksTheLanguageThenTheLicenceGateHoldsTheApplication()
         {
             Player.DolbyVision = true;
             Configure(c => c.LastCultureUsed = null);
@@ -80,9 +80,11 @@ namespace Valvatro.Tests
             Assert.Equal("en-US", LanguageContext.Instance.Culture.Name);
             Click("Popup", Native("en-US"));
             Click(Question, "Yes");
-            Assert.True(RunUntil(() => root.CurrentApplication.enabled, 5));
+            Assert.True(RunUntil(() => Find(Gate) != null, 5));
             Assert.Contains("\"en-US\"", SavedConfiguration());
             Assert.Equal(600, root.SleepTrigger);
+            RunFrames(1f);
+            Assert.False(root.CurrentApplication.enabled || ValvatroBusiness.Instance.IsLicenceValid);
         }
 
         [Fact]
@@ -115,17 +117,17 @@ namespace Valvatro.Tests
             Configure(c => c.LastGlobalAlertIndex = savedIndex);
             if (!online)
                 Application.internetReachability = NetworkReachability.NotReachable;
-            var root = BuildRoot();
+            BuildRoot();
             RunFrames(1);
             var popup = Find(Popups + "GlobalAlertView");
             Assert.Equal(shown, popup != null);
             if (shown)
             {
                 Assert.Contains(file, Texts(popup));
-                Assert.False(root.CurrentApplication.enabled);
+                Assert.Null(Find(Gate));
                 Click(Popups + "GlobalAlertView", "Button.Ok");
             }
-            Assert.True(RunUntil(() => root.CurrentApplication.enabled, 5));
+            Assert.True(RunUntil(() => Find(Gate) != null, 5));
             ValvatroBusiness.Reset();
             Assert.Equal(shown ? 7 : savedIndex, ValvatroBusiness.Instance.Configuration.LastGlobalAlertIndex);
         }
@@ -284,7 +286,9 @@ namespace Valvatro.Tests
         private static RootController StartedRoot(int screenSaverTimer = -1)
         {
             var root = BuildRoot(screenSaverTimer);
-            Assert.True(RunUntil(() => root.CurrentApplication?.enabled == true, 5));
+            Assert.True(RunUntil(() => Find(Gate) != null, 5));
+            root.StartApplication();
+            Assert.True(RunUntil(() => root.CurrentApplication.enabled, 5));
             RunFrame(0.1f);
             return root;
         }

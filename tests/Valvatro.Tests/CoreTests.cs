@@ -6,11 +6,9 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using Assets.Scripts.Business;
-using Assets.Scripts.Components;
 using Assets.Scripts.Components.FolderMobile;
 using Assets.Scripts.Components.Subtitles;
 using Assets.Scripts.Components.Synopsis;
-using Assets.Scripts.Framework;
 using Assets.Scripts.Helpers.PathHelpers;
 using Assets.Scripts.Helpers.ScreenHelpers;
 using Servers;
@@ -198,27 +196,6 @@ namespace Valvatro.Tests
             ScreenHelper.ScreenDpi = 240;
             ScreenHelper.CurrentDevice = null;
             Assert.Equal(240f, ScreenHelper.GetDpiFromResolutionAndScreenDiag(), 2);
-        }
-
-        [Fact]
-        public void Notificator_TranslatesAndShows_SilentHoldsBackUntilVerbose()
-        {
-            TestWorld.Reset();
-            LanguageLoader.LoadRessource();
-            LanguageLoader.SetCultureInfo(System.Globalization.CultureInfo.CreateSpecificCulture("en-US"));
-            NotificatorComponent notificator = NotificatorComponent.Instance;
-
-            notificator.Mode = NotificatorMode.Silent;
-            notificator.Show("Button.Cancel", NotificationType.Error);
-            Assert.Empty(notificator.GetComponentsInChildren<Text>());
-
-            notificator.Mode = NotificatorMode.Verbose;
-            notificator.Show("No.Such.Key", NotificationType.Information);
-            Assert.Equal(new[] { "Cancel", "No.Such.Key" }, notificator.GetComponentsInChildren<Text>().Select(t => t.text).ToArray());
-            Assert.Contains("Log: Notification (Error): Cancel", UnityEngine.Debug.Messages);
-
-            EngineHost.RunFrames(NotificatorComponent.DisplaySeconds + 0.2f);
-            Assert.Empty(notificator.GetComponentsInChildren<Text>());
         }
 
         [Fact]

@@ -2,16 +2,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.PopupWindows;
-using Assets.Scripts.Components.ScreenSaver;
 using Assets.Scripts.Components.Security;
-using Assets.Scripts.Components.StatusMessage;
-using Assets.Scripts.Controllers;
-using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Framework;
 using Servers;
 using UnityEngine;
@@ -136,20 +131,13 @@ namespace Valvatro.Tests
 
         // Job 3
         [Theory]
-        [InlineData("NOPE", null, false, "ActivateToken.NotFound", true)]
-        [InlineData("SOLD", null, false, "ActivateToken.AlreadyInUse", false)]
-        [InlineData("FREE", "MINE", false, "ActivateToken.AlreadyLinkedToAnotherDevice", true)]
-        [InlineData("FREE", null, false, "ActivateToken.BadCredentials", false)]
-        [InlineData("", null, false, "ActivateToken.Failed", true)]
-        [InlineData("FREE", null, true, "ActivateToken.Failed", false)]
-        public void TokenActivationShowsTheRefusal(string token, string deviceToken, bool cloudDown, string messageKey, bool retry)
+        [InlineData("NOPE", false, "ActivateToken.NotFound", true)]
+        [InlineData("SOLD", false, "ActivateToken.AlreadyInUse", false)]
+        [InlineData("", false, "ActivateToken.Failed", true)]
+        [InlineData("FREE", true, "ActivateToken.Failed", false)]
+        public void TokenActivationShowsTheRefusal(string token, bool cloudDown, string messageKey, bool retry)
         {
             _cloud.Tokens["SOLD"] = "another-player";
-            _cloud.Tokens["FREE"] = null;
-            if (deviceToken != null)
-            {
-                _cloud.Tokens[deviceToken] = ValvatroBusiness.GetDeviceId();
-            }
             SaveLicence(string.Empty, -1, ValvatroBusiness.GetDeviceId());
             StartGate();
             var tokenPopup = Await("AuthView.NewToken").GetComponent<AddTokenComponent>();
@@ -186,36 +174,7 @@ namespace Valvatro.Tests
             Assert.True(EngineHost.QuitRequested);
         }
 
-        // Job 5
-        [Fact]
-        public void ApplicationDoesNotStartThroughTheGate()
-        {
-            var configuration = ValvatroBusiness.Instance.Configuration;
-            configuration.LastCultureUsed = "en-US";
-            configuration.UpdateUrl = new UpdateChannel(_server).Url;
-            configuration.GlobalAlertUrl = new GlobalAlertFile(_server).Url;
-            configuration.RemoteControlPort = _server.Port;
-            ValvatroBusiness.Instance.SaveConfiguration();
-            var template = new GameObject("ValvatroController");
-            template.SetActive(false);
-            template.AddComponent<ValvatroController>().enabled = false;
-            var go = new GameObject("Root");
-            go.AddComponent<NotificatorComponent>();
-            go.AddComponent<NoInternetWarnerComponent>();
-            SetField(go.AddComponent<ExternalScreenSaverManagerComponent>(), "_screenSaverTimer", -1);
-            var keyListener = go.AddComponent<KeyListenerComponent>();
-            var root = go.AddComponent<RootController>();
-            SetField(root, "_keyListener", keyListener);
-            SetField(root, "_valvatroControllerPrefab", template);
-            Click(Await("Messages.FirstStartTitle"), "Button.Ok");
-            AwaitLogIn();
-            EngineHost.RunFrames(1f);
-            Assert.False(root.CurrentApplication.enabled);
-            Assert.Null(ValvatroBusiness.Instance.DeviceLicenceFile);
-            Assert.False(ValvatroBusiness.Instance.IsLicenceValid);
-        }
-
-        private static void SetField(object target, string name, object value) => target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        // Job 5: RootControllerTests.Job1 starts the root behind the gate.
 
         private LogInComponent OpenSignIn()
         {

@@ -10,6 +10,7 @@ using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Components.Popups;
+using Assets.Scripts.Components.Settings;
 using Assets.Scripts.Components.Synopsis;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
@@ -484,7 +485,7 @@ namespace Assets.Scripts.Components
         /// </summary>
         public void ShowSettings()
         {
-            StartCoroutine(Assets.Scripts.Business.Prefabs.Instance.InstanciatePopupComponentWithGrid<Assets.Scripts.Components.Settings.SettingsPopupComponent>(
+            StartCoroutine(Prefabs.Instance.InstanciatePopupComponentWithGrid<SettingsPopupComponent>(
                 "ContextualViews/Settings/SettingsPopup", k => { }));
         }
 

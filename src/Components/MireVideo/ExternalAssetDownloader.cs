@@ -90,15 +90,15 @@ namespace Assets.Scripts.Components.MireVideo
         /// </summary>
         private void OnDownloadCompleated(object sender, AsyncCompletedEventArgs arguments)
         {
-            if (arguments.Cancelled)
-            {
-                return;
-            }
-
             if (arguments.Error != null && !arguments.Cancelled)
             {
                 CancelDownload();
                 NotifyError("MireVideo.Error", arguments.Error.Message);
+                return;
+            }
+
+            if (arguments.Cancelled)
+            {
                 return;
             }
 

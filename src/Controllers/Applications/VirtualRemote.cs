@@ -16,11 +16,6 @@ namespace Assets.Scripts.Controllers.Applications
             _view.SetActive(false);
         }
 
-        public bool IsShown
-        {
-            get { return _view != null && _view.activeSelf; }
-        }
-
         public void HideOrShow(bool show)
         {
             _view.SetActive(show);

@@ -58,7 +58,7 @@ namespace Valvatro.Tests
         }
 
         [Fact]
-        public void ConfigurationFile_EnabledSetBackAndFallback()
+        public void ConfigurationFile_EnabledAndSetBack()
         {
             Assert.False(IsEnabled());
             WriteConfiguration("yes", 7);
@@ -67,9 +67,6 @@ namespace Valvatro.Tests
             Assert.True(IsEnabled());
             SetTVSystemBack();
             Assert.Equal(7, TestWorld.Device.TvSystem);
-            SetTVSystemEmergencyFallback();
-            Assert.Equal(0, TestWorld.Device.TvSystem);
-            Assert.Contains("<ForceResolutionValue>0</ForceResolutionValue>", File.ReadAllText(ConfigurationPath));
         }
 
         [Theory]

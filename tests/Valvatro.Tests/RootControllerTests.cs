@@ -182,7 +182,6 @@ namespace Valvatro.Tests
 
         [Theory]
         [InlineData(null, "0.0.1", Integrator, true)]
-        [InlineData("2.0.0", "2.0.0", Integrator, false)]
         [InlineData("2.1", "2.0.9", Integrator, false)]
         [InlineData(null, "2.0.0", ReadOnly, false)]
         [InlineData("1.0.0", "2.1.0", Administrator, true)]

@@ -205,6 +205,11 @@ namespace Valvatro.Tests
             Assert.Equal(new[] { share + "\\Action\\movie.mkv" }, Run<FilesResult>(k => Helper.GetFiles(path, new[] { "mkv" }, k)).FilesWithPath);
             ValvatroBusiness.Instance.IsValvatroCloud = true;
             Assert.Equal(new[] { "films" }, Folders(PathList(nas)).Folders.Select(k => k.Name));
+            var music = MakeDirectory(Path.Combine(_temp, "nas", "music"));
+            MakeDirectory(Path.Combine(music, "Jazz"));
+            TestWorld.Device.NetworkShares.Add(new DevicePlugin.NetworkShare { Host = "nas", Name = "music", LocalFolder = music, UserName = "bob", CryptedPassword = "secret" });
+            Assert.Equal(new[] { "\\\\nas\\music\\Jazz" }, Folders(PathList(nas, FolderInfo.Create("music", "\\\\nas\\music", FolderInfoType.SharedFolder))).Folders.Select(k => k.Path));
+            Assert.Equal(new[] { share + "\\Action\\movie.mkv" }, Run<FilesResult>(k => Helper.GetFiles(path, new[] { "mkv" }, k)).FilesWithPath);
         }
 
         // Job 4

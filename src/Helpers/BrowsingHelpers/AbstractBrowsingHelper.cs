@@ -162,6 +162,20 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
         /// </summary>
         protected string ContextualPath { get; set; }
 
+        private string _contextualShare;
+
+        /// <summary>
+        /// Forgets ContextualPath when the path list names another share than the one it was
+        /// mounted for, so that this share is mounted.
+        /// </summary>
+        protected void ForgetMountOfOtherShare(List<FolderInfo> pathList)
+        {
+            var share = GetFolderFromCurrentPath(pathList).Path;
+            if (share != _contextualShare)
+                ContextualPath = null;
+            _contextualShare = share;
+        }
+
         protected string CryptedPassword { get; set; }
 
         protected string User { get; set; }

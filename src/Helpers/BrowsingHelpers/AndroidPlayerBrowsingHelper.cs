@@ -242,10 +242,11 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                     case FolderInfoType.SharedFolder:
                     case FolderInfoType.SharedFolderSub:
                     case FolderInfoType.LocalFolder:
-                        // Paths not under a local device are network paths: they are mounted once
-                        // and read through the mount point in ContextualPath.
+                        // Paths not under a local device are network paths: a share is mounted when
+                        // browsed and read through its mount point in ContextualPath.
                         if (pathList.All(k => k.FolderInfoType != FolderInfoType.LocalDevice))
                         {
+                            ForgetMountOfOtherShare(pathList);
                             if (ContextualPath == null)
                             {
                                 var folder = GetFolderFromCurrentPath(pathList);
@@ -296,6 +297,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
 
             if (pathList.All(k => k.FolderInfoType != FolderInfoType.LocalDevice))
             {
+                ForgetMountOfOtherShare(pathList);
                 if (ContextualPath == null)
                 {
                     var folder = GetFolderFromCurrentPath(pathList);

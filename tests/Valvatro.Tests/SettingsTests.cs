@@ -145,6 +145,21 @@ namespace Valvatro.Tests
             Click(picker, "20");
             Assert.Equal(20, settings.TimeBetweenEpisodes);
             Assert.Equal("20", timeButton.Caption.text);
+            using var server = new Servers.LoopbackServer();
+            var library = Path.Combine(BusinessPath.ValvatroPersistentDataPath, "library.json");
+            File.WriteAllText(library, "{}");
+            var media = new Servers.MediaServer(library);
+            media.Register(server);
+            ValvatroBusiness.Instance.Configuration.Port = server.Port;
+            Click(Popup("ContextualViews/Settings/SettingsPopup"), "Close");
+            for (var i = 0; i < 500 && media.Settings == null; i++)
+            {
+                EngineHost.RunFrame(0.1f);
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.Contains("\"TimeBetweenEpisodes\":20", media.Settings);
+            ValvatroBusiness.Reset();
+            Assert.Equal(20, ValvatroBusiness.Instance.Settings.TimeBetweenEpisodes);
         }
 
         private static T Build<T>(params (string field, object value)[] fields) where T : Component

@@ -1,6 +1,8 @@
+using Assets.Scripts.Business;
 using Assets.Scripts.Components.EditMedia;
 using Assets.Scripts.Components.Elements;
 using Assets.Scripts.Components.Settings.Models;
+using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,7 +12,7 @@ namespace Assets.Scripts.Components.Settings
     /// <summary>
     /// The settings popup: the rows of the advanced section shown through the element
     /// components (a title as a header, a toggle as a toggle element, a button as a button
-    /// element, a space as a gap), and a close button.
+    /// element, a space as a gap), and a close button that saves the settings.
     /// </summary>
     public class SettingsPopupComponent : MonoBehaviour
     {
@@ -28,7 +30,11 @@ namespace Assets.Scripts.Components.Settings
             };
             GUIHelper.AddText(transform, "Title", LocalizationComponent.TranslateText("SettingsPopup.Title"));
             _rows = GUIHelper.AddChild(transform, "Rows").transform;
-            GUIHelper.AddButton(transform, "Close", LocalizationComponent.TranslateText("SettingsPopup.Close"), () => Destroy(gameObject));
+            GUIHelper.AddButton(transform, "Close", LocalizationComponent.TranslateText("SettingsPopup.Close"), () =>
+            {
+                ValvatroController.Instance.StartCoroutine(ValvatroClient.SaveSettings(null));
+                Destroy(gameObject);
+            });
             Build();
         }
 

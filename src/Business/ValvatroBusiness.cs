@@ -31,6 +31,8 @@ namespace Assets.Scripts.Business
         {
             Configuration = Load<ValvatroConfiguration>(ConfigurationFileName) ?? new ValvatroConfiguration();
             Settings = Load<UserSettings>(SettingsFileName) ?? new UserSettings();
+            // The settings' languages are the one the user chose.
+            Settings.Language = Settings.InterfaceLanguage = Configuration.LastCultureUsed;
         }
 
         /// <summary>

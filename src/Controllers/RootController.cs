@@ -867,6 +867,7 @@ namespace Assets.Scripts.Controllers
                     {
                         ValvatroBusiness.Instance.Configuration.LastCultureUsed = newKey;
                         ValvatroBusiness.Instance.SaveConfiguration();
+                        ValvatroBusiness.Instance.Settings.Language = ValvatroBusiness.Instance.Settings.InterfaceLanguage = newKey;
                         LanguageLoader.SetCultureInfo(CultureInfo.CreateSpecificCulture(ValvatroBusiness.Instance.Configuration.LastCultureUsed));
                     
                         if (onCompleted != null)

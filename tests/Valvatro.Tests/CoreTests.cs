@@ -236,6 +236,7 @@ namespace Valvatro.Tests
                 ValvatroBusiness.Instance.SaveConfiguration();
                 ValvatroBusiness.Reset();
                 Assert.Equal("fr-FR", ValvatroBusiness.Instance.Configuration.LastCultureUsed);
+                Assert.Equal(("fr-FR", "fr-FR"), (ValvatroBusiness.Instance.Settings.Language, ValvatroBusiness.Instance.Settings.InterfaceLanguage));
 
                 ValvatroBusiness.Instance.Settings.ArticlesFilters = "The\nLes";
                 ErrorCodeResult result = null;

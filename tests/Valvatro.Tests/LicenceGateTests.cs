@@ -191,7 +191,6 @@ namespace Valvatro.Tests
         public void ApplicationDoesNotStartThroughTheGate()
         {
             var configuration = ValvatroBusiness.Instance.Configuration;
-            configuration.LastCultureUsed = "en-US";
             configuration.UpdateUrl = new UpdateChannel(_server).Url;
             configuration.GlobalAlertUrl = new GlobalAlertFile(_server).Url;
             configuration.RemoteControlPort = _server.Port;
@@ -207,6 +206,9 @@ namespace Valvatro.Tests
             var root = go.AddComponent<RootController>();
             SetField(root, "_keyListener", keyListener);
             SetField(root, "_valvatroControllerPrefab", template);
+            Click(Await("Language"), new System.Globalization.CultureInfo("fr-FR").NativeName);
+            Click(Await("Confirm - Confirmation"), "Yes - Oui");
+            Assert.Equal(("fr-FR", "fr-FR"), (ValvatroBusiness.Instance.Settings.Language, ValvatroBusiness.Instance.Settings.InterfaceLanguage));
             Click(Await("Messages.FirstStartTitle"), "Button.Ok");
             AwaitLogIn();
             EngineHost.RunFrames(1f);

@@ -102,6 +102,7 @@ namespace Valvatro.Tests
             Click(Question, "Yes - Oui");
             Assert.Contains("\"fr-FR\"", SavedConfiguration());
             Assert.Equal("fr-FR", LanguageContext.Instance.Culture.Name);
+            Assert.Equal(("fr-FR", "fr-FR"), (ValvatroBusiness.Instance.Settings.Language, ValvatroBusiness.Instance.Settings.InterfaceLanguage));
         }
 
         [Theory]

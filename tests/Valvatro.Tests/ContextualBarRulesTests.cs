@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Business;
 using Assets.Scripts.Business.CrossBarEnums;
-using Assets.Scripts.Components.Background;
 using Assets.Scripts.Components.Crossbar;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Controllers.Applications;
@@ -63,7 +62,7 @@ namespace Valvatro.Tests
 
         [Theory]
         [InlineData(ButtonType.Movie, MenuCode.CustomGroupMenu, false, new[] { SetPictureFromSaga, SetThisAsGroupPicture, PlayGroup, MultipleRemoveFromGroup, RescrapToEmpty }, new[] { ResetCategories })]
-        [InlineData(ButtonType.Movie, MenuCode.Standard, true, new[] { RescrapToEmpty, SeenButton }, new[] { SetPictureFromSaga, PlayGroup, ToggleIsAnimatedBackgroundEnabled })]
+        [InlineData(ButtonType.Movie, MenuCode.Standard, true, new[] { RescrapToEmpty, SeenButton, ToggleIsAnimatedBackgroundEnabled }, new[] { SetPictureFromSaga, PlayGroup })]
         [InlineData(ButtonType.TvShowSeason, MenuCode.Standard, false, new[] { SeenButton, SetPicture }, new[] { PlayMedia, OngoingButton, Rescrap })]
         [InlineData(ButtonType.CustomGroup, MenuCode.Standard, false, new[] { PlayGroup, TogglePlayGroupLoop, TogglePlayGroupRandom, MultipleRemoveFromGroup, SeenButton }, new[] { PlayMedia, Rescrap })]
         [InlineData(ButtonType.CustomGroupSmartView, MenuCode.Standard, false, new[] { ResetCategories }, new[] { SeenButton, SetPicture })]
@@ -107,7 +106,6 @@ namespace Valvatro.Tests
         {
             using var world = Create();
             var bar = world.AddBar();
-            ValvatroController.Instance.BackgroundManager = new UnityEngine.GameObject("Backgrounds").AddComponent<BackgroundsSwapperComponent>();
             world.Open(Menu(MenuCode.BouquetFilm));
             ValvatroBusiness.Instance.CurrentBehaviour = Administrator;
             bar.Context = new MenuBarContext { Source = Button("Heat"), IsSynopsis = true };

@@ -5,10 +5,8 @@ using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
-using Assets.Scripts.Components.Background;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Components.MireVideo;
-using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Helpers.PathHelpers;
 using Assets.Scripts.Helpers.PlayerHelpers;
 using Assets.Scripts.Helpers.ScreenHelpers;
@@ -54,7 +52,6 @@ namespace Valvatro.Tests
             root.AddComponent<NotificatorComponent>();
             root.AddComponent<RvolutionPlayerHelper>();
             root.AddComponent<AndroidPlayerPathHelper>();
-            ValvatroController.Instance.BackgroundManager = root.AddComponent<BackgroundsSwapperComponent>();
             var scene = new GameObject("MireVideo");
             _mire = scene.AddComponent<MireVideoComponent>();
             _downloader = scene.AddComponent<ExternalAssetDownloader>();

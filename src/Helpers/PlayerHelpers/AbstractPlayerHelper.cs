@@ -141,7 +141,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                 try
                 {
                     int timeoutInSeconds = 20;
-                    var result = webReq.GetStringUtf8($"http://{valvatroPlayerIPAdress}:8990/StartVideo", body: body, timeOut: timeoutInSeconds * 1000);
+                    var result = webReq.GetStringUtf8($"http://{valvatroPlayerIPAdress}:{ValvatroBusiness.Instance.Configuration.RemoteControlPort}/StartVideo", body: body, timeOut: timeoutInSeconds * 1000);
                     if (result != null)
                         res = JsonReader.Deserialize<StartVideoExResult>(result);
                 }

@@ -6,7 +6,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
 
         None,
 
-        Success,
+        Success = None,
 
         VideoCanceled,
 

@@ -171,10 +171,20 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                 yield break;
             new ValvatroPluginFirmwareBridge();
             var result = ErrorCode.Failed;
-            yield return PlayNatif(trailerUrl, string.Empty, false, k => result = k, MediaType.Video, false, null, 0);
+            yield return PlayNatif(trailerUrl, string.Empty, false, k => result = k, MediaType.Video);
 
             if (trailerStarted != null)
                 trailerStarted(result);
+        }
+
+        /// <summary>
+        /// Launches the path from its start through the firmware plug-in and reports whether it started.
+        /// </summary>
+        private IEnumerator PlayNatif(string contextualMediaPath, string mediaPathToDisplay, bool fromPlaylist, Action<ErrorCode> onPlayResult, MediaType mediaType)
+        {
+            var launched = new ValvatroPluginFirmwareBridge().PlayVideoWithTimers(contextualMediaPath, 0, 0, false) == PlayErrorCode.Success;
+            onPlayResult?.Invoke(launched ? ErrorCode.EverythingOk : ErrorCode.Failed);
+            yield break;
         }
 
         public override bool NeedsFourCC(string contextualPath)

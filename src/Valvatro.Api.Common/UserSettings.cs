@@ -8,7 +8,7 @@ namespace Valvatro.Api.Common
 
         public string BluRayMenuLaunchBehaviour { get; set; }
 
-        public IEnumerable<Folder> Folders { get; set; }
+        public IEnumerable<Folder> Folders { get; set; } = new List<Folder>();
 
         public string InterfaceLanguage { get; set; }
 

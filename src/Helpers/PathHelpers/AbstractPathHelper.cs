@@ -274,7 +274,7 @@ namespace Assets.Scripts.Helpers.PathHelpers
         public bool IsDirectoryHidden(string directorypath)
         {
             try {
-                if ((new DirectoryInfo(directorypath).Attributes & FileAttributes.Hidden) == FileAttributes.Hidden)
+                if (Directory.Exists(directorypath) && (new DirectoryInfo(directorypath).Attributes & FileAttributes.Hidden) == FileAttributes.Hidden)
                     return true;
             }
             catch

@@ -3,13 +3,11 @@ using System.IO;
 using System.Linq;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
-using Assets.Scripts.Components.Background;
 using Assets.Scripts.Components.Crossbar;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Components.Popups;
 using Assets.Scripts.Components.Service;
 using Assets.Scripts.Components.Synopsis;
-using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Helpers.PathHelpers;
 using Assets.Scripts.Helpers.PlayerHelpers;
 using Assets.Scripts.Models.MenuBar;
@@ -44,10 +42,8 @@ namespace Valvatro.Tests
             _bar = _world.AddBar();
             var scene = _world.Root.gameObject;
             scene.AddComponent<ValvatroService>();
-            scene.AddComponent<WatermarkComponent>();
             scene.AddComponent<RvolutionPlayerHelper>();
             scene.AddComponent<AndroidPlayerPathHelper>();
-            ValvatroController.Instance.BackgroundManager = scene.AddComponent<BackgroundsSwapperComponent>();
             ValvatroBusiness.Instance.CurrentBehaviour = ValvatroBehaviourModeEnum.Administrator;
 
             string share = Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(_world.LibraryPath), "nas")).FullName;
@@ -184,10 +180,15 @@ namespace Valvatro.Tests
             using (Create())
             {
                 OpenGroupAndSelect("Alien");
+                ValvatroBusiness.Instance.Settings.SeenStateAuto = true;
                 MenusWorld.Click(_bar, "PlayMedia");
                 WaitFor(() => TestWorld.Device.PlayingPath == LocalPath("Alien"));
-                TestWorld.Device.StopVideo(100);
+                var alien = _world.Media.Library.Media[1];
+                alien.BookmarkVideoPosition = 100;
+                TestWorld.Device.FinishVideo();
                 WaitFor(() => Find<SynopsisVideoLauncherComponent>() == null);
+                Assert.Equal("Seen", _world.Media.GetSeenState(_group.Buttons[1].Id));
+                Assert.Equal(0, alien.BookmarkVideoPosition);
 
                 TestWorld.Device.FavouriteScenes = true;
                 var scene = new FavouriteSceneButton { Id = SceneId, Text = "Opening" };

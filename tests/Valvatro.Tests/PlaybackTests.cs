@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
-using Assets.Scripts.Components.Background;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Components.Playback;
@@ -48,7 +47,7 @@ namespace Valvatro.Tests
         private readonly MediaServer _mediaServer;
         private readonly Runner _runner;
         private readonly List<Folder> _folders = new();
-        private PlayErrorCode _result;
+        private PlayErrorCode? _result;
 
         private static Device.DevicePlugin Player => TestWorld.Device;
         private static AbstractPlayerHelper Helper => AbstractPlayerHelper.Instance;
@@ -64,8 +63,7 @@ namespace Valvatro.Tests
             Business.Settings.Folders = _folders;
             var scene = new GameObject("Scene");
             scene.AddComponent<RootController>().enabled = false;
-            new GameObject("Watermark").AddComponent<WatermarkComponent>();
-            foreach (var type in new[] { typeof(ValvatroService), typeof(BackgroundsSwapperComponent), typeof(ValvatroController), typeof(AgingPlayerHelper), typeof(AndroidPlayerPathHelper), typeof(AndroidPlayerBrowsingHelper) })
+            foreach (var type in new[] { typeof(ValvatroService), typeof(ValvatroController), typeof(AgingPlayerHelper), typeof(AndroidPlayerPathHelper), typeof(AndroidPlayerBrowsingHelper) })
                 scene.AddComponent(type);
             _runner = scene.AddComponent<Runner>();
             scene.AddComponent<MenuManagerComponent>();
@@ -119,15 +117,15 @@ namespace Valvatro.Tests
 
         private void Play(string path, Media media = null, PlayBackOptions options = null)
         {
-            _result = PlayErrorCode.None;
+            _result = null;
             _runner.StartCoroutine(Helper.PlayVideo(options ?? new PlayBackOptions(), path, media ?? new Media { Path = path }, k => _result = k));
         }
 
         private MountResult Contextual(string databasePath) => Run<MountResult>(k => Instance.GetContextualMediaPathCoroutine(databasePath, false, k));
 
-        private PlayErrorCode Result()
+        private PlayErrorCode? Result()
         {
-            WaitFor(() => _result != PlayErrorCode.None);
+            WaitFor(() => _result != null);
             return _result;
         }
 
@@ -231,8 +229,8 @@ namespace Valvatro.Tests
         [InlineData(true, false, false, "VirtualRemote.UnableToStartVideo")]
         public void RemotePlay_StartsOrShowsTheOutcome(bool player, bool alreadyPlaying, bool inLibrary, string message)
         {
-            using var remoteServer = new LoopbackServer(Business.Configuration.RemoteControlPort);
-            var remote = new RemoteControlApi(remoteServer);
+            Business.Configuration.RemoteControlPort = _server.Port;
+            var remote = new RemoteControlApi(_server);
             AddShare("M.mkv");
             var media = AddMedia(inLibrary ? Share + "M.mkv" : "\\\\other\\M.mkv");
             remote.PlayingMediaId = alreadyPlaying ? media.Id : Guid.Empty;
@@ -301,7 +299,9 @@ namespace Valvatro.Tests
         [Fact]
         public void PlayTrailer_AndAndroidBookmark()
         {
-            Assert.Equal(ErrorCode.Failed, Run<ErrorCode>(k => Helper.PlayTrailer("http://127.0.0.1/t.mp4", k)));
+            Assert.Equal(ErrorCode.EverythingOk, Run<ErrorCode>(k => Helper.PlayTrailer("http://127.0.0.1/t.mp4", k)));
+            Assert.Equal("http://127.0.0.1/t.mp4|0|0", Player.Launches.Single());
+            Player.FinishVideo();
             var file = MakeFile("M.mkv");
             Player.VideoDurations[file] = 600;
             foreach (var played in new[] { 45, 0 })

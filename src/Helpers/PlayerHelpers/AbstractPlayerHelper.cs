@@ -106,7 +106,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
         }
 
         /// <summary>
-        /// Simulates user activity first, then posts the start request to the player on port 8990.
+        /// Simulates user activity first, then posts the start request to the player on its remote-control port (8990 unless configured).
         /// </summary>
         public IEnumerator LaunchPlaybackVideoRemotely(Guid mediaId, string databasePath, string valvatroPlayerIPAdress, Action<StartVideoExResult> onResult)
         {

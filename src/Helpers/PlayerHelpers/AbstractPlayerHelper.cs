@@ -106,7 +106,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
         }
 
         /// <summary>
-        /// Simulates user activity first, then posts the start request to the player on port 8990.
+        /// Simulates user activity first, then posts the start request to the player on its remote-control port (8990 unless configured).
         /// </summary>
         public IEnumerator LaunchPlaybackVideoRemotely(Guid mediaId, string databasePath, string valvatroPlayerIPAdress, Action<StartVideoExResult> onResult)
         {
@@ -141,7 +141,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                 try
                 {
                     int timeoutInSeconds = 20;
-                    var result = webReq.GetStringUtf8($"http://{valvatroPlayerIPAdress}:8990/StartVideo", body: body, timeOut: timeoutInSeconds * 1000);
+                    var result = webReq.GetStringUtf8($"http://{valvatroPlayerIPAdress}:{ValvatroBusiness.Instance.Configuration.RemoteControlPort}/StartVideo", body: body, timeOut: timeoutInSeconds * 1000);
                     if (result != null)
                         res = JsonReader.Deserialize<StartVideoExResult>(result);
                 }

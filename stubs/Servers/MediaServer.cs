@@ -173,6 +173,7 @@ namespace Servers
         public Dictionary<string, string> Titles = new Dictionary<string, string>();
         public string TvShowName;
         public long? ReleaseDate;
+        public int Rating100;
         public int BookmarkVideoPosition;
     }
 }

@@ -112,7 +112,8 @@ namespace Assets.Scripts.Components.Menu
         }
 
         /// <summary>
-        /// Shows the menu on screen again and gives its selection back to the bar.
+        /// Shows the menu on screen again and gives its selection back to the bar; the bonus
+        /// category menu shows its counts again.
         /// </summary>
         public void FadeInLastMenu()
         {
@@ -128,6 +129,10 @@ namespace Assets.Scripts.Components.Menu
                 group.alpha = 1;
             }
             SetBarContext(last.SelectedButton);
+            if (last.MenuModel != null && last.MenuModel.Code == MenuCode.BonusCategory)
+            {
+                FindObjectOfType<Youtube.SearchBonusComponent>()?.CategoryMenuGotFocusBack();
+            }
         }
 
         /// <summary>

@@ -193,6 +193,7 @@ namespace Assets.Scripts.Components.Youtube
             yield return MenuManagerComponent.Instance.FadeOutLastMenu(false);
             yield return MenuManagerComponent.Instance.ShowBonusMenu(_categoryMenu);
             _currentMenu = MenuManagerComponent.Instance.LastMenuComponent;
+            _currentMenu.OnButtonClick = button => StartCoroutine(GoToCategoryResults(button));
         }
 
         private IEnumerator SearchCoroutine()

@@ -342,15 +342,21 @@ namespace Assets.Scripts.Components
         }
 
         /// <summary>
-        /// Opens a menu of the buttons of the open menus whose text holds the text.
+        /// Opens the search menu (unless it is on screen) on the buttons of the open menus whose text
+        /// holds the text. It starts itself, as the bar's search entry calls it as an action.
         /// </summary>
-        public IEnumerator SearchCoroutine(string text)
+        public Coroutine SearchCoroutine(string text)
         {
-            Button[] found = MenuManagerComponent.Instance.Menus.Where(m => m.MenuModel != null && m.MenuModel.Buttons != null)
-                .SelectMany(m => m.MenuModel.Buttons)
-                .Where(b => (b.Text ?? string.Empty).IndexOf(text ?? string.Empty, StringComparison.CurrentCultureIgnoreCase) >= 0)
-                .GroupBy(b => b.Id).Select(g => g.First()).ToArray();
-            yield return MenuManagerComponent.Instance.LoadMenu(new Valvatro.Api.Common.Menu { Id = Guid.NewGuid(), Buttons = found }, MenuType.Sub);
+            return StartCoroutine(OpenSearchCoroutine(text));
+        }
+
+        private IEnumerator OpenSearchCoroutine(string text)
+        {
+            if (!(MenuManagerComponent.Instance.LastMenuComponent is SearchMenuComponent))
+            {
+                yield return MenuManagerComponent.Instance.LoadMenu(new Valvatro.Api.Common.Menu { Id = Guid.NewGuid() }, MenuType.Search);
+            }
+            ((SearchMenuComponent)MenuManagerComponent.Instance.LastMenuComponent).Search(text);
         }
 
         public void SeenSelected()

@@ -172,6 +172,10 @@ namespace Assets.Scripts.Components.Menu
             {
                 component = view.AddComponent<SeasonDetailsMenu>();
             }
+            else if (menuType == MenuType.Search)
+            {
+                component = view.AddComponent<SearchMenuComponent>();
+            }
             else if (menuType == MenuType.Main || menuType == MenuType.Sub)
             {
                 component = view.AddComponent<ScrollMenuComponent>();

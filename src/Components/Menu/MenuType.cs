@@ -15,5 +15,10 @@ namespace Assets.Scripts.Components.Menu
         Bonus,
 
         MireVideo,
+
+        /// <summary>
+        /// The search views: a query field above the results list.
+        /// </summary>
+        Search,
     }
 }

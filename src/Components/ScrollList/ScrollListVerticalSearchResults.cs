@@ -34,7 +34,7 @@ namespace Assets.Scripts.Components.ScrollList
         }
 
         /// <summary>
-        /// Replaces every row by one row per result, showing its name.
+        /// Replaces every row by one row per result, showing its name (and the poster of its button).
         /// </summary>
         public void Replace(VerticalSearchResultModel[] results)
         {
@@ -49,10 +49,16 @@ namespace Assets.Scripts.Components.ScrollList
             {
                 var row = Instantiate(_elementPrefab, transform);
                 row.name = result.Name;
-                var label = row.GetComponentInChildren<Text>();
+                var label = row.GetComponentInChildren<Text>(true);
                 if (label != null)
                 {
                     label.text = result.Name;
+                }
+
+                var searchResult = row.GetComponent<SearchResultComponent>();
+                if (searchResult != null && result.Button != null)
+                {
+                    searchResult.Item = new Valvatro.Api.Common.SearchItem { Title = result.Name, BackgroundHash = result.Button.Icon };
                 }
 
                 row.SetActive(true);

@@ -7,52 +7,57 @@ using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components.Menu;
-using Assets.Scripts.Components.ScrollList;
 using Assets.Scripts.Components.Search;
 using Assets.Scripts.Components.Youtube;
 using Assets.Scripts.Controllers.Downloads;
 using Assets.Scripts.Framework;
 using Assets.Scripts.Helpers.PlayerHelpers;
-using Assets.Scripts.Models.MenuBar;
 using Servers;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Valvatro.Api.Common;
 using Xunit;
+using static Valvatro.Tests.MenusWorld;
 using Button = Valvatro.Api.Common.Button;
 
 namespace Valvatro.Tests
 {
     public class BonusTests : IDisposable
     {
-        private readonly LoopbackServer _server = new LoopbackServer();
+        private readonly MenusWorld _world = MenusWorld.Create();
         private readonly MediaServer _mediaServer;
         private readonly VideoSite _site = new VideoSite();
         private readonly Guid _mediaId = Guid.NewGuid();
 
         public BonusTests()
         {
-            var library = Path.Combine(TestWorld.Reset(), "library.json");
-            File.WriteAllText(library, "{\"Media\":[{\"Id\":\"" + _mediaId + "\"," +
+            File.WriteAllText(_world.LibraryPath, "{\"Menus\":[{\"Id\":\"" + Guid.NewGuid() + "\",\"Buttons\":[{\"Id\":\"" + Guid.NewGuid() + "\",\"Text\":\"Blade Runner\"," +
+                "\"Type\":\"Movie\",\"Icon\":\"poster\",\"MediaId\":\"" + _mediaId + "\"}]}],\"Media\":[{\"Id\":\"" + _mediaId + "\",\"ReleaseDate\":" + new DateTime(1982, 6, 25).Ticks + "," +
                 "\"Titles\":{\"en-US\":\"Blade Runner\",\"fr-FR\":\"Le Pilote\"}}],\"Pictures\":[{\"Hash\":\"poster\",\"Width\":600,\"Height\":900}]}");
-            _mediaServer = new MediaServer(library);
-            _mediaServer.Register(_server);
-            var configuration = ValvatroBusiness.Instance.Configuration;
-            (configuration.Ip, configuration.Port, configuration.VideoSiteUrl) = ("127.0.0.1", _server.Port, _server.BaseUrl + "video/");
-            _server.Register("video/search", _site.Search);
-            _server.Register("video/watch", r => _site.WatchPage(r, _server.BaseUrl + "video/"));
+            _mediaServer = new MediaServer(_world.LibraryPath);
+            _mediaServer.Register(_world.Server);
+            ValvatroBusiness.Instance.Configuration.VideoSiteUrl = _world.Server.BaseUrl + "video/";
+            _world.Server.Register("video/search", _site.Search);
+            _world.Server.Register("video/watch", r => _site.WatchPage(r, _world.Server.BaseUrl + "video/"));
             ValvatroBusiness.Instance.Settings.Language = "fr-FR";
             LanguageLoader.LoadRessource();
             LanguageLoader.SetCultureInfo(CultureInfo.CreateSpecificCulture("fr-FR"));
-            var scene = new GameObject("Scene");
-            scene.AddComponent<RvolutionPlayerHelper>();
-            scene.AddComponent<ValvatroPictureDownloadManager>();
-            scene.AddComponent<MenuManagerComponent>();
-            EngineHost.RunFrame(0.1f);
+            _world.Root.gameObject.AddComponent<RvolutionPlayerHelper>();
+            _world.Root.gameObject.AddComponent<ValvatroPictureDownloadManager>();
+            _world.Root.StartApplication();
+            Assert.True(Wait(() => _world.Manager.Menus.Count == 1));
         }
 
-        public void Dispose() => _server.Dispose();
+        public void Dispose() => _world.Dispose();
+
+        private BaseMenuComponent ShowBonus()
+        {
+            var main = _world.Manager.LastMenuComponent;
+            main.Select(main.MenuModel.Buttons[0]);
+            _world.Root.MenuBar.ShowYoutubeBonus();
+            Assert.True(Wait(() => _world.Manager.LastMenuComponent.MenuModel.Code == MenuCode.BonusCategory));
+            return _world.Manager.LastMenuComponent;
+        }
 
         private void AddVideo(string id, string title, bool playable)
         {
@@ -94,7 +99,7 @@ namespace Valvatro.Tests
             return bonus;
         }
 
-        private Button Source(ButtonType type, string text) => new Button { Id = _mediaId, Type = type, Text = text, ReleaseDate = new DateTime(1982, 6, 25).Ticks };
+        private Button Source(ButtonType type, string text) => new Button { Id = _mediaId, Type = type, Text = text };
 
         // Job 1
         [Fact]
@@ -102,19 +107,16 @@ namespace Valvatro.Tests
         {
             _mediaServer.VideoStatuses[_mediaId] = new[] { ("shared", "2", "OK"), ("notfound", "4", "OK"), ("banned", "3", "Ban") }.Select(k => new MediaServer.VideoStatus
                 { VideoId = k.Item1, VideoTitle = "Blade Runner 1982 bande annonce " + k.Item2, Language = "fr-FR", Category = "Trailers", Readability = k.Item3 }).ToList();
+            AddVideo("noyear", "Blade Runner bande annonce", true);
             AddVideo("fr", "Blade Runner (1982) - Bande-Annonce VF", true);
             AddVideo("en", "Blade Runner 1982 Official Trailer", true);
             AddVideo("shared", "Blade Runner 1982 bande annonce 2", false);
             AddVideo("banned", "Blade Runner 1982 bande annonce 3", true);
             AddVideo("reaction", "Blade Runner 1982 trailer reaction", true);
             AddVideo("dead", "Blade Runner 1982 teaser", false);
-            var bar = New<Assets.Scripts.Components.Crossbar.CrossBarComponent>();
-            bar.Context = new MenuBarContext { Source = Source(ButtonType.Movie, "Blade Runner") };
-            bar.ShowYoutubeBonus();
+            var menu = ShowBonus().MenuModel;
             Func<MediaServer.VideoStatus[]> saved = () => _mediaServer.VideoStatuses[_mediaId].Where(s => !new[] { "shared", "notfound", "banned" }.Contains(s.VideoId)).ToArray();
             Assert.True(Wait(() => saved().Length == 3));
-            var menu = MenuManagerComponent.Instance.LastMenuComponent.MenuModel;
-            Assert.Equal(MenuCode.BonusCategory, menu.Code);
             Assert.Equal(Enum.GetValues(typeof(YoutubeBonusType)).Length, menu.Buttons.Length);
             Assert.Contains(menu.Buttons, b => b.Text == "Bandes-annonces : 3");
             Assert.DoesNotContain(menu.Buttons, b => b.Text.StartsWith("Teasers :"));
@@ -154,55 +156,41 @@ namespace Valvatro.Tests
 
         // Job 3
         [Fact]
-        public void Category_ShowsItsVideosAndRefreshesOnReturn()
+        public void Category_OpensOnClickAndShowsFreshCountsOnBack()
         {
-            AddVideo("fr", "Blade Runner (1982) Bande Annonce", true);
-            var bonus = Bonus(ButtonType.Movie, "Blade Runner", true);
-            Button trailers = null;
-            Assert.True(Wait(() => (trailers = MenuManagerComponent.Instance.LastMenuComponent?.MenuModel?.Buttons?.FirstOrDefault(b => b.Text.EndsWith(": 1"))) != null));
-            bonus.StartCoroutine(bonus.GoToCategoryResults(trailers));
-            EngineHost.RunFrames(1);
-            Assert.True(bonus.IsCategoryMenuFocused());
-            var results = MenuManagerComponent.Instance.LastMenuComponent.MenuModel;
+            foreach (var n in new[] { "1", "2", "3" })
+            {
+                AddVideo(n, "Blade Runner (1982) Bande Annonce " + n, true);
+            }
+            var categories = ShowBonus();
+            Assert.True(Wait(() => Texts(categories).Contains("Bandes-annonces : 1")));
+            Click(categories, "Bandes-annonces");
+            EngineHost.RunFrame(0.1f);
+            var results = _world.Manager.LastMenuComponent.MenuModel;
             Assert.Equal(MenuCode.BonusResult, results.Code);
-            Assert.Equal(new[] { "fr" }, results.Buttons.Select(b => b.YoutubeVideoId));
-            bonus.CategoryMenuGotFocusBack();
-            EngineHost.RunFrames(1);
-            Assert.False(bonus.IsCategoryMenuFocused());
+            Assert.Equal(4, Assert.Single(results.Buttons).Rating100);
+            Assert.True(Wait(() => categories.MenuModel.Buttons.Any(b => b.Text == "Bandes-annonces : 3")));
+            _world.Manager.CloseLastMenu();
+            Assert.Contains("Bandes-annonces : 3", Texts(categories));
         }
 
         // Job 4
         [Fact]
-        public void SearchViews_ShowResultsAndTyping()
+        public void Search_ShowsTheButtonsFoundOrTheNoResultsRow()
         {
-            var result = New<SearchResultComponent>();
-            result.Title = New<Text>();
-            result.Poster = New<Image>();
-            result.Poster.rectTransform.sizeDelta = new Vector2(200, 400);
-            result.PosterRatioFitter = result.Poster.gameObject.AddComponent<AspectRatioFitter>();
-            result.Item = new SearchItem { Title = "Alien", BackgroundHash = "poster" };
-            Assert.True(Wait(() => result.Poster.sprite != null));
-            Assert.Equal("Alien", result.Title.text);
-            Assert.Equal(new Vector2(200, 300), result.Poster.rectTransform.sizeDelta);
-            Assert.Equal(200f / 300f, result.PosterRatioFitter.aspectRatio, 3);
-            var list = New<VerticalSearchResultsComponent>();
-            var scroll = New<ScrollListVerticalSearchResults>();
-            Set(list, "_resultsList", scroll);
-            Set(list, "_verticalSearchResultElementPrefab", New<Text>().gameObject);
-            list.Init(null);
-            list.Replace(null);
+            _world.Root.MenuBar.SearchCoroutine("runner");
             EngineHost.RunFrame(0.1f);
-            Assert.Equal(new[] { "Aucun résultat" }, scroll.GetComponentsInChildren<Text>().Select(t => t.text));
-            list.Replace(new[] { "Alien", "Aliens" }.Select(k => new VerticalSearchResultModel { Name = k }).ToList());
+            var search = Assert.IsType<SearchMenuComponent>(_world.Manager.LastMenuComponent);
+            var row = Assert.Single(search.Results.GetComponentsInChildren<SearchResultComponent>());
+            Assert.Equal("Blade Runner", row.Title.text);
+            Assert.True(Wait(() => row.Poster.sprite != null));
+            search.Query.SearchInput.onEndEdit.Invoke("alien");
             EngineHost.RunFrame(0.1f);
-            Assert.Equal(new[] { "Alien", "Aliens" }, scroll.GetComponentsInChildren<Text>().Select(t => t.text));
-            var search = New<SearchComponent>();
-            search.SearchInput = New<InputField>();
+            Assert.Equal(new[] { "Aucun résultat" }, search.Results.GetComponentsInChildren<SearchResultComponent>().Select(r => r.Title.text));
             New<EventSystem>();
-            EngineHost.RunFrame(0.1f);
-            Assert.False(search.IsUserTypingOnSearchField());
-            search.SearchInput.Select();
-            Assert.True(search.IsUserTypingOnSearchField());
+            Assert.False(search.Query.IsUserTypingOnSearchField());
+            search.Query.SearchInput.Select();
+            Assert.True(search.Query.IsUserTypingOnSearchField());
         }
 
         // Job 5

@@ -18,16 +18,16 @@ namespace Servers
 
         /// <summary>
         /// GET watch?v=ID: the watch page, whose streams point at videoplayback?v=ID&amp;h=HEIGHT below
-        /// the same address.
+        /// the site's address.
         /// </summary>
-        public Reply WatchPage(Request request, string siteUrl)
+        public Reply WatchPage(Request request)
         {
             Thread.Sleep(WatchPageDelay);
             string id;
             int[] heights;
             if (!request.Query.TryGetValue("v", out id) || !Streams.TryGetValue(id, out heights))
                 return Reply.Text("<html><body>Video unavailable</body></html>", "text/html");
-            var formats = string.Join(",", heights.Select(h => $"{{\"url\":\"{siteUrl}videoplayback?v={Uri.EscapeDataString(id)}&h={h}\",\"height\":{h}}}"));
+            var formats = string.Join(",", heights.Select(h => $"{{\"url\":\"{Url}videoplayback?v={Uri.EscapeDataString(id)}&h={h}\",\"height\":{h}}}"));
             return Reply.Text($"<html><script>var ytInitialPlayerResponse = {{\"streamingData\":{{\"formats\":[{formats}]}}}};</script></html>", "text/html");
         }
     }

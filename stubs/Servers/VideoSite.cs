@@ -1,5 +1,6 @@
 // Stand-in for the video site's search API (a YouTube Data API "search" call): searches a small
 // catalogue given to it (titles, ids, thumbnails, topics). The watch pages live in VideoSite.Watch.cs.
+// It answers below its prefix on the loopback server: search and watch.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,6 +26,19 @@ namespace Servers
         /// The videos that the site knows.
         /// </summary>
         public List<Video> Catalogue = new List<Video>();
+
+        /// <summary>
+        /// Address of the site, ending with a slash (the configuration's VideoSiteUrl).
+        /// </summary>
+        public string Url { get; private set; }
+
+        public VideoSite(LoopbackServer server, string prefix = "video-site")
+        {
+            prefix = prefix.Trim('/');
+            Url = server.BaseUrl + prefix + "/";
+            server.Register(prefix + "/search", Search);
+            server.Register(prefix + "/watch", WatchPage);
+        }
 
         /// <summary>
         /// GET search?q=...&amp;topicId=...&amp;maxResults=...: the videos of the topic whose title

@@ -28,7 +28,7 @@ namespace Valvatro.Tests
     {
         private readonly LoopbackServer _server = new LoopbackServer();
         private readonly MediaServer _mediaServer;
-        private readonly VideoSite _site = new VideoSite();
+        private readonly VideoSite _site;
         private readonly Guid _mediaId = Guid.NewGuid();
 
         public BonusTests()
@@ -39,9 +39,8 @@ namespace Valvatro.Tests
             _mediaServer = new MediaServer(library);
             _mediaServer.Register(_server);
             var configuration = ValvatroBusiness.Instance.Configuration;
-            (configuration.Ip, configuration.Port, configuration.VideoSiteUrl) = ("127.0.0.1", _server.Port, _server.BaseUrl + "video/");
-            _server.Register("video/search", _site.Search);
-            _server.Register("video/watch", r => _site.WatchPage(r, _server.BaseUrl + "video/"));
+            _site = new VideoSite(_server);
+            (configuration.Ip, configuration.Port, configuration.VideoSiteUrl) = ("127.0.0.1", _server.Port, _site.Url);
             ValvatroBusiness.Instance.Settings.Language = "fr-FR";
             LanguageLoader.LoadRessource();
             LanguageLoader.SetCultureInfo(CultureInfo.CreateSpecificCulture("fr-FR"));

@@ -321,10 +321,9 @@ namespace Valvatro.Tests
         [InlineData("known", 12, ApiErrorCode.ErrorWhileExtractingYoutubeUrl)]
         public void VideoSite_ExtractedUrl(string id, int delaySeconds, ApiErrorCode expected)
         {
-            var site = new VideoSite { WatchPageDelay = TimeSpan.FromSeconds(delaySeconds) };
+            var site = new VideoSite(_server) { WatchPageDelay = TimeSpan.FromSeconds(delaySeconds) };
             site.Streams["known"] = new[] { 360, 1080, 720 };
-            var siteUrl = Business.Configuration.VideoSiteUrl = _server.BaseUrl + "video/";
-            _server.Register("video/watch", r => site.WatchPage(r, siteUrl));
+            var siteUrl = Business.Configuration.VideoSiteUrl = site.Url;
             string url = null;
             Assert.Equal(expected, Run<ApiErrorCode>(k => Helper.GetYoutubeExtractedLaunchUrl(id, (u, c) => { url = u; k(c); }), 20));
             Assert.Equal(expected == ApiErrorCode.NoError ? siteUrl + "videoplayback?v=known&h=1080" : null, url);

@@ -1,11 +1,16 @@
 // The start: does the engine's part of running the program. It starts the outside services' stand-ins on
 // loopback, points the configuration at them, builds the scene's root object as the scene holds it, and runs
-// frames of 0.1 s until the program quits or the given number of seconds has passed, printing the new log
-// lines and the screen whenever it changes.
+// frames of 0.1 s in real time until the program quits or the given number of seconds has passed, printing the
+// new log lines and the screen whenever it changes. Lines read from standard input are the user's hands: a
+// KeyCode name, "click LABEL", "select LABEL" or "type FIELD TEXT"; a line waits until its target is live.
 using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Menu;
@@ -28,6 +33,8 @@ namespace Example
     public static class Program
     {
         private const float FrameSeconds = 0.1f;
+
+        private static readonly ConcurrentQueue<string> InputLines = new ConcurrentQueue<string>();
 
         public static int Main(string[] args)
         {
@@ -68,6 +75,7 @@ namespace Example
             new GlobalAlertFile(server);
             new RemoteControlApi(server);
             new MediaStorage(server, Path.Combine(AppContext.BaseDirectory, "media-storage"));
+            new VideoSite(server);
         }
 
         /// <summary>
@@ -137,8 +145,15 @@ namespace Example
         {
             int printedLines = 0;
             string lastScreen = null;
+            new Thread(ReadInput) { IsBackground = true }.Start();
+            Stopwatch clock = Stopwatch.StartNew();
             while (!EngineHost.QuitRequested && Time.time < seconds - FrameSeconds / 2)
             {
+                string line;
+                if (InputLines.TryPeek(out line) && Apply(line))
+                {
+                    InputLines.TryDequeue(out line);
+                }
                 EngineHost.RunFrame(FrameSeconds);
                 var log = UnityEngine.Debug.Messages;
                 for (; printedLines < log.Count; printedLines++)
@@ -152,7 +167,67 @@ namespace Example
                     Console.Write(screen);
                     lastScreen = screen;
                 }
+                int ahead = (int)(Time.time * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0)
+                {
+                    Thread.Sleep(ahead);
+                }
             }
+        }
+
+        private static void ReadInput()
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                InputLines.Enqueue(line.Trim());
+            }
+        }
+
+        /// <summary>
+        /// Applies an input line; false while the button or field that it names is not live yet.
+        /// </summary>
+        private static bool Apply(string line)
+        {
+            string[] words = line.Split(' ', 2);
+            string rest = words.Length > 1 ? words[1] : string.Empty;
+            KeyCode key;
+            if (words[0] == "click" || words[0] == "select")
+            {
+                Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.enabled && b.GetComponentInChildren<Text>()?.text == rest);
+                if (button == null)
+                {
+                    return false;
+                }
+                if (words[0] == "click")
+                {
+                    button.onClick.Invoke();
+                }
+                else
+                {
+                    EventSystem.current.SetSelectedGameObject(button.gameObject);
+                }
+            }
+            else if (words[0] == "type")
+            {
+                string[] field = rest.Split(' ', 2);
+                InputField input = UnityEngine.Object.FindObjectsOfType<InputField>().FirstOrDefault(f => f.enabled && f.name == field[0]);
+                if (input == null)
+                {
+                    return false;
+                }
+                input.text = field.Length > 1 ? field[1] : string.Empty;
+                input.SimulateEndEdit();
+            }
+            else if (Enum.TryParse(line, out key))
+            {
+                EngineHost.PressKey(key);
+            }
+            else
+            {
+                Console.WriteLine("Unknown input: " + line);
+            }
+            return true;
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Valvatro.Tests
     {
         private readonly MenusWorld _world = MenusWorld.Create();
         private readonly MediaServer _mediaServer;
-        private readonly VideoSite _site = new VideoSite();
+        private readonly VideoSite _site;
         private readonly Guid _mediaId = Guid.NewGuid();
 
         public BonusTests()
@@ -36,9 +36,8 @@ namespace Valvatro.Tests
                 "\"Titles\":{\"en-US\":\"Blade Runner\",\"fr-FR\":\"Le Pilote\"}}],\"Pictures\":[{\"Hash\":\"poster\",\"Width\":600,\"Height\":900}]}");
             _mediaServer = new MediaServer(_world.LibraryPath);
             _mediaServer.Register(_world.Server);
-            ValvatroBusiness.Instance.Configuration.VideoSiteUrl = _world.Server.BaseUrl + "video/";
-            _world.Server.Register("video/search", _site.Search);
-            _world.Server.Register("video/watch", r => _site.WatchPage(r, _world.Server.BaseUrl + "video/"));
+            _site = new VideoSite(_world.Server);
+            ValvatroBusiness.Instance.Configuration.VideoSiteUrl = _site.Url;
             ValvatroBusiness.Instance.Settings.Language = "fr-FR";
             LanguageLoader.LoadRessource();
             LanguageLoader.SetCultureInfo(CultureInfo.CreateSpecificCulture("fr-FR"));

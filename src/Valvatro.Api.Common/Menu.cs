@@ -8,6 +8,11 @@ namespace Valvatro.Api.Common
 
         public MenuCode Code { get; set; }
 
+        /// <summary>
+        /// The favourite scenes of the menu's media.
+        /// </summary>
+        public FavouriteSceneButton[] FavouriteScenes { get; set; }
+
         public Guid Id { get; set; }
 
         public MenuName Name { get; set; }

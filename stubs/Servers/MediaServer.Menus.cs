@@ -31,7 +31,7 @@ namespace Servers
         }
 
         /// <summary>
-        /// Menus/Main (the first menu of the library) and Menus/{id}.
+        /// Menus/Main (the first menu of the library) and Menus/{id}, with the favourite scenes of its media.
         /// </summary>
         [Route("Menus")]
         private Reply GetMenu(Request request)
@@ -51,6 +51,7 @@ namespace Servers
                 Code = menu.Code ?? "Standard",
                 Name = menu.Name ?? "Standard",
                 Buttons = menu.Buttons.Select(ToApiButton).ToArray(),
+                FavouriteScenes = Library.Media.Where(m => menu.Buttons.Any(b => b.MediaId == m.Id)).SelectMany(m => m.Scenes).Select(s => new { s.Id, Text = s.Name }).ToArray(),
             });
         }
 

@@ -1,6 +1,19 @@
-// Stand-in for the Unity engine (UnityEngine.EventSystems): UIBehaviour, EventSystem and the input modules.
+// Stand-in for the Unity engine (UnityEngine.EventSystems): UIBehaviour, EventSystem, the select handlers and the input modules.
 namespace UnityEngine.EventSystems
 {
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem)
+        {
+        }
+    }
+
+    /// <summary>A component told when the event system selects its object.</summary>
+    public interface ISelectHandler
+    {
+        void OnSelect(BaseEventData eventData);
+    }
+
     public abstract class UIBehaviour : MonoBehaviour
     {
         protected virtual void Awake()
@@ -27,9 +40,18 @@ namespace UnityEngine.EventSystems
             get { return _selected; }
         }
 
+        /// <summary>Selects the object and sends OnSelect to its select handlers (a new selection only).</summary>
         public void SetSelectedGameObject(GameObject selected)
         {
+            if (selected == _selected)
+            {
+                return;
+            }
             _selected = selected;
+            foreach (ISelectHandler handler in selected == null ? new ISelectHandler[0] : selected.GetComponents<ISelectHandler>())
+            {
+                handler.OnSelect(new BaseEventData(this));
+            }
         }
 
         protected override void OnEnable()

@@ -12,7 +12,6 @@ using Assets.Scripts.Components.Synopsis;
 using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Helpers.PathHelpers;
 using Assets.Scripts.Helpers.PlayerHelpers;
-using Assets.Scripts.Models.MenuBar;
 using Servers;
 using UnityEngine;
 using Valvatro.Api.Common;
@@ -25,7 +24,6 @@ namespace Valvatro.Tests
     /// </summary>
     public class ContextualBarHandlersTests
     {
-        private static readonly Guid SceneId = Guid.NewGuid();
         private MenusWorld _world;
         private CrossBarComponent _bar;
         private Menu _main;
@@ -63,7 +61,7 @@ namespace Valvatro.Tests
                 button.SagaPicture = "saga.jpg";
                 button.Pictures.AddRange(new[] { button.Icon, button.Text.ToLower() + "-2.jpg" });
             }
-            _world.Media.Library.Media[0].Scenes.Add(new LibraryScene { Id = SceneId, Name = "Opening", BeginInSeconds = 10, EndInSeconds = 20 });
+            _world.Media.Library.Media[0].Scenes.Add(new LibraryScene { Id = Guid.NewGuid(), Name = "Opening", BeginInSeconds = 10, EndInSeconds = 20 });
             return _world;
         }
 
@@ -74,7 +72,9 @@ namespace Valvatro.Tests
 
         private BaseMenuComponent OpenGroupAndSelect(string text)
         {
-            var menu = _world.Open(_group, MenuType.Sub);
+            MenusWorld.Click(_world.Open(_main), "Sagas");
+            WaitFor(() => _world.Manager.Menus.Count == 2);
+            var menu = _world.Manager.LastMenuComponent;
             MenusWorld.Click(menu, text);
             return menu;
         }
@@ -117,9 +117,9 @@ namespace Valvatro.Tests
 
         [Theory]
         [InlineData("MultipleRemoveFromGroup", "Bar.RemovedFromGroup", new[] { "Alien" }, null)]
-        [InlineData("Rescrap", "Bar.Rescraped", new[] { "Heat 1995", "Alien" }, null)]
-        [InlineData("SetThisAsGroupPicture", "Bar.PictureChanged", new[] { "Heat", "Alien" }, "heat.jpg")]
-        [InlineData("SetPictureFromSaga", "Bar.PictureChanged", new[] { "Heat", "Alien" }, "saga.jpg")]
+        [InlineData("Rescrap", "Bar.Rescraped", new[] { "Heat 1995", "Alien", "Opening" }, null)]
+        [InlineData("SetThisAsGroupPicture", "Bar.PictureChanged", new[] { "Heat", "Alien", "Opening" }, "heat.jpg")]
+        [InlineData("SetPictureFromSaga", "Bar.PictureChanged", new[] { "Heat", "Alien", "Opening" }, "saga.jpg")]
         public void ServerWork_ChangesTheLibrary_ThenNotifiesAndRefreshesTheMenu(string entry, string notice, string[] texts, string groupIcon)
         {
             using (Create())
@@ -183,15 +183,13 @@ namespace Valvatro.Tests
         {
             using (Create())
             {
-                OpenGroupAndSelect("Alien");
+                var menu = OpenGroupAndSelect("Alien");
                 MenusWorld.Click(_bar, "PlayMedia");
                 WaitFor(() => TestWorld.Device.PlayingPath == LocalPath("Alien"));
                 TestWorld.Device.StopVideo(100);
                 WaitFor(() => Find<SynopsisVideoLauncherComponent>() == null);
 
-                TestWorld.Device.FavouriteScenes = true;
-                var scene = new FavouriteSceneButton { Id = SceneId, Text = "Opening" };
-                _bar.Context = new MenuBarContext { Source = scene };
+                MenusWorld.Click(menu, "Opening");
                 MenusWorld.Click(_bar, "PlayFavouriteScene");
                 WaitFor(() => TestWorld.Device.PlayingPath == LocalPath("Heat"));
                 Assert.Equal(LocalPath("Heat") + "|10|20", TestWorld.Device.Launches.Last());
@@ -201,7 +199,7 @@ namespace Valvatro.Tests
                 Name("Chase");
                 WaitForNotice("Bar.Renamed");
                 Assert.Equal("Chase", _world.Media.Library.Media[0].Scenes[0].Name);
-                Assert.Equal("Chase", scene.Text);
+                WaitFor(() => MenusWorld.Texts(menu).Last() == "Chase");
             }
         }
 
@@ -221,7 +219,7 @@ namespace Valvatro.Tests
                 MenusWorld.Click(_bar, "Sort");
                 Answer("Sort.Name");
                 Assert.Equal("Name", menu.SortMethod);
-                Assert.Equal(new[] { "Alien", "Heat" }, MenusWorld.Texts(menu));
+                Assert.Equal(new[] { "Alien", "Heat", "Opening" }, MenusWorld.Texts(menu));
 
                 MenusWorld.Click(_bar, "RemoteHelper");
                 WaitFor(() => Find<WizardComponent>() != null);

@@ -8,11 +8,13 @@ using Assets.Scripts.Components;
 using Assets.Scripts.Components.Crossbar;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Components.Menu.SeasonDetails;
+using Assets.Scripts.Components.Synopsis;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Controllers.Applications;
 using JsonFx.Json;
 using Servers;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Valvatro.Api.Common;
 using Xunit;
 using static Valvatro.Tests.MenusWorld;
@@ -37,6 +39,7 @@ namespace Valvatro.Tests
             var configuration = ValvatroBusiness.Instance.Configuration;
             (configuration.Ip, configuration.Port) = ("127.0.0.1", world.Server.Port);
             ValvatroBusiness.Instance.SaveConfiguration();
+            new GameObject("EventSystem").AddComponent<EventSystem>();
             var root = new GameObject("Root");
             world.Manager = root.AddComponent<MenuManagerComponent>();
             world.Root = root.AddComponent<RootController>();
@@ -65,6 +68,8 @@ namespace Valvatro.Tests
         public static ApiButton Button(string text, ButtonType type = ButtonType.Movie, Guid menuId = default, SeenState state = SeenState.NotSeen) => new ApiButton { Id = Guid.NewGuid(), Text = text, Type = type, MenuId = menuId, SeenState = state };
 
         public static string[] Texts(BaseMenuComponent menu) => menu.GetComponentsInChildren<UnityEngine.UI.Button>().Select(b => b.GetComponentInChildren<UnityEngine.UI.Text>().text).ToArray();
+
+        public static void Focus(Component view, string name) => EventSystem.current.SetSelectedGameObject(view.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == name).gameObject);
 
         public static void Click(Component view, string name) => view.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == name).onClick.Invoke();
 
@@ -105,28 +110,39 @@ namespace Valvatro.Tests
             Assert.True(ValvatroController.Instance.enabled);
             Assert.True(world.Manager.IsCurrentMenuIsMainMenu);
             Assert.Equal(new[] { "Movies", "Shows" }, Texts(world.Manager.LastMenuComponent));
+            Assert.Equal(new[] { world.Manager.LastMenuComponent.gameObject, world.Root.MenuBar.gameObject }, world.Root.CurrentApplication.GetComponentsInChildren<Canvas>().Select(c => c.gameObject));
         }
 
         [Fact]
-        public void ClickingAButton_LoadsItsSubmenu_AndSelectingSetsTheBarContext()
+        public void FocusSetsTheBarContext_AClickLoadsTheSubmenu_AndEscapeComesBack()
         {
-            using var world = Create(MainMenu(), Movies);
-            var bar = world.AddBar();
+            var main = Menu(MenuCode.Standard, Button("Sagas", ButtonType.CustomGroup, Movies.Id), Button("Shows", ButtonType.Folder, Guid.NewGuid()));
+            using var world = Create(main, Movies);
+            world.Root.StartApplication();
+            Assert.True(WaitFor(() => world.Manager.Menus.Count == 1));
+            var bar = (CrossBarComponent)world.Root.MenuBar;
             var manager = world.Manager;
-            world.Open(MainMenu());
-            Click(manager.LastMenuComponent, "Movies");
+            Focus(manager.LastMenuComponent, "Sagas");
+            Assert.Single(manager.Menus);
+            Assert.Contains(MenuBarItemsEnum.PlayGroup, bar.ShownItems);
+            Click(manager.LastMenuComponent, "Sagas");
             Assert.True(WaitFor(() => manager.Menus.Count == 2));
             var submenu = Assert.IsType<ScrollMenuComponent>(manager.LastMenuComponent);
             Assert.False(manager.Menus[0].gameObject.activeSelf);
             Assert.Equal(new[] { "Heat", "Alien", "Brazil" }, Texts(submenu));
-            Click(submenu, "Alien");
-            Assert.Equal("Alien", ((ApiButton)bar.Context.Source).Text);
+            Focus(submenu, "Alien");
             Assert.Contains(MenuBarItemsEnum.PlayMedia, bar.ShownItems);
-            manager.CloseLastMenu();
-            Click(manager.LastMenuComponent, "Shows");
+            EngineHost.PressKey(KeyCode.Escape);
             EngineHost.RunFrames(1);
             Assert.Single(manager.Menus);
             Assert.True(manager.Menus[0].gameObject.activeSelf);
+            Assert.Equal("Sagas", ((ApiButton)bar.Context.Source).Text);
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.RunFrames(1);
+            Assert.Single(manager.Menus);
+            Assert.NotNull(world.Root.MenuBar);
+            Click(bar, "PlayGroup");
+            Assert.True(WaitFor(() => UnityEngine.Object.FindObjectOfType<SynopsisVideoLauncherComponent>()?.GroupPlaylist.MediasToPlay.Count == 3));
         }
 
         [Fact]

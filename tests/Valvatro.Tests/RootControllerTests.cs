@@ -152,22 +152,16 @@ namespace Valvatro.Tests
             Player.DolbyVision = dolbyVision;
             Configure(c => c.UseTradeshowScreenSaver = tradeshow);
             var root = StartedRoot(30);
-            var canvases = new[] { 1f, 0.5f }.Select(alpha =>
-            {
-                var group = new GameObject("Canvas").AddComponent<Canvas>().gameObject.AddComponent<CanvasGroup>();
-                group.transform.SetParent(root.CurrentApplication.transform, false);
-                group.alpha = alpha;
-                return group;
-            }).ToArray();
-            float[] State() => new[] { root.IsSleeping ? 1 : 0, canvases[0].alpha, canvases[1].alpha, root.GetComponentInChildren<ScreenSaverComponent>() != null ? 1 : 0, root.GetComponentInChildren<TradeshowScreenSaverComponent>() != null ? 1 : 0 };
+            var bar = root.MenuBar.GetComponent<CanvasGroup>();
+            float[] State() => new[] { root.IsSleeping ? 1 : 0, bar.alpha, root.GetComponentInChildren<ScreenSaverComponent>() != null ? 1 : 0, root.GetComponentInChildren<TradeshowScreenSaverComponent>() != null ? 1 : 0 };
             RunFrames(tradeshow ? 59 : 29);
             Assert.False(root.IsSleeping);
             RunFrames(2);
-            Assert.Equal(new[] { 1, 0f, 0.5f, !tradeshow ? 1 : 0, tradeshow ? 1 : 0 }, State());
+            Assert.Equal(new[] { 1, 0f, !tradeshow ? 1 : 0, tradeshow ? 1 : 0 }, State());
             _updates.Publish(AppPackages.Application, "99.0.0", "Prod", new byte[] { 1 });
             PressKey(DownArrow);
             RunFrames(0.3f);
-            Assert.Equal(new[] { 0, 1f, 0.5f, 0, 0 }, State());
+            Assert.Equal(new[] { 0, 1f, 0, 0 }, State());
             Assert.NotNull(Find(ConfirmBox));
             RunFrames(70);
             Assert.False(root.IsSleeping);

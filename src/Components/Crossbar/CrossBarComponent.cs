@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts.Business.CrossBarEnums;
 using Assets.Scripts.Business.MenuBarOptions;
+using Assets.Scripts.Components.Menu;
+using Assets.Scripts.Components.NavigationHelpers;
 using Assets.Scripts.Models.MenuBar;
 using UnityEngine;
 using UnityEngine.UI;
@@ -63,6 +65,19 @@ namespace Assets.Scripts.Components.Crossbar
         /// The entries shown, in their order on the bar.
         /// </summary>
         public List<MenuBarItemsEnum> ShownItems { get; } = new List<MenuBarItemsEnum>();
+
+        /// <summary>
+        /// As its prefab holds them: the canvas that the screensaver hides, and a view that back
+        /// does not close: back with no view above the bar goes back from the menu on screen.
+        /// </summary>
+        void Awake()
+        {
+            gameObject.AddComponent<Canvas>();
+            gameObject.AddComponent<CanvasGroup>();
+            ViewComponent view = GetComponent<ViewComponent>() ?? gameObject.AddComponent<ViewComponent>();
+            view.DestroyOnCancel = false;
+            view.OnCancel.AddListener(() => MenuManagerComponent.Instance.Back());
+        }
 
         public override void Refresh()
         {

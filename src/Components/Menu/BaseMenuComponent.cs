@@ -13,8 +13,9 @@ namespace Assets.Scripts.Components.Menu
 {
     /// <summary>
     /// A menu on screen: one UI Button with a Text per button of its model, in the order of its sort
-    /// method, filtered by the bar's seen and ongoing toggles. Selecting a button sets the bar's
-    /// context; a button that opens a menu loads it from the media server.
+    /// method, filtered by the bar's seen and ongoing toggles, then one per favourite scene of its
+    /// media. The focus on a button sets the bar's context; a click on a button that opens a menu
+    /// loads it from the media server.
     /// </summary>
     public class BaseMenuComponent : MonoBehaviour
     {
@@ -102,7 +103,7 @@ namespace Assets.Scripts.Components.Menu
                 Destroy(view);
             }
             _buttonViews.Clear();
-            foreach (ApiButton button in VisibleButtons)
+            foreach (ApiButton button in VisibleButtons.Concat(MenuModel == null || MenuModel.FavouriteScenes == null ? new ApiButton[0] : MenuModel.FavouriteScenes))
             {
                 _buttonViews[button.Id] = CreateButtonView(button);
             }
@@ -196,6 +197,7 @@ namespace Assets.Scripts.Components.Menu
             view.transform.SetParent(transform, false);
             Button uiButton = view.AddComponent<Button>();
             uiButton.onClick.AddListener(() => Click(button));
+            view.AddComponent<MenuButtonComponent>().OnSelected = () => Select(button);
             GameObject label = new GameObject("Text");
             label.transform.SetParent(view.transform, false);
             label.AddComponent<Text>().text = button.Text;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Menu.SeasonDetails;
 using Assets.Scripts.Controllers;
+using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Models.MenuBar;
 using UnityEngine;
 using Valvatro.Api.Common;
@@ -72,6 +73,17 @@ namespace Assets.Scripts.Components.Menu
             last.gameObject.SetActive(false);
             Destroy(last.gameObject);
             FadeInLastMenu();
+        }
+
+        /// <summary>
+        /// Back: closes the menu on screen unless it is the main menu.
+        /// </summary>
+        public void Back()
+        {
+            if (LastMenuComponent != null && LastMenuComponent.MenuType != MenuType.Main)
+            {
+                CloseLastMenu();
+            }
         }
 
         /// <summary>
@@ -159,8 +171,12 @@ namespace Assets.Scripts.Components.Menu
                 LastMenuComponent.gameObject.SetActive(false);
             }
 
+            // Under the application, below the views shown over the menus, with the canvas that the
+            // screensaver hides.
             GameObject view = new GameObject("Menu " + menu.Code + " " + menu.Name);
-            view.transform.SetParent(transform, false);
+            view.transform.SetParent(ValvatroController.Instance.transform, false);
+            view.transform.SetSiblingIndex(ValvatroController.Instance.ForegroundSection.GetSiblingIndex());
+            view.AddComponent<Canvas>();
             view.AddComponent<CanvasGroup>();
             BaseMenuComponent component;
             if (menu.Code == MenuCode.SeasonDetails)

@@ -10,7 +10,6 @@ using Assets.Scripts.Components.Service;
 using Assets.Scripts.Components.Synopsis;
 using Assets.Scripts.Helpers.PathHelpers;
 using Assets.Scripts.Helpers.PlayerHelpers;
-using Assets.Scripts.Models.MenuBar;
 using Servers;
 using UnityEngine;
 using Valvatro.Api.Common;
@@ -23,7 +22,6 @@ namespace Valvatro.Tests
     /// </summary>
     public class ContextualBarHandlersTests
     {
-        private static readonly Guid SceneId = Guid.NewGuid();
         private MenusWorld _world;
         private CrossBarComponent _bar;
         private Menu _main;
@@ -59,7 +57,7 @@ namespace Valvatro.Tests
                 button.SagaPicture = "saga.jpg";
                 button.Pictures.AddRange(new[] { button.Icon, button.Text.ToLower() + "-2.jpg" });
             }
-            _world.Media.Library.Media[0].Scenes.Add(new LibraryScene { Id = SceneId, Name = "Opening", BeginInSeconds = 10, EndInSeconds = 20 });
+            _world.Media.Library.Media[0].Scenes.Add(new LibraryScene { Id = Guid.NewGuid(), Name = "Opening", BeginInSeconds = 10, EndInSeconds = 20 });
             return _world;
         }
 
@@ -70,7 +68,9 @@ namespace Valvatro.Tests
 
         private BaseMenuComponent OpenGroupAndSelect(string text)
         {
-            var menu = _world.Open(_group, MenuType.Sub);
+            MenusWorld.Click(_world.Open(_main), "Sagas");
+            WaitFor(() => _world.Manager.Menus.Count == 2);
+            var menu = _world.Manager.LastMenuComponent;
             MenusWorld.Click(menu, text);
             return menu;
         }
@@ -113,9 +113,9 @@ namespace Valvatro.Tests
 
         [Theory]
         [InlineData("MultipleRemoveFromGroup", "Bar.RemovedFromGroup", new[] { "Alien" }, null)]
-        [InlineData("Rescrap", "Bar.Rescraped", new[] { "Heat 1995", "Alien" }, null)]
-        [InlineData("SetThisAsGroupPicture", "Bar.PictureChanged", new[] { "Heat", "Alien" }, "heat.jpg")]
-        [InlineData("SetPictureFromSaga", "Bar.PictureChanged", new[] { "Heat", "Alien" }, "saga.jpg")]
+        [InlineData("Rescrap", "Bar.Rescraped", new[] { "Heat 1995", "Alien", "Opening" }, null)]
+        [InlineData("SetThisAsGroupPicture", "Bar.PictureChanged", new[] { "Heat", "Alien", "Opening" }, "heat.jpg")]
+        [InlineData("SetPictureFromSaga", "Bar.PictureChanged", new[] { "Heat", "Alien", "Opening" }, "saga.jpg")]
         public void ServerWork_ChangesTheLibrary_ThenNotifiesAndRefreshesTheMenu(string entry, string notice, string[] texts, string groupIcon)
         {
             using (Create())
@@ -179,7 +179,7 @@ namespace Valvatro.Tests
         {
             using (Create())
             {
-                OpenGroupAndSelect("Alien");
+                var menu = OpenGroupAndSelect("Alien");
                 ValvatroBusiness.Instance.Settings.SeenStateAuto = true;
                 MenusWorld.Click(_bar, "PlayMedia");
                 WaitFor(() => TestWorld.Device.PlayingPath == LocalPath("Alien"));
@@ -190,9 +190,7 @@ namespace Valvatro.Tests
                 Assert.Equal("Seen", _world.Media.GetSeenState(_group.Buttons[1].Id));
                 Assert.Equal(0, alien.BookmarkVideoPosition);
 
-                TestWorld.Device.FavouriteScenes = true;
-                var scene = new FavouriteSceneButton { Id = SceneId, Text = "Opening" };
-                _bar.Context = new MenuBarContext { Source = scene };
+                MenusWorld.Click(menu, "Opening");
                 MenusWorld.Click(_bar, "PlayFavouriteScene");
                 WaitFor(() => TestWorld.Device.PlayingPath == LocalPath("Heat"));
                 Assert.Equal(LocalPath("Heat") + "|10|20", TestWorld.Device.Launches.Last());
@@ -202,7 +200,7 @@ namespace Valvatro.Tests
                 Name("Chase");
                 WaitForNotice("Bar.Renamed");
                 Assert.Equal("Chase", _world.Media.Library.Media[0].Scenes[0].Name);
-                Assert.Equal("Chase", scene.Text);
+                WaitFor(() => MenusWorld.Texts(menu).Last() == "Chase");
             }
         }
 
@@ -222,7 +220,7 @@ namespace Valvatro.Tests
                 MenusWorld.Click(_bar, "Sort");
                 Answer("Sort.Name");
                 Assert.Equal("Name", menu.SortMethod);
-                Assert.Equal(new[] { "Alien", "Heat" }, MenusWorld.Texts(menu));
+                Assert.Equal(new[] { "Alien", "Heat", "Opening" }, MenusWorld.Texts(menu));
 
                 MenusWorld.Click(_bar, "RemoteHelper");
                 WaitFor(() => Find<WizardComponent>() != null);

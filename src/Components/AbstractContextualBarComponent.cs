@@ -240,17 +240,19 @@ namespace Assets.Scripts.Components
         }
 
         /// <summary>
-        /// A one-shot launcher plays the media or the playlist, then destroys itself.
+        /// A one-shot launcher plays the media or the playlist, then destroys itself: in a synopsis,
+        /// a copy of the view's launcher.
         /// </summary>
         private void LaunchVideo(Button button, Media media, GroupPlaylist playlist)
         {
-            GameObject view = new GameObject("SynopsisVideoLauncher");
-            view.AddComponent<ViewComponent>();
-            SynopsisVideoLauncherComponent launcher = view.AddComponent<SynopsisVideoLauncherComponent>();
+            SynopsisComponent synopsis = Context.IsSynopsis ? FindObjectOfType<SynopsisComponent>() : null;
+            GameObject view = synopsis != null ? Instantiate(synopsis.Launcher.gameObject, synopsis.transform) : new GameObject("SynopsisVideoLauncher", typeof(ViewComponent), typeof(SynopsisVideoLauncherComponent));
+            SynopsisVideoLauncherComponent launcher = view.GetComponent<SynopsisVideoLauncherComponent>();
             launcher.Parent = LastMenu;
             launcher.MediaButton = button;
             launcher.Media = media;
             launcher.GroupPlaylist = playlist;
+            view.SetActive(true);
         }
 
         public void RenameFavouriteScene()

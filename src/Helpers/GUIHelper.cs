@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -35,6 +36,14 @@ namespace Assets.Scripts.Helpers
             Text text = AddChild(parent, name).AddComponent<Text>();
             text.text = value;
             return text;
+        }
+
+        /// <summary>
+        /// Sets a serialized field of a component to a widget of its view, as a prefab holds it.
+        /// </summary>
+        public static void Wire(Component component, string field, Object widget)
+        {
+            component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, widget);
         }
 
         /// <summary>

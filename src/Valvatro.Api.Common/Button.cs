@@ -15,6 +15,11 @@ namespace Valvatro.Api.Common
 
         public Guid Id { get; set; }
 
+        /// <summary>
+        /// The media's length in seconds, when known.
+        /// </summary>
+        public int? Duration { get; set; }
+
         public bool IsAllowedForChildren { get; set; }
 
         public int Rating100 { get; set; }

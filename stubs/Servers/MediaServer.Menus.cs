@@ -98,8 +98,9 @@ namespace Servers
             return Library.Menus.SelectMany(m => m.Buttons).FirstOrDefault(b => b.Id == id);
         }
 
-        private static object ToApiButton(LibraryButton button)
+        private object ToApiButton(LibraryButton button)
         {
+            LibraryMedia media = Library.Media.FirstOrDefault(m => m.Id == button.MediaId);
             return new
             {
                 button.Id,
@@ -108,6 +109,8 @@ namespace Servers
                 button.Icon,
                 MenuId = button.MenuId ?? Guid.Empty,
                 SeenState = button.SeenState ?? "NotSeen",
+                ReleaseDate = media?.ReleaseDate,
+                Duration = media?.Duration,
             };
         }
     }

@@ -170,6 +170,8 @@ namespace Servers
     {
         public Guid Id;
         public string Path;
+        /// <summary>Length in seconds.</summary>
+        public int? Duration;
         public Dictionary<string, string> Titles = new Dictionary<string, string>();
         public string TvShowName;
         public long? ReleaseDate;

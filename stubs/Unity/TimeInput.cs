@@ -47,6 +47,12 @@ namespace UnityEngine
             return Down.Contains(key);
         }
 
+        /// <summary>No key is down for the rest of the frame.</summary>
+        public static void ResetInputAxes()
+        {
+            Down.Clear();
+        }
+
         internal static void Press(KeyCode key)
         {
             Pending.Add(key);

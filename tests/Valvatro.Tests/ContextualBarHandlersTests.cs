@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Assets.Scripts.Business;
 using Assets.Scripts.Components;
-using Assets.Scripts.Components.Background;
 using Assets.Scripts.Components.Crossbar;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Components.Popups;
@@ -42,10 +41,8 @@ namespace Valvatro.Tests
             _bar = _world.AddBar();
             var scene = _world.Root.gameObject;
             scene.AddComponent<ValvatroService>();
-            scene.AddComponent<WatermarkComponent>();
             scene.AddComponent<RvolutionPlayerHelper>();
             scene.AddComponent<AndroidPlayerPathHelper>();
-            ValvatroController.Instance.BackgroundManager = scene.AddComponent<BackgroundsSwapperComponent>();
             ValvatroBusiness.Instance.CurrentBehaviour = ValvatroBehaviourModeEnum.Administrator;
 
             string share = Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(_world.LibraryPath), "nas")).FullName;
@@ -75,7 +72,7 @@ namespace Valvatro.Tests
             MenusWorld.Click(_world.Open(_main), "Sagas");
             WaitFor(() => _world.Manager.Menus.Count == 2);
             var menu = _world.Manager.LastMenuComponent;
-            MenusWorld.Click(menu, text);
+            MenusWorld.Focus(menu, text);
             return menu;
         }
 
@@ -142,7 +139,7 @@ namespace Valvatro.Tests
                 WaitFor(() => _world.Manager.Menus.Count == 2);
                 Assert.Equal(new[] { "Heat.1995.mkv" }, MenusWorld.Texts(_world.Manager.LastMenuComponent));
 
-                MenusWorld.Click(_world.Manager.LastMenuComponent, "Heat.1995.mkv");
+                MenusWorld.Focus(_world.Manager.LastMenuComponent, "Heat.1995.mkv");
                 MenusWorld.Click(_bar, "RescrapToEmpty");
                 Name("Heat (director's cut)");
                 WaitForNotice("Bar.Rescraped");
@@ -189,7 +186,7 @@ namespace Valvatro.Tests
                 TestWorld.Device.StopVideo(100);
                 WaitFor(() => Find<SynopsisVideoLauncherComponent>() == null);
 
-                MenusWorld.Click(menu, "Opening");
+                MenusWorld.Focus(menu, "Opening");
                 MenusWorld.Click(_bar, "PlayFavouriteScene");
                 WaitFor(() => TestWorld.Device.PlayingPath == LocalPath("Heat"));
                 Assert.Equal(LocalPath("Heat") + "|10|20", TestWorld.Device.Launches.Last());
@@ -200,6 +197,35 @@ namespace Valvatro.Tests
                 WaitForNotice("Bar.Renamed");
                 Assert.Equal("Chase", _world.Media.Library.Media[0].Scenes[0].Name);
                 WaitFor(() => MenusWorld.Texts(menu).Last() == "Chase");
+            }
+        }
+
+        [Fact]
+        public void Synopsis_ShowsYearAndDuration_PlaysThroughItsLauncher_AndBackGivesTheMenuBack()
+        {
+            using (Create())
+            {
+                _world.Media.Library.Media[0].ReleaseDate = new DateTime(1995, 12, 15).Ticks;
+                _world.Media.Library.Media.ForEach(m => m.Duration = 10200);
+                var menu = OpenGroupAndSelect("Heat");
+                string[] Synopsis() => Find<SynopsisComponent>().GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToArray();
+                MenusWorld.Click(menu, "Heat");
+                Assert.Equal(new[] { "Heat", "1995", "·", "2:50" }, Synopsis());
+                Assert.True(_bar.Context.IsSynopsis);
+                _bar.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == "ToggleIsAnimatedBackgroundEnabled").isOn = false;
+                Assert.False(ValvatroController.Instance.AnimatedBackgroundManager.IsEnabled);
+                MenusWorld.Click(_bar, "PlayMedia");
+                WaitFor(() => TestWorld.Device.PlayingPath == LocalPath("Heat"));
+                Assert.NotNull(Find<SynopsisVideoLauncherComponent>().transform.parent.GetComponent<SynopsisComponent>());
+                TestWorld.Device.StopVideo(100);
+                WaitFor(() => Find<SynopsisVideoLauncherComponent>() == null);
+                EngineHost.PressKey(KeyCode.Escape);
+                EngineHost.RunFrames(0.2f);
+                Assert.Null(Find<SynopsisComponent>());
+                Assert.False(_bar.Context.IsSynopsis);
+                Assert.Equal(2, _world.Manager.Menus.Count);
+                MenusWorld.Click(menu, "Alien");
+                Assert.Equal(new[] { "Alien", "", "2:50" }, Synopsis());
             }
         }
 

@@ -63,7 +63,7 @@ namespace Valvatro.Tests
 
         [Theory]
         [InlineData(ButtonType.Movie, MenuCode.CustomGroupMenu, false, new[] { SetPictureFromSaga, SetThisAsGroupPicture, PlayGroup, MultipleRemoveFromGroup, RescrapToEmpty }, new[] { ResetCategories })]
-        [InlineData(ButtonType.Movie, MenuCode.Standard, true, new[] { RescrapToEmpty, SeenButton }, new[] { SetPictureFromSaga, PlayGroup, ToggleIsAnimatedBackgroundEnabled })]
+        [InlineData(ButtonType.Movie, MenuCode.Standard, true, new[] { RescrapToEmpty, SeenButton, ToggleIsAnimatedBackgroundEnabled }, new[] { SetPictureFromSaga, PlayGroup })]
         [InlineData(ButtonType.TvShowSeason, MenuCode.Standard, false, new[] { SeenButton, SetPicture }, new[] { PlayMedia, OngoingButton, Rescrap })]
         [InlineData(ButtonType.CustomGroup, MenuCode.Standard, false, new[] { PlayGroup, TogglePlayGroupLoop, TogglePlayGroupRandom, MultipleRemoveFromGroup, SeenButton }, new[] { PlayMedia, Rescrap })]
         [InlineData(ButtonType.CustomGroupSmartView, MenuCode.Standard, false, new[] { ResetCategories }, new[] { SeenButton, SetPicture })]
@@ -152,10 +152,10 @@ namespace Valvatro.Tests
             Assert.True(WaitFor(() => world.Manager.Menus.Count == 1));
             ValvatroBusiness.Instance.CurrentBehaviour = Administrator;
             var menu = world.Manager.LastMenuComponent;
-            Click(menu, "Heat");
+            Focus(menu, "Heat");
             Click(bar, "SeenButton");
             Assert.True(WaitFor(() => world.Media.GetSeenState(heat.Id) == "Seen" && menu.MenuModel.Buttons[0].SeenState == SeenState.Seen));
-            Click(menu, "Alien");
+            Focus(menu, "Alien");
             Click(bar, "OngoingButton");
             Assert.True(WaitFor(() => world.Media.GetSeenState(alien.Id) == "InProgress" && menu.MenuModel.Buttons[1].SeenState == SeenState.InProgress));
             menu.MultiSelection.AddRange(menu.MenuModel.Buttons.Where(b => b.Id != alien.Id));

@@ -179,7 +179,7 @@ namespace Valvatro.Tests
             using var world = Create(MainMenu());
             var bar = world.AddBar();
             var menu = (SeasonDetailsMenu)world.Open(Menu(MenuCode.SeasonDetails, Button("E1", ButtonType.TvShowEpisode), Button("E2", ButtonType.TvShowEpisode)), MenuType.Sub);
-            Click(menu, "E1");
+            Focus(menu, "E1");
             ApiButton next = null;
             menu.StartCoroutine(menu.SelectNextEpisode(b => next = b));
             Assert.Equal("E2", next.Text);

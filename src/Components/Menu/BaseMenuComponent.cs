@@ -3,11 +3,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Business;
+using Assets.Scripts.Components.Synopsis;
 using Assets.Scripts.Controllers;
+using Assets.Scripts.Controllers.Applications;
 using Assets.Scripts.Models.MenuBar;
 using UnityEngine;
 using UnityEngine.UI;
 using ApiButton = Valvatro.Api.Common.Button;
+using ButtonType = Valvatro.Api.Common.ButtonType;
 
 namespace Assets.Scripts.Components.Menu
 {
@@ -159,7 +162,8 @@ namespace Assets.Scripts.Components.Menu
         }
 
         /// <summary>
-        /// A click selects the button, then hands it to OnButtonClick or opens its menu.
+        /// A click selects the button, then hands it to OnButtonClick or opens its menu, or the
+        /// synopsis of its media.
         /// </summary>
         public void Click(ApiButton button)
         {
@@ -171,6 +175,10 @@ namespace Assets.Scripts.Components.Menu
             else if (button.MenuId != Guid.Empty)
             {
                 StartCoroutine(OpenSubMenuCoroutine(button.MenuId));
+            }
+            else if (button.Type == ButtonType.Movie || button.Type == ButtonType.TvShowEpisode || button.Type == ButtonType.Custom)
+            {
+                StartCoroutine(Prefabs.Instance.InstanciateAssetBundleView<SynopsisComponent>("ContextualViews/Synopsis/Synopsis", ValvatroController.Instance.ForegroundSection, synopsis => synopsis.Show(button)));
             }
         }
 

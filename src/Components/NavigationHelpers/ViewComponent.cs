@@ -28,6 +28,8 @@ namespace Assets.Scripts.Components.NavigationHelpers
             }
             if (Input.GetKeyDown(KeyCode.Escape))
             {
+                // The view beneath, which takes the focus now, does not take the same back again.
+                Input.ResetInputAxes();
                 OnCancel.Invoke();
                 if (DestroyOnCancel)
                 {

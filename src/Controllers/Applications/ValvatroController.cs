@@ -38,7 +38,13 @@ namespace Assets.Scripts.Controllers.Applications
             }
             ForegroundSection = foreground;
             VirtualRemote = new VirtualRemote(transform);
-            BackgroundManager = GetComponentInChildren<BackgroundsSwapperComponent>(true);
+            BackgroundManager = GetComponentInChildren<BackgroundsSwapperComponent>(true) ?? gameObject.AddComponent<BackgroundsSwapperComponent>();
+            if (GetComponentInChildren<WatermarkComponent>(true) == null)
+            {
+                var watermark = new GameObject("Watermark");
+                watermark.transform.SetParent(transform, false);
+                watermark.AddComponent<WatermarkComponent>();
+            }
             AnimatedBackgroundManager = new AnimatedBackgroundManager(this);
             if (GetComponent<ModulesComponent>() == null)
             {

@@ -143,6 +143,9 @@ namespace Valvatro.Tests
             Assert.NotNull(world.Root.MenuBar);
             Click(bar, "PlayGroup");
             Assert.True(WaitFor(() => UnityEngine.Object.FindObjectOfType<SynopsisVideoLauncherComponent>()?.GroupPlaylist.MediasToPlay.Count == 3));
+            Click(manager.LastMenuComponent, "Shows");
+            EngineHost.RunFrames(1);
+            Assert.Single(manager.Menus);
         }
 
         [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.EventSystems): UIBehaviour, EventSystem, the select handlers and the input modules.
+// Stand-in for the Unity engine (UnityEngine.EventSystems): UIBehaviour, EventSystem, the select handlers and the input modules (Return submits the selection).
 namespace UnityEngine.EventSystems
 {
     public class BaseEventData
@@ -83,5 +83,15 @@ namespace UnityEngine.EventSystems
 
     public class StandaloneInputModule : PointerInputModule
     {
+        /// <summary>Return submits the selection: a live button on it is clicked.</summary>
+        void Update()
+        {
+            GameObject selected = EventSystem.current == null ? null : EventSystem.current.currentSelectedGameObject;
+            UI.Button button = selected == null || !selected.activeInHierarchy ? null : selected.GetComponent<UI.Button>();
+            if (button != null && button.enabled && Input.GetKeyDown(KeyCode.Return))
+            {
+                button.onClick.Invoke();
+            }
+        }
     }
 }

@@ -111,6 +111,7 @@ namespace Servers
                 SeenState = button.SeenState ?? "NotSeen",
                 ReleaseDate = media?.ReleaseDate,
                 Rating100 = media?.Rating100 ?? 0,
+                Duration = media?.Duration,
             };
         }
     }

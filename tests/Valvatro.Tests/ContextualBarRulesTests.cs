@@ -150,10 +150,10 @@ namespace Valvatro.Tests
             Assert.True(WaitFor(() => world.Manager.Menus.Count == 1));
             ValvatroBusiness.Instance.CurrentBehaviour = Administrator;
             var menu = world.Manager.LastMenuComponent;
-            Click(menu, "Heat");
+            Focus(menu, "Heat");
             Click(bar, "SeenButton");
             Assert.True(WaitFor(() => world.Media.GetSeenState(heat.Id) == "Seen" && menu.MenuModel.Buttons[0].SeenState == SeenState.Seen));
-            Click(menu, "Alien");
+            Focus(menu, "Alien");
             Click(bar, "OngoingButton");
             Assert.True(WaitFor(() => world.Media.GetSeenState(alien.Id) == "InProgress" && menu.MenuModel.Buttons[1].SeenState == SeenState.InProgress));
             menu.MultiSelection.AddRange(menu.MenuModel.Buttons.Where(b => b.Id != alien.Id));

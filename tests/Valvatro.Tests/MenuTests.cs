@@ -143,6 +143,9 @@ namespace Valvatro.Tests
             Assert.NotNull(world.Root.MenuBar);
             Click(bar, "PlayGroup");
             Assert.True(WaitFor(() => UnityEngine.Object.FindObjectOfType<SynopsisVideoLauncherComponent>()?.GroupPlaylist.MediasToPlay.Count == 3));
+            Click(manager.LastMenuComponent, "Shows");
+            EngineHost.RunFrames(1);
+            Assert.Single(manager.Menus);
         }
 
         [Fact]
@@ -179,7 +182,7 @@ namespace Valvatro.Tests
             using var world = Create(MainMenu());
             var bar = world.AddBar();
             var menu = (SeasonDetailsMenu)world.Open(Menu(MenuCode.SeasonDetails, Button("E1", ButtonType.TvShowEpisode), Button("E2", ButtonType.TvShowEpisode)), MenuType.Sub);
-            Click(menu, "E1");
+            Focus(menu, "E1");
             ApiButton next = null;
             menu.StartCoroutine(menu.SelectNextEpisode(b => next = b));
             Assert.Equal("E2", next.Text);

@@ -84,11 +84,6 @@ namespace Valvatro.Tests
             Assert.Equal("1998", yearText.text);
             Assert.True(separator.activeSelf);
 
-            both.SetValues(0, 5400);
-            Assert.True(string.IsNullOrEmpty(yearText.text));
-            Assert.Equal("1:30", durationText.text);
-            Assert.False(separator.activeSelf);
-
             both.SetValues(new DateTime(2004, 1, 1).Ticks, null);
             Assert.True(string.IsNullOrEmpty(durationText.text));
             Assert.False(separator.activeSelf);

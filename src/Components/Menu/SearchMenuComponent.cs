@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Components.ScrollList;
 using Assets.Scripts.Components.Search;
 using Assets.Scripts.Helpers;
@@ -31,9 +30,9 @@ namespace Assets.Scripts.Components.Menu
             result.Title = GUIHelper.AddText(row.transform, "Title", string.Empty);
             result.Poster = GUIHelper.AddChild(row.transform, "Poster").AddComponent<Image>();
             result.PosterRatioFitter = result.Poster.gameObject.AddComponent<AspectRatioFitter>();
-            Wire("_titleText", GUIHelper.AddText(Results.transform, "Title", LocalizationComponent.TranslateText("CrossBar.Search")));
-            Wire("_verticalSearchResultElementPrefab", row);
-            Wire("_resultsList", GUIHelper.AddChild(Results.transform, "List").AddComponent<ScrollListVerticalSearchResults>());
+            GUIHelper.Wire(Results, "_titleText", GUIHelper.AddText(Results.transform, "Title", LocalizationComponent.TranslateText("CrossBar.Search")));
+            GUIHelper.Wire(Results, "_verticalSearchResultElementPrefab", row);
+            GUIHelper.Wire(Results, "_resultsList", GUIHelper.AddChild(Results.transform, "List").AddComponent<ScrollListVerticalSearchResults>());
             Results.Init(this);
         }
 
@@ -48,14 +47,6 @@ namespace Assets.Scripts.Components.Menu
                 .SelectMany(m => m.MenuModel.Buttons)
                 .Where(b => (b.Text ?? string.Empty).IndexOf(text ?? string.Empty, StringComparison.CurrentCultureIgnoreCase) >= 0)
                 .GroupBy(b => b.Id).Select(g => new VerticalSearchResultModel { Name = g.First().Text, Button = g.First() }).ToList());
-        }
-
-        /// <summary>
-        /// Sets a serialized field of the results view, as its prefab does.
-        /// </summary>
-        private void Wire(string field, object value)
-        {
-            typeof(VerticalSearchResultsComponent).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Results, value);
         }
     }
 }

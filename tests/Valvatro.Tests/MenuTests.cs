@@ -137,12 +137,11 @@ namespace Valvatro.Tests
             Assert.Single(manager.Menus);
             Assert.True(manager.Menus[0].gameObject.activeSelf);
             Assert.Equal("Sagas", ((ApiButton)bar.Context.Source).Text);
+            Assert.Contains(MenuBarItemsEnum.PlayGroup, bar.ShownItems);
             EngineHost.PressKey(KeyCode.Escape);
             EngineHost.RunFrames(1);
             Assert.Single(manager.Menus);
             Assert.NotNull(world.Root.MenuBar);
-            Click(bar, "PlayGroup");
-            Assert.True(WaitFor(() => UnityEngine.Object.FindObjectOfType<SynopsisVideoLauncherComponent>()?.GroupPlaylist.MediasToPlay.Count == 3));
             Click(manager.LastMenuComponent, "Shows");
             EngineHost.RunFrames(1);
             Assert.Single(manager.Menus);

@@ -6,6 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Business;
+using Assets.Scripts.Business.CrossBarEnums;
+using Assets.Scripts.Components.Crossbar;
 using Assets.Scripts.Components.Menu;
 using Assets.Scripts.Components.Search;
 using Assets.Scripts.Components.Youtube;
@@ -175,7 +177,7 @@ namespace Valvatro.Tests
 
         // Job 4
         [Fact]
-        public void Search_ShowsTheButtonsFoundOrTheNoResultsRow()
+        public void Search_ShowsTheButtonsFound_AFocusedOneCanBePlayed_OrTheNoResultsRow()
         {
             _world.Root.MenuBar.SearchCoroutine("runner");
             EngineHost.RunFrame(0.1f);
@@ -183,6 +185,9 @@ namespace Valvatro.Tests
             var row = Assert.Single(search.Results.GetComponentsInChildren<SearchResultComponent>());
             Assert.Equal("Blade Runner", row.Title.text);
             Assert.True(Wait(() => row.Poster.sprite != null));
+            Focus(search.Results, "Blade Runner");
+            Assert.Equal(MenuBarContextsEnum.SearchMediaButton, _world.Root.MenuBar.Context.ContextType);
+            Assert.Contains(MenuBarItemsEnum.PlayMedia, ((CrossBarComponent)_world.Root.MenuBar).ShownItems);
             search.Query.SearchInput.onEndEdit.Invoke("alien");
             EngineHost.RunFrame(0.1f);
             Assert.Equal(new[] { "Aucun résultat" }, search.Results.GetComponentsInChildren<SearchResultComponent>().Select(r => r.Title.text));

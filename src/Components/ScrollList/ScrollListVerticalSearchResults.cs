@@ -14,16 +14,18 @@ namespace Assets.Scripts.Components.ScrollList
     {
         private readonly List<GameObject> _rows = new List<GameObject>();
         private GameObject _elementPrefab;
+        private SearchMenuComponent _parent;
 
         public Selectable EntranceListTrigger { get; set; }
 
         /// <summary>
-        /// Keeps the row prefab and makes the entrance trigger when none was given. The rows have
-        /// nothing to ask of the menu holding the list.
+        /// Keeps the row prefab and the menu holding the list, and makes the entrance trigger when
+        /// none was given.
         /// </summary>
         public void Init(GameObject elementPrefab, SearchMenuComponent parent)
         {
             _elementPrefab = elementPrefab;
+            _parent = parent;
 
             if (EntranceListTrigger == null)
             {
@@ -34,7 +36,8 @@ namespace Assets.Scripts.Components.ScrollList
         }
 
         /// <summary>
-        /// Replaces every row by one row per result, showing its name (and the poster of its button).
+        /// Replaces every row by one row per result, showing its name (and the poster of its button);
+        /// a result's button is clicked and focused through the menu, as the menu's own buttons.
         /// </summary>
         public void Replace(VerticalSearchResultModel[] results)
         {
@@ -59,6 +62,13 @@ namespace Assets.Scripts.Components.ScrollList
                 if (searchResult != null && result.Button != null)
                 {
                     searchResult.Item = new Valvatro.Api.Common.SearchItem { Title = result.Name, BackgroundHash = result.Button.Icon };
+                }
+
+                if (result.Button != null)
+                {
+                    var button = result.Button;
+                    row.AddComponent<Button>().onClick.AddListener(() => _parent.Click(button));
+                    row.AddComponent<MenuButtonComponent>().OnSelected = () => _parent.Select(button);
                 }
 
                 row.SetActive(true);

@@ -298,7 +298,7 @@ namespace Valvatro.Tests
         private static void Click(string view, string label)
         {
             label = LocalizationComponent.TranslateText(label);
-            Find(view).GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<Text>().text == label).onClick.Invoke();
+            AllGameObjects().Where(g => g.name == view && g.activeInHierarchy).SelectMany(g => g.GetComponentsInChildren<Button>()).Last(b => b.GetComponentInChildren<Text>().text == label).onClick.Invoke();
             RunFrames(0.3f);
         }
 

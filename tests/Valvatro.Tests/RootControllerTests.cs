@@ -280,7 +280,9 @@ namespace Valvatro.Tests
         private static RootController StartedRoot(int screenSaverTimer = -1)
         {
             var root = BuildRoot(screenSaverTimer);
-            Assert.True(RunUntil(() => Find(Gate) != null, 5));
+            // The gate's welcome popup (after the cloud's answer) comes first, so that it is not the
+            // current view afterwards.
+            Assert.True(RunUntil(() => { System.Threading.Thread.Sleep(5); return Find(Gate) != null && Find(Question) != null; }, 5, 0.001f));
             root.StartApplication();
             Assert.True(RunUntil(() => root.CurrentApplication.enabled, 5));
             RunFrame(0.1f);
@@ -298,7 +300,7 @@ namespace Valvatro.Tests
         private static void Click(string view, string label)
         {
             label = LocalizationComponent.TranslateText(label);
-            AllGameObjects().Where(g => g.name == view && g.activeInHierarchy).SelectMany(g => g.GetComponentsInChildren<Button>()).Last(b => b.GetComponentInChildren<Text>().text == label).onClick.Invoke();
+            Find(view).GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<Text>().text == label).onClick.Invoke();
             RunFrames(0.3f);
         }
 

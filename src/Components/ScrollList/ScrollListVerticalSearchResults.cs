@@ -58,17 +58,16 @@ namespace Assets.Scripts.Components.ScrollList
                     label.text = result.Name;
                 }
 
-                var searchResult = row.GetComponent<SearchResultComponent>();
-                if (searchResult != null && result.Button != null)
-                {
-                    searchResult.Item = new Valvatro.Api.Common.SearchItem { Title = result.Name, BackgroundHash = result.Button.Icon };
-                }
-
                 if (result.Button != null)
                 {
-                    var button = result.Button;
-                    row.AddComponent<Button>().onClick.AddListener(() => _parent.Click(button));
-                    row.AddComponent<MenuButtonComponent>().OnSelected = () => _parent.Select(button);
+                    var searchResult = row.GetComponent<SearchResultComponent>();
+                    if (searchResult != null)
+                    {
+                        searchResult.Item = new Valvatro.Api.Common.SearchItem { Title = result.Name, BackgroundHash = result.Button.Icon };
+                    }
+
+                    row.AddComponent<Button>().onClick.AddListener(() => _parent.Click(result.Button));
+                    row.AddComponent<MenuButtonComponent>().OnSelected = () => _parent.Select(result.Button);
                 }
 
                 row.SetActive(true);

@@ -307,6 +307,10 @@ namespace Assets.Scripts.Controllers
             yield return Prefabs.Instance.InstanciatePopupComponentWithGrid(
                 "ContextualViews/PopupWindows/GlobalAlertView",
                 (GlobalAlertComponent result) => warninComp = result);
+            if (warninComp == null)
+            {
+                yield break;
+            }
             
             // The full response is passed on, first line included; the number is passed so the
             // popup can store it as the last index shown.

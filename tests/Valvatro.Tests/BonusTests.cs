@@ -130,17 +130,30 @@ namespace Valvatro.Tests
             Assert.Empty(_mediaServer.VideoStatuses[_mediaId]);
         }
 
+        [Fact]
+        public void UnknownMedia_EndsTheSearch_AndTheSyncSendsNothing()
+        {
+            var bonus = Bonus(ButtonType.Movie, "Inconnu", true);
+            bonus.Source.Id = Guid.NewGuid();
+            var end = Time.time + 6;
+            Assert.True(Wait(() => Time.time > end));
+            Assert.False((bool)Field(bonus, "_youtubeSearchRunning").GetValue(bonus));
+            Assert.DoesNotContain(UnityEngine.Debug.Messages, m => m.Contains("NullReferenceException"));
+        }
+
         // Job 2
         [Theory]
         [InlineData(ButtonType.TvShow, "Saison 1", new[] { "Twin Peaks" })]
         [InlineData(ButtonType.TvShowSeason, "Saison 1", new[] { "Saison 1" })]
         [InlineData(ButtonType.TvShowEpisode, "Saison 1", new[] { "Le Pilote" })]
+        [InlineData(ButtonType.TvShowEpisode, null, new string[0])]
         [InlineData(ButtonType.Movie, "Alien", new[] { "Alien", "movie", "(1982)" })]
         [InlineData(ButtonType.Folder, "Saison 1", null)]
         public void SourceTypes_GiveTheirTitles(ButtonType type, string text, string[] expected)
         {
             var bonus = Bonus(type, text);
-            Set(bonus, "_media", new Media { Id = _mediaId, TvShowName = "Twin Peaks" });
+            // With no text, the media is unknown to the server, which gives no title.
+            Set(bonus, "_media", new Media { Id = text == null ? Guid.NewGuid() : _mediaId, TvShowName = "Twin Peaks" });
             List<string> titles = null;
             var done = false;
             MenuManagerComponent.Instance.StartCoroutine(Run((IEnumerator)Call(bonus, "GetTitleForScrapCulture",

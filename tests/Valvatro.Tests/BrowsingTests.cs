@@ -221,6 +221,7 @@ namespace Valvatro.Tests
         public void VolumeLabelsAreMergedOnReloadAndFoundForPathsBelowAMount(string path, string label)
         {
             var volumes = TestWorld.Device.UsbVolumes;
+            volumes["/storage/usb0"] = "";
             volumes["/storage/usb1"] = "One";
             volumes["/storage/usb2"] = "Two";
             Assert.Equal("Two", Helper.GetLabelIfAny("/storage/usb2"));

@@ -176,6 +176,23 @@ namespace Valvatro.Tests
         }
 
         [Fact]
+        public void PlayGroup_Looped_EndsWhenNoneOfItsButtonsShowsAMedia()
+        {
+            using (Create())
+            {
+                foreach (var button in _world.Media.Library.Menus[1].Buttons)
+                    button.MediaId = Guid.Empty;
+                var main = _world.Open(_main);
+                main.Select(main.MenuModel.Buttons[0]);
+                _bar.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == "TogglePlayGroupLoop").isOn = true;
+                MenusWorld.Click(_bar, "PlayGroup");
+                WaitFor(() => Find<SynopsisVideoLauncherComponent>() != null);
+                WaitFor(() => Find<SynopsisVideoLauncherComponent>() == null);
+                Assert.Null(TestWorld.Device.PlayingPath);
+            }
+        }
+
+        [Fact]
         public void Play_TheSelectedMedia_ThenAFavouriteSceneBetweenItsTimers_WhichIsRenamed()
         {
             using (Create())

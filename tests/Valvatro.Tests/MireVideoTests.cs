@@ -41,7 +41,7 @@ namespace Valvatro.Tests
             _world = MenusWorld.Create(_main, patterns);
             _data = Application.persistentDataPath;
             Directory.CreateDirectory(Stored("hdr"));
-            File.WriteAllText(Stored("index.xml"), "<root><folder name=\"hdr\" displayName=\"MireVideo.Hdr\" icon=\"folder.png\" /><video name=\"bars.ts\" />" +
+            File.WriteAllText(Stored("index.xml"), "<root><folder name=\"hdr\" displayName=\"MireVideo.Hdr\" icon=\"folder.png\" /><folder name=\"old\" /><video name=\"bars.ts\" />" +
                 "<image name=\"ramp.png\" displayName=\"MireVideo.GreyRamp\" /><image /></root>");
             File.WriteAllText(Stored("hdr/index.xml"), "<root><image name=\"clip.png\" /></root>");
             File.WriteAllBytes(Stored("ramp.png"), new byte[] { 1, 2, 3 });
@@ -91,8 +91,9 @@ namespace Valvatro.Tests
         public void Catalogue_RootAndSubFolderMenus_BackToTheMainMenu()
         {
             var root = OpenTestPatterns();
-            Assert.Equal(new[] { "HDR", "bars.ts", Ramp }, MenusWorld.Texts(root));
-            Assert.Equal(new[] { ButtonType.Folder, ButtonType.List, ButtonType.Image }, root.MenuModel.Buttons.Select(b => b.Type));
+            // "old" has no index: it stays empty, and the rest of the catalogue is shown.
+            Assert.Equal(new[] { "HDR", "old", "bars.ts", Ramp }, MenusWorld.Texts(root));
+            Assert.Equal(new[] { ButtonType.Folder, ButtonType.Folder, ButtonType.List, ButtonType.Image }, root.MenuModel.Buttons.Select(b => b.Type));
             Assert.Equal("component/MireVideo/folder.png", root.MenuModel.Buttons[0].Icon);
             Assert.True(_mire.IsOnMainMenu());
             Click("HDR");

@@ -193,6 +193,8 @@ namespace Valvatro.Tests
             folder.Path = "\\\\nas2\\films";
             var launcher = Launch(AddMedia("\\\\nas2\\films\\M.mkv"));
             WaitAndClick(Question, "Button.Retry");
+            // A named user gets no second try with other credentials: the failure is reported as it is.
+            folder.UserName = "bob";
             EngineHost.RunFrame(0.1f);
             WaitAndClick(Question, "Button.Cancel");
             WaitFor(() => launcher == null);

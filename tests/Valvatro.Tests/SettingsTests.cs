@@ -228,6 +228,9 @@ namespace Valvatro.Tests
             input.text = "abc";
             Assert.ThrowsAny<FormatException>(() => input.SimulateEndEdit());
             Assert.Equal(4f, slider.Slider.value);
+            slider.UiElement = new SliderUiElement { MinValue = 1, MaxValue = 10, Value = 4, OnValueChanged = v => reported = v + 1 };
+            slider.Init();
+            Assert.Equal(("4.00", 5f), (input.text, reported));
             CultureInfo.CurrentCulture = culture;
         }
 

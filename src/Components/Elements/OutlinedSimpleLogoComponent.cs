@@ -15,6 +15,10 @@ namespace Assets.Scripts.Components.Elements
         [SerializeField] private Sprite _onSelectedSprite;
         [SerializeField] private Sprite _onUnselectedSprite;
 
+        // The delegates added in Awake, kept to be removed in OnDestroy.
+        private Action _onSelected;
+        private Action _onDeselected;
+
         public void Awake()
         {
             if (_customButton.onClick == null)
@@ -22,8 +26,8 @@ namespace Assets.Scripts.Components.Elements
                 _customButton.onClick = new Button.ButtonClickedEvent();
             }
 
-            _customButton.OnSelected += SelectButton();
-            _customButton.OnDeselected += DeselectButton();
+            _customButton.OnSelected += _onSelected = SelectButton();
+            _customButton.OnDeselected += _onDeselected = DeselectButton();
         }
 
         private Action SelectButton()
@@ -45,13 +49,12 @@ namespace Assets.Scripts.Components.Elements
         }
 
         /// <summary>
-        /// Each call to SelectButton and DeselectButton makes a new delegate, so these removals do
-        /// not match the ones added in Awake.
+        /// Removes the delegates added in Awake.
         /// </summary>
         public void OnDestroy()
         {
-            _customButton.OnSelected -= SelectButton();
-            _customButton.OnDeselected -= DeselectButton();
+            _customButton.OnSelected -= _onSelected;
+            _customButton.OnDeselected -= _onDeselected;
         }
 
         /// <summary>

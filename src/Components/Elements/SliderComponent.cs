@@ -63,8 +63,14 @@ namespace Assets.Scripts.Components.Elements
                 Slider.onValueChanged.AddListener(_sliderUiElement.OnValueChanged.Invoke);
             }
 
-            // Set last so both listeners run for the initial value.
+            // Set last so both listeners run for the initial value; a value that the slider
+            // already holds sends no change, so it is sent here.
+            float heldValue = Slider.value;
             Slider.value = _sliderUiElement.Value;
+            if (Slider.value == heldValue)
+            {
+                Slider.onValueChanged.Invoke(Slider.value);
+            }
         }
 
         public override Selectable MainSelectable => Slider;

@@ -86,18 +86,18 @@ namespace Assets.Scripts.Components.MireVideo
 
         /// <summary>
         /// Called both on success and after CancelAsync; CancelDownload has already cleaned up a
-        /// canceled one.
+        /// canceled one, and a download that is no longer the current one is left alone.
         /// </summary>
         private void OnDownloadCompleated(object sender, AsyncCompletedEventArgs arguments)
         {
-            if (arguments.Error != null && !arguments.Cancelled)
+            if (arguments.Error != null && !arguments.Cancelled && sender == _webClient)
             {
                 CancelDownload();
                 NotifyError("MireVideo.Error", arguments.Error.Message);
                 return;
             }
 
-            if (arguments.Cancelled)
+            if (arguments.Cancelled || sender != _webClient)
             {
                 return;
             }

@@ -77,14 +77,23 @@ namespace Assets.Scripts.Components.MireVideo
         public static void RetrieveMireVideoContentRecursively(MireVideoElement mireVideoElement)
         {
             string url = String.Format("{0}{1}index.xml", _prefix, mireVideoElement.Path);
-            // 30000 is the request timeout passed to the helper.
-            string result = new WebRequestHelper().GetStringUtf8(url, null, null, 30000);
-
             XmlDocument xmDoc = new XmlDocument();
-            // With no resolver, external entities and DTDs referenced by the catalogue are not
-            // fetched.
-            xmDoc.XmlResolver = null;
-            xmDoc.LoadXml(result);
+            try
+            {
+                // 30000 is the request timeout passed to the helper.
+                string result = new WebRequestHelper().GetStringUtf8(url, null, null, 30000);
+
+                // With no resolver, external entities and DTDs referenced by the catalogue are not
+                // fetched.
+                xmDoc.XmlResolver = null;
+                xmDoc.LoadXml(result);
+            }
+            catch (Exception e)
+            {
+                // A folder whose index cannot be read stays empty; the rest of the catalogue is kept.
+                Debug.LogError(e.Message);
+                return;
+            }
 
             XmlNodeList nodeList = xmDoc.SelectNodes("/root/*");
 

@@ -211,14 +211,14 @@ namespace Assets.Scripts.Components.Settings
         private IEnumerator ShowSubtitlesLanguageOrderingPopup()
         {
             var value = ValvatroBusiness.Instance.Settings.SubtitlesLanguageOrder;
-            // With no stored order there is nothing to edit, so the popup is never opened.
+            // With no stored order the popup opens empty, for languages to be added.
             if (string.IsNullOrWhiteSpace(value))
             {
-                yield break;
+                value = string.Empty;
             }
             // The order is stored as a comma-separated string; the same separator is used when
             // saving it back on close.
-            var values = value.Split(',');
+            var values = value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
 
             EditableChoicesComponent popup = null;

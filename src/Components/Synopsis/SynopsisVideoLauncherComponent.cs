@@ -84,8 +84,10 @@ namespace Assets.Scripts.Components.Synopsis
 				// Silent mode holds for the whole playlist, and finally restores Verbose even when
 				// the loop is left by yield break.
 				NotificatorComponent.Instance.Mode = NotificatorMode.Silent;
+				bool mediaFound;
 				do
 				{
+					mediaFound = false;
 					// Each item is fetched again by Id before playing; items whose fetch fails or
 					// returns an error code are skipped silently, and the playlist continues.
 					foreach (var mediaButton in GroupPlaylist.MediasToPlay)
@@ -95,18 +97,19 @@ namespace Assets.Scripts.Components.Synopsis
 						if (mediaResult != null && mediaResult.ErrorCode == Valvatro.Api.Common.ErrorCode.EverythingOK)
 						{
 							var playResult = PlayErrorCode.None;
+							mediaFound = true;
 							Media = mediaResult.MediaInfo;
 							yield return PlayVideoLocallyCoroutine(Media, true, k => { playResult = k; }, mediaButton);
 							// Only a cancel stops the whole playlist; other play errors move on to
-							// the next item. With IsLooping set and no cancel, the loop never
-							// ends.
+							// the next item. With IsLooping set and no cancel, the loop ends only
+							// after a round in which no media was found.
 							if (playResult == PlayErrorCode.VideoCanceled || playResult == PlayErrorCode.VideoCanceledTooEarly)
 							{
 								yield break; // Stops playing further videos
 							}
 						}
 					}
-				} while (GroupPlaylist.IsLooping);
+				} while (GroupPlaylist.IsLooping && mediaFound);
 			}
 			finally
 			{

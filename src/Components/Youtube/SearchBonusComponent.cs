@@ -132,6 +132,11 @@ namespace Assets.Scripts.Components.Youtube
                 // pending there are batches of 50, 50 and 20, one every _waitBetweenEachCloudSync
                 // seconds.
                 YoutubeVideoStatus[] arrayUpdatedElements = _updatedElements.Take(MaxStatusToSyncToCloud).ToArray();
+                // With nothing pending there is nothing to save, nor a media when its lookup failed.
+                if (arrayUpdatedElements.Length == 0)
+                {
+                    continue;
+                }
                 // The batch is removed before the upload, so a failed save only logs and does not
                 // retry those statuses.
                 _updatedElements.RemoveRange(0, arrayUpdatedElements.Length);
@@ -673,13 +678,12 @@ namespace Assets.Scripts.Components.Youtube
 
         private string FormatForButton(string title)
         {
-            // Search titles are removed by case-sensitive replace on this lowercase text, so only
-            // lowercase parts of titles get stripped.
+            // Search titles are lowercased too, so they are stripped whatever their case.
             title = title.ToLowerInvariant();
 
             foreach (var searchTitle in _searchTitles)
             {
-                title = title.Replace(searchTitle, string.Empty);
+                title = title.Replace(searchTitle.ToLowerInvariant(), string.Empty);
             }
 
             if (_releaseDate.HasValue)
@@ -690,8 +694,12 @@ namespace Assets.Scripts.Components.Youtube
             title = System.Text.RegularExpressions.Regex.Replace(title, @"[""'\[\]():;.,()=|-]+", "");
             title = System.Text.RegularExpressions.Regex.Replace(title, @"\ {2,}", " ").Trim();
 
-            // First() throws on an empty string. This happens when a video title consists only of
-            // the film title, the year and punctuation.
+            // A video title made only of the film title, the year and punctuation leaves no label.
+            if (title.Length == 0)
+            {
+                return title;
+            }
+
             var first = title.First();
             title = first.ToString().ToUpper() + title.Substring(1);
 
@@ -866,7 +874,12 @@ namespace Assets.Scripts.Components.Youtube
                     clientSearchTitles.Add(Source.Text);
                     break;
                 case ButtonType.TvShowEpisode:
-                    // Episode titles come from the server result, and a null result throws here.
+                    // Episode titles come from the server result; without one, this culture has no
+                    // title, as in GetTitleForOtherCulture.
+                    if (titleByItemIdResult == null || titleByItemIdResult.Title == null)
+                    {
+                        break;
+                    }
                     AddTitleToList(titleByItemIdResult.Title);
                     clientSearchTitles.Add(titleByItemIdResult.Title);
                     break;

@@ -111,8 +111,10 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
             foreach (string volumeInfo in mediaMountManager)
             {
                 // Each entry is expected as "mountPath|label", e.g. "/storage/ABCD|MyDisk"; an
-                // entry without a label leaves a single element and indexing [1] throws.
+                // entry without a label leaves a single element, and no label is stored for it.
                 string[] mounPathAndLabel = volumeInfo.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                if (mounPathAndLabel.Length < 2)
+                    continue;
                 if (_volumeLabels.ContainsKey(mounPathAndLabel[0]) == false)
                     _volumeLabels.Add(mounPathAndLabel[0], mounPathAndLabel[1]);
                 else

@@ -61,15 +61,18 @@ namespace Assets.Scripts.Helpers.PathHelpers
             while (mountEnumerator.MoveNext())
                 yield return null;
             // Without tryAlternative, or on success, the first result is returned, including a
-            // null one.
+            // null one; it is also returned when no alternative is tried.
             if (!tryAlternative || (result != null && result.MountErrorCode == MountErrorCode.Mounted))
             {
                 onResult(result);
                 yield break;
             }
-            var alternativeEnumerator = RetryMountWithAlternativeBasicCredentials<MountResult>(folder, onResult);
+            bool retried = false;
+            var alternativeEnumerator = RetryMountWithAlternativeBasicCredentials<MountResult>(folder, k => { retried = true; onResult(k); });
             while (alternativeEnumerator.MoveNext())
                 yield return null;
+            if (!retried)
+                onResult(result);
         }
 
         /// <summary>
@@ -141,7 +144,7 @@ namespace Assets.Scripts.Helpers.PathHelpers
         protected override IEnumerator RetryMountWithAlternativeBasicCredentials<T>(Folder folder, Action<T> onCompleted)
         {
             // Only retried when the user name is empty or guest, and only on HDR players;
-            // otherwise onCompleted is never called.
+            // otherwise onCompleted is never called, and Mount returns the first result.
             if (folder.UserName != null && folder.UserName != "guest")
                 yield break;
             var firmwareBridge = new ValvatroPluginFirmwareBridge();

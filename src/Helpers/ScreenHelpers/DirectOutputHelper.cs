@@ -90,7 +90,7 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
         {
             try
             {
-                XmlReader xmlReader = XmlReader.Create(DirectOutputHelper.ConfigurationPath);
+                using XmlReader xmlReader = XmlReader.Create(DirectOutputHelper.ConfigurationPath);
 
                 while (xmlReader.Read())
                 {
@@ -123,7 +123,7 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
         {
             try
             {
-                XmlReader xmlReader = XmlReader.Create(DirectOutputHelper.ConfigurationPath);
+                using XmlReader xmlReader = XmlReader.Create(DirectOutputHelper.ConfigurationPath);
 
                 while (xmlReader.Read())
                 {

@@ -102,7 +102,6 @@ namespace Valvatro.Tests
 
         private Button Source(ButtonType type, string text) => new Button { Id = _mediaId, Type = type, Text = text };
 
-        // Job 1
         [Fact]
         public void FilmBonus_SearchesChecksAndSharesStatuses()
         {
@@ -141,7 +140,6 @@ namespace Valvatro.Tests
             Assert.DoesNotContain(UnityEngine.Debug.Messages, m => m.Contains("NullReferenceException"));
         }
 
-        // Job 2
         [Theory]
         [InlineData(ButtonType.TvShow, "Saison 1", new[] { "Twin Peaks" })]
         [InlineData(ButtonType.TvShowSeason, "Saison 1", new[] { "Saison 1" })]
@@ -168,7 +166,6 @@ namespace Valvatro.Tests
             onEnd();
         }
 
-        // Job 3
         [Fact]
         public void Category_OpensOnClickAndShowsFreshCountsOnBack()
         {
@@ -190,7 +187,6 @@ namespace Valvatro.Tests
             Assert.Contains("Bandes-annonces : 3", Texts(categories));
         }
 
-        // Job 4
         [Fact]
         public void Search_ShowsTheButtonsFound_AFocusedOneCanBePlayed_OrTheNoResultsRow()
         {
@@ -212,7 +208,6 @@ namespace Valvatro.Tests
             Assert.True(search.Query.IsUserTypingOnSearchField());
         }
 
-        // Job 5
         [Theory]
         [InlineData("Blade-Runner trailer 1982", 4)]
         [InlineData("Blade Runner trailer reaction", 0)]

@@ -104,7 +104,6 @@ namespace Valvatro.Tests
 
         private static List<FolderInfo> PathList(params FolderInfo[] folders) => folders.ToList();
 
-        // Job 1
         [Fact]
         public void RootEntriesAreThePlayersSharesThenTheLocalDrives()
         {
@@ -114,7 +113,6 @@ namespace Valvatro.Tests
             Assert.Equal(new[] { FolderInfoType.ValvatroShareDevice, FolderInfoType.LocalDevice }, result.Folders.Select(k => k.FolderInfoType));
         }
 
-        // Job 2
         [Theory]
         [InlineData(false, true, "/storage/")]
         [InlineData(false, false, "/mnt/media_rw/")]
@@ -143,7 +141,6 @@ namespace Valvatro.Tests
             Assert.Equal(new[] { "a.mkv", "b.MKV" }, Run<FilesResult>(k => Helper.GetFiles(local, new[] { ".mkv" }, k)).FilesWithPath.Select(Path.GetFileName));
         }
 
-        // Job 3
         [Fact]
         public void SubnetScanReportsNothingBeforeItStartsThenPartialResultsEveryThreeSecondsThenOnceCompleted()
         {
@@ -166,7 +163,6 @@ namespace Valvatro.Tests
             Assert.False(Helper.IsPlayerSharedFolderAvailable("nas"));
         }
 
-        // Job 3 and 4
         [Fact]
         public void ServerListsItsSharesThenTheMediaServerOwnFoldersOutsideCloudMode()
         {
@@ -212,7 +208,6 @@ namespace Valvatro.Tests
             Assert.Equal(new[] { share + "\\Action\\movie.mkv" }, Run<FilesResult>(k => Helper.GetFiles(path, new[] { "mkv" }, k)).FilesWithPath);
         }
 
-        // Job 4
         [Theory]
         [InlineData("/storage/usb1", "One")]
         [InlineData("/storage/usb1/Films/a.mkv", "One")]
@@ -231,7 +226,6 @@ namespace Valvatro.Tests
             Assert.Equal(label, Helper.GetLabelIfAny(path));
         }
 
-        // Job 5
         [Fact]
         public void BrowsingErrorsAreGatheredOnceEachAndShownTogetherThenCleared()
         {

@@ -19,7 +19,7 @@ using Xunit;
 namespace Valvatro.Tests
 {
     /// <summary>
-    /// Issue 5 job 3: a click on a visible entry of the bar does its job through its handler.
+    /// A click on a visible entry of the bar does its job through its handler.
     /// </summary>
     public class ContextualBarHandlersTests
     {

@@ -44,7 +44,6 @@ namespace Valvatro.Tests
             Directory.Delete(_folder, true);
         }
 
-        // Job 1
         [Fact]
         public void UnreachableCloudWithoutLicenceOffersRetry()
         {
@@ -58,7 +57,6 @@ namespace Valvatro.Tests
             Assert.False(_started);
         }
 
-        // Job 1
         [Theory]
         [InlineData("T-1", -1, false, true)]
         [InlineData("T-1", 30, true, true)]
@@ -77,7 +75,6 @@ namespace Valvatro.Tests
             Assert.False(_started);
         }
 
-        // Job 2
         [Fact]
         public void SignInShowsEachRefusalOnANewForm()
         {
@@ -96,7 +93,6 @@ namespace Valvatro.Tests
             Assert.False(_started);
         }
 
-        // Job 2
         [Fact]
         public void ValidationCodeRefusalsLeadBackToSignIn()
         {
@@ -129,7 +125,6 @@ namespace Valvatro.Tests
             Assert.Null(ValvatroBusiness.Instance.DeviceLicenceFile);
         }
 
-        // Job 3
         [Theory]
         [InlineData("NOPE", false, "ActivateToken.NotFound", true)]
         [InlineData("SOLD", false, "ActivateToken.AlreadyInUse", false)]
@@ -159,7 +154,6 @@ namespace Valvatro.Tests
             Assert.False(_started);
         }
 
-        // Job 4
         [Fact]
         public void SecondCancelOnSignInQuits()
         {
@@ -173,8 +167,6 @@ namespace Valvatro.Tests
             EngineHost.RunFrame(0.1f);
             Assert.True(EngineHost.QuitRequested);
         }
-
-        // Job 5: RootControllerTests.Job1 starts the root behind the gate.
 
         private LogInComponent OpenSignIn()
         {

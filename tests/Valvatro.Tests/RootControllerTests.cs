@@ -68,7 +68,7 @@ namespace Valvatro.Tests
         }
 
         [Fact]
-        public void Job1_FirstStartAsksTheLanguageThenTheLicenceGateHoldsTheApplication()
+        public void FirstStartAsksTheLanguageThenTheLicenceGateHoldsTheApplication()
         {
             Player.DolbyVision = true;
             Configure(c => c.LastCultureUsed = null);
@@ -88,7 +88,7 @@ namespace Valvatro.Tests
         }
 
         [Fact]
-        public void Job2_LanguageChoiceNoReopensThePickerYesSavesTheCulture()
+        public void LanguageChoiceNoReopensThePickerYesSavesTheCulture()
         {
             var root = StartedRoot();
             root.StartCoroutine(root.ShowLanguageSelect(true));
@@ -112,7 +112,7 @@ namespace Valvatro.Tests
         [InlineData("#Alert9\nUp", 5, true, false)]
         [InlineData("", 5, true, false)]
         [InlineData(null, 5, true, false)]
-        public void Job3_GlobalAlertShowsANewerAlertOnce(string file, int savedIndex, bool online, bool shown)
+        public void GlobalAlertShowsANewerAlertOnce(string file, int savedIndex, bool online, bool shown)
         {
             _alert.Text = file;
             Configure(c => c.LastGlobalAlertIndex = savedIndex);
@@ -136,7 +136,7 @@ namespace Valvatro.Tests
         [Theory]
         [InlineData(true, "ContactSupport.Success")]
         [InlineData(false, "ContactSupport.Failed")]
-        public void Job4_ContactSupportSendsTheMailAndNotifies(bool cloudUp, string message)
+        public void ContactSupportSendsTheMailAndNotifies(bool cloudUp, string message)
         {
             var root = StartedRoot();
             _cloud.Available = cloudUp;
@@ -150,7 +150,7 @@ namespace Valvatro.Tests
         [Theory]
         [InlineData(false, true)]
         [InlineData(true, false)]
-        public void Job5_ScreensaverHidesTheVisibleCanvasesAndAKeyWakesIt(bool tradeshow, bool dolbyVision)
+        public void ScreensaverHidesTheVisibleCanvasesAndAKeyWakesIt(bool tradeshow, bool dolbyVision)
         {
             Player.DolbyVision = dolbyVision;
             Configure(c => c.UseTradeshowScreenSaver = tradeshow);
@@ -180,7 +180,7 @@ namespace Valvatro.Tests
         [InlineData("2.1", "2.0.9", Integrator, false)]
         [InlineData(null, "2.0.0", ReadOnly, false)]
         [InlineData("1.0.0", "2.1.0", Administrator, true)]
-        public void Job6_ServiceUpdateIsOfferedWhenTheChannelIsNewer(string installed, string published, ValvatroBehaviourModeEnum behaviour, bool offered)
+        public void ServiceUpdateIsOfferedWhenTheChannelIsNewer(string installed, string published, ValvatroBehaviourModeEnum behaviour, bool offered)
         {
             var root = StartedRoot();
             if (installed != null)
@@ -207,7 +207,7 @@ namespace Valvatro.Tests
         [InlineData("RemoteAmLogic", "RemoteAmLogic1", "RemoteAmLogic2")]
         [InlineData("", "RemoteDolbyVision1", "RemoteDolbyVision2")]
         [InlineData("RemoteUnknown")]
-        public void Job7_RemoteHelperShowsTheTwoStepsOfTheRemote(string model, params string[] steps)
+        public void RemoteHelperShowsTheTwoStepsOfTheRemote(string model, params string[] steps)
         {
             var root = StartedRoot();
             Player.RemoteModel = model;
@@ -222,7 +222,7 @@ namespace Valvatro.Tests
         }
 
         [Fact]
-        public void Job8_PlayerActivityScreenModesQueueAndExit()
+        public void PlayerActivityScreenModesQueueAndExit()
         {
             var remote = new RemoteControlApi(_server);
             var root = StartedRoot();

@@ -47,7 +47,6 @@ namespace Valvatro.Tests
         private static string Describe(SettingsModel model) => model is SettingsTitleModel title ? "T:" + title.TitleKey
             : model is SettingsToggleModel toggle ? "G:" + toggle.LabelKey : model is SettingsButtonModel button ? "B:" + button.LabelKey : "S";
 
-        // Job 1
         [Fact]
         public void AdvancedSectionRowsDoTheirJobs()
         {
@@ -120,7 +119,6 @@ namespace Valvatro.Tests
             Assert.Contains(";Heat;", File.ReadAllText(csv));
         }
 
-        // Job 2
         [Fact]
         public void SettingsPopupFromTheBarShowsWorkingRows()
         {
@@ -181,7 +179,6 @@ namespace Valvatro.Tests
 
         private static string SpriteName(Image image) => image.sprite?.name.Split('/').Last();
 
-        // Job 3
         [Fact]
         public void ElementComponentsBindTheirUiElement()
         {
@@ -234,7 +231,6 @@ namespace Valvatro.Tests
             CultureInfo.CurrentCulture = culture;
         }
 
-        // Job 4
         [Fact]
         public void OutlinedComponentsFollowTheirButton()
         {

@@ -165,10 +165,10 @@ namespace Assets.Scripts.Controllers
             DirectOutputHelper.VerboseMode = false;
             // Hidden remote key sequence. Verbose DirectOutput logging can only be turned on this
             // way, never off, and the notice appears only on the first activation.
-            var kcee1 = gameObject.AddComponent<KceeHelper>();
-            kcee1.keycodes = new Business.InputEnum[] { Business.InputEnum.key_F6, Business.InputEnum.key_1, Business.InputEnum.key_0, Business.InputEnum.key_8, Business.InputEnum.key_0 };
-            kcee1.onKc = new UnityEvent();
-            kcee1.onKc.AddListener(() =>
+            var verboseModeSequence = gameObject.AddComponent<KceeHelper>();
+            verboseModeSequence.keycodes = new Business.InputEnum[] { Business.InputEnum.key_F6, Business.InputEnum.key_1, Business.InputEnum.key_0, Business.InputEnum.key_8, Business.InputEnum.key_0 };
+            verboseModeSequence.onKc = new UnityEvent();
+            verboseModeSequence.onKc.AddListener(() =>
             {
                 if (DirectOutputHelper.VerboseMode != true)
                 {
@@ -178,10 +178,10 @@ namespace Assets.Scripts.Controllers
             });
 
             // Hidden key sequence that applies the emergency TV-system fallback on every entry.
-            var kcee2 = gameObject.AddComponent<KceeHelper>();
-            kcee2.keycodes = new Business.InputEnum[] { Business.InputEnum.key_F6, Business.InputEnum.key_1, Business.InputEnum.key_2, Business.InputEnum.key_3 };
-            kcee2.onKc = new UnityEvent();
-            kcee2.onKc.AddListener(() =>
+            var tvSystemFallbackSequence = gameObject.AddComponent<KceeHelper>();
+            tvSystemFallbackSequence.keycodes = new Business.InputEnum[] { Business.InputEnum.key_F6, Business.InputEnum.key_1, Business.InputEnum.key_2, Business.InputEnum.key_3 };
+            tvSystemFallbackSequence.onKc = new UnityEvent();
+            tvSystemFallbackSequence.onKc.AddListener(() =>
             {
                 DirectOutputHelper.SetTVSystemEmergencyFallback();
             });
@@ -298,7 +298,7 @@ namespace Assets.Scripts.Controllers
             }
 
             // A number that does not parse is treated the same as an alert already seen.
-            if (!int.TryParse(value, out var message) || message <= ValvatroBusiness.Instance.Configuration.LastGlobalAlertIndex)
+            if (!int.TryParse(value, out var alertIndex) || alertIndex <= ValvatroBusiness.Instance.Configuration.LastGlobalAlertIndex)
             {
                 yield break;
             }
@@ -314,7 +314,7 @@ namespace Assets.Scripts.Controllers
             
             // The full response is passed on, first line included; the number is passed so the
             // popup can store it as the last index shown.
-            warninComp.Prepare(response, message);
+            warninComp.Prepare(response, alertIndex);
             
             yield return warninComp.WaitForClose();
         }
@@ -1031,16 +1031,16 @@ namespace Assets.Scripts.Controllers
         public IEnumerator ShowRemoteHelper()
         {
             var bridge = new ValvatroPluginFirmwareBridge();
-            var str = bridge.GetRemoteModel();
+            var remoteModel = bridge.GetRemoteModel();
             WizardEnum tuto1;
             WizardEnum tuto2;
-            if (!string.IsNullOrWhiteSpace(str))
+            if (!string.IsNullOrWhiteSpace(remoteModel))
             {
-                if (!Enum.TryParse(str + "1", out tuto1))
+                if (!Enum.TryParse(remoteModel + "1", out tuto1))
                 {
                     yield break;
                 }
-                if (!Enum.TryParse(str + "2", out tuto2))
+                if (!Enum.TryParse(remoteModel + "2", out tuto2))
                 {
                     yield break;
                 }

@@ -103,12 +103,12 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
         public override void ReloadVolumeLabels()
         {
             ValvatroPluginFirmwareBridge bridge = new ValvatroPluginFirmwareBridge();
-            string[] mediaMountManager = bridge.GetUsbList();
+            string[] volumeInfos = bridge.GetUsbList();
 
-            if (mediaMountManager == null)
+            if (volumeInfos == null)
                 return;
 
-            foreach (string volumeInfo in mediaMountManager)
+            foreach (string volumeInfo in volumeInfos)
             {
                 // Each entry is expected as "mountPath|label", e.g. "/storage/ABCD|MyDisk"; an
                 // entry without a label leaves a single element, and no label is stored for it.
@@ -316,9 +316,9 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                     if (resultFile != null && resultFile.FilesWithPath != null)
                     {
                         List<string> filesWithPath = new List<string>();
-                        foreach (var files in resultFile.FilesWithPath)
+                        foreach (var file in resultFile.FilesWithPath)
                         {
-                            filesWithPath.Add(files.Replace(ContextualPath, refPath).Replace("/", "\\"));
+                            filesWithPath.Add(file.Replace(ContextualPath, refPath).Replace("/", "\\"));
                         }
                         resultFile.FilesWithPath = filesWithPath.ToArray();
                     }
@@ -385,7 +385,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
 
                 // Entries for internal or emulated storage are skipped so only removable drives
                 // are listed; comparison is lower-cased.
-                var subDir = new HashSet<string>()
+                var skippedDirectories = new HashSet<string>()
                 {
                     "/storage/ls",
                     "/storage/emulated",
@@ -393,7 +393,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                 };
                 foreach (var directory in directories)
                 {
-                    if (subDir.Contains(directory.ToLowerInvariant()) == false && !directory.StartsWith("/storage/sdcard"))
+                    if (skippedDirectories.Contains(directory.ToLowerInvariant()) == false && !directory.StartsWith("/storage/sdcard"))
                     {
                         string label = GetLabelIfAny(directory);
                         devices.Add(FolderInfo.Create(directory, directory, FolderInfoType.LocalFolder, BrowseStorageMethod.Unity, label));
@@ -424,7 +424,7 @@ namespace Assets.Scripts.Helpers.BrowsingHelpers
                 Debug.Log("GetSmbShares : " + device);
 
                 AndroidJavaClass bridge = new AndroidJavaClass("com.brimemex.valvatro.pluginandroid.Bridge");
-                string[] shares = bridge.CallStatic<string[]>("GetFoldersFromPath", (object)url, (object)false);
+                string[] shares = bridge.CallStatic<string[]>("GetFoldersFromPath", url, false);
 
                 return shares.Select(shareName =>
                 {

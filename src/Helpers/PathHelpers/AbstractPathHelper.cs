@@ -64,11 +64,11 @@ namespace Assets.Scripts.Helpers.PathHelpers
             return null;
         }
 
-        private static bool IsFileBelowDirectory(string fileInfo, string directoryInfo, string separator)
+        private static bool IsFileBelowDirectory(string filePath, string directoryPath, string separator)
         {
             // Appends the separator only when missing, e.g. "\\h\s" becomes "\\h\s\".
-            string directoryInfoFinal = string.Format("{0}{1}", directoryInfo, directoryInfo.EndsWith(separator) ? "" : separator);
-            return (fileInfo.StartsWith(directoryInfoFinal));
+            string directoryPathWithSeparator = string.Format("{0}{1}", directoryPath, directoryPath.EndsWith(separator) ? "" : separator);
+            return (filePath.StartsWith(directoryPathWithSeparator));
         }
 
         /// <summary>

@@ -20,22 +20,22 @@ namespace Assets.Scripts.Helpers.PathHelpers
             try
             {
                 // Detection des amovibles sur Android
-                string[] device;
+                string[] devices;
                 // Stored paths use backslashes and Android uses slashes.
                 folderPath = folderPath.Replace("\\", "/");
                 var bridge = new ValvatroPluginFirmwareBridge();
                 // Device roots differ by player model; non-4K players also scan /mnt/media_rw.
                 if (bridge.IsPlayerAmLogic())
                 {
-                    device = Directory.GetDirectories("/tmp/mnt/storage/").ToArray();
+                    devices = Directory.GetDirectories("/tmp/mnt/storage/").ToArray();
                 }
                 else
                 {
-                    device = Directory.GetDirectories("/storage/").ToArray();
+                    devices = Directory.GetDirectories("/storage/").ToArray();
                     if (!bridge.IsPlayer4K())
-                        device = device.Concat(Directory.GetDirectories("/mnt/media_rw")).ToArray();
+                        devices = devices.Concat(Directory.GetDirectories("/mnt/media_rw")).ToArray();
                 }
-                foreach (var path in device)
+                foreach (var path in devices)
                 {
                     // Si le media correspond au type escompte
                     var mediaPath = path + "/" + folderPath;

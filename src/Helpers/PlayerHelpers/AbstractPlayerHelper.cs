@@ -133,7 +133,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
 
             // The HTTP call runs on a worker thread with a 20-second timeout. A null response
             // leaves res null, so onResult may receive null.
-            var threadTmp = new ThreadedMethod(() =>
+            var sendThread = new ThreadedMethod(() =>
             {
                 var body = Encoding.UTF8.GetBytes(json);
                 var webReq = new WebRequestHelper();
@@ -155,7 +155,7 @@ namespace Assets.Scripts.Helpers.PlayerHelpers
                 }
             });
 
-            yield return threadTmp.WaitThreadOver();
+            yield return sendThread.WaitThreadOver();
 
             // onResult is invoked without a null check, so callers must pass one.
             onResult(res);

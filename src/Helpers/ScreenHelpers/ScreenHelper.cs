@@ -103,8 +103,7 @@ namespace Assets.Scripts.Helpers.ScreenHelpers
         public static float GetDpiFromResolutionAndScreenDiag()
         {
             Vector2 dims = new Vector2( CurrentDevice.Width, CurrentDevice.Height);
-            float result = dims.magnitude / CurrentDevice.Diagonal;
-            return result;
+            return dims.magnitude / CurrentDevice.Diagonal;
         }
 
         /// <summary>

@@ -28,9 +28,8 @@ namespace Assets.Scripts.Components.Popups
         {
             GUIHelper.AddText(transform, "Title", LocalizationComponent.TranslateText(title));
             GUIHelper.AddText(transform, "Content", LocalizationComponent.TranslateText(content));
-            foreach (SimpleFlexibleQuestionButtonModel model in buttonsModel)
+            foreach (SimpleFlexibleQuestionButtonModel answer in buttonsModel)
             {
-                SimpleFlexibleQuestionButtonModel answer = model;
                 Button button = GUIHelper.AddButton(transform, LocalizationComponent.TranslateText(answer.AnswerValue), () =>
                 {
                     if (_closed)

@@ -195,13 +195,13 @@ namespace Assets.Scripts.Components.Settings
         /// </summary>
         public static Dictionary<string, string> GetAvailableBehaviorsForBlurayMenu()
         {
-            var simpleNamerPopupComponent = new Dictionary<string, string>();
+            var behaviors = new Dictionary<string, string>();
 
-            simpleNamerPopupComponent.Add(BluRayLaunchMenuBehaviourEnum.Always.ToString(), LocalizationComponent.TranslateText("BluRayLaunchMenuBehaviourEnum.Always"));
-            simpleNamerPopupComponent.Add(BluRayLaunchMenuBehaviourEnum.Ask.ToString(), LocalizationComponent.TranslateText("BluRayLaunchMenuBehaviourEnum.Ask"));
-            simpleNamerPopupComponent.Add(BluRayLaunchMenuBehaviourEnum.Never.ToString(), LocalizationComponent.TranslateText("BluRayLaunchMenuBehaviourEnum.Never"));
+            behaviors.Add(BluRayLaunchMenuBehaviourEnum.Always.ToString(), LocalizationComponent.TranslateText("BluRayLaunchMenuBehaviourEnum.Always"));
+            behaviors.Add(BluRayLaunchMenuBehaviourEnum.Ask.ToString(), LocalizationComponent.TranslateText("BluRayLaunchMenuBehaviourEnum.Ask"));
+            behaviors.Add(BluRayLaunchMenuBehaviourEnum.Never.ToString(), LocalizationComponent.TranslateText("BluRayLaunchMenuBehaviourEnum.Never"));
 
-            return simpleNamerPopupComponent;
+            return behaviors;
         }
 
         /// <summary>

@@ -523,10 +523,10 @@ namespace Assets.Scripts.Components.Youtube
             for (int i = 0; i < text.Length; i += char.IsSurrogate(text, i) ? 2 : 1)
             {
                 int currentCodePoint = char.ConvertToUtf32(text, i);
-                var c = char.GetUnicodeCategory(text, i);
-                if (c != UnicodeCategory.OtherSymbol &&
-                    c != UnicodeCategory.OtherNotAssigned &&
-                    c != UnicodeCategory.Surrogate)
+                var unicodeCategory = char.GetUnicodeCategory(text, i);
+                if (unicodeCategory != UnicodeCategory.OtherSymbol &&
+                    unicodeCategory != UnicodeCategory.OtherNotAssigned &&
+                    unicodeCategory != UnicodeCategory.Surrogate)
                 {
                     builder.Append(text, i, char.IsSurrogate(text, i) ? 2 : 1);
                 }
@@ -708,9 +708,9 @@ namespace Assets.Scripts.Components.Youtube
             return title.Length < 30 ? title : $"{title.Substring(0, 27)}...";
         }
 
-        private IEnumerator GetResults(YoutubeBonusType categorie, Dictionary<CultureInfo, List<string>> culture)
+        private IEnumerator GetResults(YoutubeBonusType categorie, Dictionary<CultureInfo, List<string>> titlesByCulture)
         {
-            var searchString = PrepareYoutubeSearchString(culture, categorie);
+            var searchString = PrepareYoutubeSearchString(titlesByCulture, categorie);
 
             if (searchString == null)
             {
@@ -730,7 +730,7 @@ namespace Assets.Scripts.Components.Youtube
 
             foreach (var item in searchResult.items)
             {
-                foreach (var c in culture)
+                foreach (var c in titlesByCulture)
                 {
                     // The threshold is more than 1, so a result needs at least a category hit and
                     // a title hit. Each culture scores it separately, so one video can be queued
@@ -759,7 +759,7 @@ namespace Assets.Scripts.Components.Youtube
             return topicId;
         }
 
-        private string PrepareYoutubeSearchString(Dictionary<CultureInfo, List<string>> culture,
+        private string PrepareYoutubeSearchString(Dictionary<CultureInfo, List<string>> titlesByCulture,
             YoutubeBonusType categorie)
         {
             var titles = new List<string>();
@@ -767,7 +767,7 @@ namespace Assets.Scripts.Components.Youtube
             var searchTerms = new List<string>();
 
             // Prepare search string
-            foreach (var c in culture)
+            foreach (var c in titlesByCulture)
             {
                 var moreSearchTerms = GetSearchTerms(categorie, c.Key);
                 if (moreSearchTerms == null || !moreSearchTerms.Any())

@@ -191,9 +191,9 @@ namespace Assets.Scripts.Business
         /// Plays from beginInSeconds to endInSeconds (0 = to the end); the last flag lets the player
         /// keep a bookmark of the video. The plug-in answers "Success" or "Failed".
         /// </summary>
-        public PlayErrorCode PlayVideoWithTimers(string path, int beginInSeconds, int endInSeconds, bool flag)
+        public PlayErrorCode PlayVideoWithTimers(string path, int beginInSeconds, int endInSeconds, bool keepBookmark)
         {
-            return ToPlayErrorCode(Plugin.CallStatic<string>("PlayVideoWithTimers", path, beginInSeconds, endInSeconds, flag));
+            return ToPlayErrorCode(Plugin.CallStatic<string>("PlayVideoWithTimers", path, beginInSeconds, endInSeconds, keepBookmark));
         }
 
         private static PlayErrorCode ToPlayErrorCode(string answer)

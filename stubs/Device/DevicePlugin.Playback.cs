@@ -77,8 +77,8 @@ namespace Device
 
         public string PlayVideoWithTimers(string path, int beginInSeconds, int endInSeconds, bool keepBookmark)
         {
-            bool url = path != null && (path.StartsWith("http://") || path.StartsWith("https://"));
-            if (path == null || (!url && !File.Exists(path) && !Directory.Exists(path)))
+            bool isUrl = path != null && (path.StartsWith("http://") || path.StartsWith("https://"));
+            if (path == null || (!isUrl && !File.Exists(path) && !Directory.Exists(path)))
                 return "Failed";
             Launches.Add(path + "|" + beginInSeconds + "|" + endInSeconds);
             Start(path, beginInSeconds, endInSeconds);
